@@ -1,0 +1,35 @@
+using UnityEngine;
+using System.Collections;
+
+public class AnimalSwimRipple : SingleBehaviour<AnimalSwimRipple>
+{
+    private Transform trans;
+    private ParticleSystem part;
+
+    private bool fireFlag;
+
+    void Start()
+    {
+        trans = transform;
+        part = particleSystem;
+    }
+
+    internal void Fire(Vector3 p, float radius, float rotY)
+    {
+        StartCoroutine(FireCO(p, radius, rotY));
+    }
+
+    private IEnumerator FireCO(Vector3 p, float radius, float rotY)
+    {
+        yield return new WaitForEndOfFrame();
+        yield return new WaitForEndOfFrame();
+
+        trans.position = p;
+
+        // rotY arrives in degrees, but startRotation takes radians.
+        part.startRotation = rotY * Mathf.Deg2Rad;
+        // The ripple is wider than the foam; for example, a radius of 2 gives a start size of 3.
+        part.startSize = radius * 1.5f;
+        part.Emit(1);
+    }
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class CutEffect : SingleBehaviour<CutEffect>
+{
+    public Transform Holder;
+    private ParticleSystem part;
+
+    void Start()
+    {
+        part = particleSystem;
+    }
+
+    internal void Fire(Vector3 p, Vector3 normal)
+    {
+        SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.CutTree, Holder.position);
+        Holder.position = p;
+        // Turns the holder's up axis to the surface normal, so the burst points out of the cut.
+        Holder.rotation = Quaternion.FromToRotation(Vector3.up, normal);
+        part.Emit(10);
+    }
+}

@@ -1,0 +1,29 @@
+using UnityEngine;
+using System.Collections;
+
+public class SurpriseEffect : SingleBehaviour<SurpriseEffect> {
+	private Transform trans;
+	private ParticleSystem part;
+	
+	// Use this for initialization
+	void Start () {
+		trans = transform;
+		part = particleSystem;
+	}
+
+	/// <summary>
+	/// Position is set at once. The sound and the particle follow two frame ends later at that same
+	/// position.
+	/// </summary>
+	internal void Fire (Vector3 p) {
+		trans.position = p;
+		StartCoroutine(FireCO());
+	}
+
+	IEnumerator FireCO () {
+		yield return new WaitForEndOfFrame();
+		yield return new WaitForEndOfFrame();
+		SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.AnimalSuprised, trans.position);
+		part.Emit(1);
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses the terrestrial behaviour unchanged.
+/// </summary>
+public class WolfBehaviour : TerrestrialBehaviour
+{
+}
