@@ -190,8 +190,8 @@ public class AnimalBehaviour : MonoBehaviour {
 		animalRadius = animalGameObject.Radius;
 		animalCollisionRadius = animalGameObject.CollisionRadius;
 
-		// The REGULAR view mode plays the LOD rig; every other mode plays the full one.
-		activeAnimation = natureController.ViewMode == NatureController.eCameraViewMode.REGULAR?LODAnimationComponent:AnimationComponent;
+		// The overview plays the LOD rig; every other mode plays the full one.
+		activeAnimation = natureController.ViewMode == NatureViewMode.OverView?LODAnimationComponent:AnimationComponent;
 
 		walkAnimationName = walkAnimation.name;
 		runAnimationName = runAnimation.name;

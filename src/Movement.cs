@@ -847,7 +847,8 @@ public class Movement : MonoBehaviour {
 						float otherRadius = other.CollisionRadius;
 						Vector2 otherCollisionPosition = other.CollisionPosition;
 						AnimalObjectInstance otherAnimal = other as AnimalObjectInstance;
-						if(!isFlying && (otherAnimal == null || otherAnimal.animalGameObject.AnimalCategory != AnimalCategoryEnum.EVASIVE)) {
+						// Birds are the evasive kind: they step aside, so walkers are not pushed off them.
+						if(!isFlying && (otherAnimal == null || otherAnimal.animalGameObject.AnimalCategory != AnimalCategory.Bird)) {
 							animalBehaviour.OnCollision(other);
 							// Each overlap places the animal exactly touching the other; with
 							// several overlaps, later ones can undo earlier ones.

@@ -53,8 +53,8 @@ public class RemoveTreeTool : NatureTool
             for (int i = 0; i < size; ++i)
             {
                 TreeObjectInstance tree = CollisionRefObject.GetByPtr(NatureLib.CollisionRegister[i].ToInt32()) as TreeObjectInstance; 
-                // Only palms can be cut, and other trees in range are ignored.
-                if (tree != null && tree.MasterObject.Category == TreeCategory.Palm)
+                // Only tree objects can be cut, and other objects in range are ignored.
+                if (tree != null && tree.MasterObject.Category == NatureObjectCategory.Tree)
                 {
                     Vector3 normal = (tree.Positions - worldPos).normalized;
                     // The fall direction is kept horizontal, away from the touch point.

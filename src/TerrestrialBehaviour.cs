@@ -757,7 +757,7 @@ public class TerrestrialBehaviour : AnimalBehaviour
 						{
 							texture2D = animalController.MushroomTexture;
 						}
-						else if (EnumMaskAttribute.EnumInMaskedAttribute((int)FoodCategory.Nut, LovedFood))
+						else if (EnumMaskAttribute.EnumInMaskedAttribute((int)FoodCategory.Acorn, LovedFood))
 						{
 							texture2D = animalController.AcornTexture;
 						}

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-public class Vec2 {
+public static class Vec2 {
 
 	public static Vector2 New(Vector3 v) {
 		// Drops z, not y; use XZ for ground-plane positions.
@@ -56,7 +56,7 @@ public class Vec2 {
 		return( new Vector2(v.x, v.z) );
 	}
 	
-	public static Vector3 XYZ(Vector2 v) {
+	public static Vector3 XYZ(this Vector2 v) {
 		// Puts y into z and sets height to 0.
 		return( new Vector3(v.x,0, v.y) );
 	}

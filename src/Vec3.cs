@@ -5,7 +5,7 @@ using UnityEngine;
 /// Static helpers for building and combining Vector3 values; most treat Y as height and work in the
 /// XZ ground plane.
 /// </summary>
-public class Vec3
+public static class Vec3
 {
 	public static Vector3 New(Vector2 v, float z = 0f)
 	{
@@ -48,7 +48,7 @@ public class Vec3
 		return new Vector3 (v.x * w.x, v.y * w.y, v.z * w.z);
 	}
 
-	public static Vector2 XZ(Vector3 a)
+	public static Vector2 XZ(this Vector3 a)
 	{
 		return new Vector2 (a.x, a.z);
 	}

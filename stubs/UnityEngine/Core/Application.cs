@@ -1,0 +1,30 @@
+// Stand-in for the Unity engine: Application (running player, scene loading through EngineHost).
+using System;
+
+namespace UnityEngine {
+	public static class Application {
+		public static bool isEditor { get { return false; } }
+		public static bool isPlaying { get { return true; } }
+		public static int targetFrameRate { get; set; }
+		public static string loadedLevelName { get { return EngineHost.ActiveScene; } }
+
+		static Application() { Reset(); }
+		internal static void Reset() { targetFrameRate = -1; }
+
+		// Immediate: the old scene's objects are destroyed and the scene is built.
+		public static void LoadLevel(string name) { EngineHost.LoadScene(name); }
+
+		// Progress climbs to 0.9 over a few frames and waits there for allowSceneActivation; the frame
+		// after that, the scene is switched and the operation is done.
+		public static AsyncOperation LoadLevelAsync(string name) {
+			if (!EngineHost.HasScene(name)) {
+				Messages.LogError("Level '" + name + "' couldn't be loaded because it has not been registered.");
+				return null;
+			}
+			AsyncOperation op = new AsyncOperation();
+			op.scene = name;
+			EngineHost.loads.Add(op);
+			return op;
+		}
+	}
+}

@@ -1,0 +1,11 @@
+// Stand-in for the Unity engine: LayerMask, a bit mask of layers (bit n = layer n).
+namespace UnityEngine {
+	public struct LayerMask {
+		int m_Mask;
+
+		public int value { get { return m_Mask; } set { m_Mask = value; } }
+
+		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
+		public static implicit operator LayerMask(int mask) { return new LayerMask { m_Mask = mask }; }
+	}
+}

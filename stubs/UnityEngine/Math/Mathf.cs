@@ -1,0 +1,140 @@
+// Stand-in for the Unity engine: Mathf, float math helpers (angles in degrees unless the name says radians).
+using System;
+
+namespace UnityEngine {
+	public struct Mathf {
+		public const float PI = (float)Math.PI;
+		public const float Infinity = float.PositiveInfinity;
+		public const float NegativeInfinity = float.NegativeInfinity;
+		public const float Deg2Rad = PI / 180f;
+		public const float Rad2Deg = 180f / PI;
+		public static readonly float Epsilon = float.Epsilon;
+
+		public static float Sin(float f) { return (float)Math.Sin(f); }
+		public static float Cos(float f) { return (float)Math.Cos(f); }
+		public static float Tan(float f) { return (float)Math.Tan(f); }
+		public static float Asin(float f) { return (float)Math.Asin(f); }
+		public static float Acos(float f) { return (float)Math.Acos(f); }
+		public static float Atan(float f) { return (float)Math.Atan(f); }
+		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
+		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
+		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
+		public static float Exp(float p) { return (float)Math.Exp(p); }
+		public static float Log(float f) { return (float)Math.Log(f); }
+		public static float Log(float f, float p) { return (float)Math.Log(f, p); }
+
+		public static float Abs(float f) { return Math.Abs(f); }
+		public static int Abs(int v) { return Math.Abs(v); }
+		public static float Min(float a, float b) { return a < b ? a : b; }
+		public static int Min(int a, int b) { return a < b ? a : b; }
+		public static float Max(float a, float b) { return a > b ? a : b; }
+		public static int Max(int a, int b) { return a > b ? a : b; }
+
+		public static float Min(params float[] values) {
+			if (values.Length == 0) return 0f;
+			float m = values[0];
+			for (int i = 1; i < values.Length; i++) if (values[i] < m) m = values[i];
+			return m;
+		}
+		public static int Min(params int[] values) {
+			if (values.Length == 0) return 0;
+			int m = values[0];
+			for (int i = 1; i < values.Length; i++) if (values[i] < m) m = values[i];
+			return m;
+		}
+		public static float Max(params float[] values) {
+			if (values.Length == 0) return 0f;
+			float m = values[0];
+			for (int i = 1; i < values.Length; i++) if (values[i] > m) m = values[i];
+			return m;
+		}
+		public static int Max(params int[] values) {
+			if (values.Length == 0) return 0;
+			int m = values[0];
+			for (int i = 1; i < values.Length; i++) if (values[i] > m) m = values[i];
+			return m;
+		}
+
+		/// <summary>1 for zero and positive values, -1 for negative ones.</summary>
+		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
+		/// <summary>Rounds half to even, as the engine does.</summary>
+		public static float Round(float f) { return (float)Math.Round(f); }
+		public static int RoundToInt(float f) { return (int)Math.Round(f); }
+		public static float Floor(float f) { return (float)Math.Floor(f); }
+		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
+		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
+		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
+
+		public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
+		public static int Clamp(int v, int min, int max) { return v < min ? min : v > max ? max : v; }
+		public static float Clamp01(float v) { return v < 0f ? 0f : v > 1f ? 1f : v; }
+
+		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
+		public static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }
+		public static float InverseLerp(float a, float b, float v) { return a != b ? Clamp01((v - a) / (b - a)) : 0f; }
+
+		/// <summary>Lerp between angles in degrees, the shorter way round.</summary>
+		public static float LerpAngle(float a, float b, float t) { return a + DeltaAngle(a, b) * Clamp01(t); }
+
+		public static float MoveTowards(float current, float target, float maxDelta) {
+			if (Math.Abs(target - current) <= maxDelta) return target;
+			return current + Sign(target - current) * maxDelta;
+		}
+
+		/// <summary>MoveTowards for angles in degrees, the shorter way round.</summary>
+		public static float MoveTowardsAngle(float current, float target, float maxDelta) {
+			float d = DeltaAngle(current, target);
+			if (-maxDelta < d && d < maxDelta) return target;
+			return MoveTowards(current, current + d, maxDelta);
+		}
+
+		/// <summary>Hermite ease between from and to, t clamped to [0, 1].</summary>
+		public static float SmoothStep(float from, float to, float t) {
+			t = Clamp01(t);
+			t = t * t * (3f - 2f * t);
+			return from + (to - from) * t;
+		}
+
+		public static bool Approximately(float a, float b) {
+			return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8f);
+		}
+
+		/// <summary>t wrapped into [0, length].</summary>
+		public static float Repeat(float t, float length) { return Clamp(t - (float)Math.Floor(t / length) * length, 0f, length); }
+
+		/// <summary>t bounced between 0 and length.</summary>
+		public static float PingPong(float t, float length) {
+			t = Repeat(t, length * 2f);
+			return length - Math.Abs(t - length);
+		}
+
+		/// <summary>Signed shortest difference target - current in degrees, in (-180, 180].</summary>
+		public static float DeltaAngle(float current, float target) {
+			float d = Repeat(target - current, 360f);
+			return d > 180f ? d - 360f : d;
+		}
+
+		/// <summary>Smooth 2-D gradient noise in [0, 1] (0.5 on whole-number coordinates).</summary>
+		public static float PerlinNoise(float x, float y) {
+			int x0 = (int)Math.Floor(x), y0 = (int)Math.Floor(y);
+			float fx = x - x0, fy = y - y0;
+			float u = Fade(fx), v = Fade(fy);
+			float n0 = Lerp(Grad(x0, y0, fx, fy), Grad(x0 + 1, y0, fx - 1f, fy), u);
+			float n1 = Lerp(Grad(x0, y0 + 1, fx, fy - 1f), Grad(x0 + 1, y0 + 1, fx - 1f, fy - 1f), u);
+			// Unit gradients keep the noise within ±√½.
+			return Clamp01(0.5f + LerpUnclamped(n0, n1, v) * 0.70710678f);
+		}
+
+		static float Fade(float t) { return t * t * t * (t * (t * 6f - 15f) + 10f); }
+
+		static float Grad(int ix, int iy, float dx, float dy) {
+			unchecked {
+				uint h = (uint)ix * 374761393u + (uint)iy * 668265263u;
+				h = (h ^ (h >> 13)) * 1274126177u;
+				h ^= h >> 16;
+				double a = (h & 0xFFFF) / 65536.0 * 2.0 * Math.PI;
+				return (float)(Math.Cos(a) * dx + Math.Sin(a) * dy);
+			}
+		}
+	}
+}

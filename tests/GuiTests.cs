@@ -1,0 +1,187 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The tool bar and the tools, the zoom view and the photo, played through the start's commands.</summary>
+[Collection("Engine")]
+public class GuiTests {
+
+	static GuiController Gui { get { return GuiController.Instance; } }
+	static NatureTool Tool { get { return ToolController.Instance.currentTool; } }
+
+	static void Start() {
+		Scenes.Boot();
+		EngineHost.LoadScene("Main");
+		EngineHost.Run(1f);
+	}
+
+	static string Run(params string[] lines) {
+		var w = new StringWriter();
+		foreach(string line in lines) {
+			Commands.Execute(line, w);
+		}
+		Assert.DoesNotContain("error:", w.ToString());
+		return w.ToString();
+	}
+
+	static string F(float v) { return Commands.F(v); }
+
+	static Vector2 ScreenOf(string button) {
+		Vector3 p = Commands.ObjectToScreen(button);
+		return new Vector2(p.x, p.y);
+	}
+
+	/// <summary>The middle of a tile whose ground is well above the water, away from the border.</summary>
+	static Vector3 DryTile() {
+		var tile = NatureController.Instance.GetComponentsInChildren<NatureSegment>()
+			.Where(s => s.MinY > MainScene.WaterLevel + 0.5f)
+			.Select(s => s.GetComponent<Collider>().bounds.center)
+			.First(c => c.x > 20 && c.x < 80 && c.z > 20 && c.z < 80);
+		return new Vector3(tile.x, 0, tile.z);
+	}
+
+	static NatureSegment TileAt(Vector3 p) {
+		return NatureController.Instance.GetComponentsInChildren<NatureSegment>().First(s => {
+			Bounds b = s.GetComponent<Collider>().bounds;
+			return p.x >= b.min.x && p.x < b.max.x && p.z >= b.min.z && p.z < b.max.z;
+		});
+	}
+
+	static float Height(Vector3 p) { return NatureLib.GetDepth(new Vector2(p.x, p.z)); }
+
+	[Fact]
+	public void RaiseToolLiftsTheGroundUnderTheDrag() {
+		Start();
+		Vector3 p = DryTile();
+		float before = Height(p);
+		Run("tap RaiseButton", string.Format("drag map {0} {1} map {2} {1} 1", F(p.x - 3), F(p.z), F(p.x + 3)));
+		Assert.IsType<RaiseTool>(Tool);
+		Assert.True(Height(p) > before + 0.5f, "height " + before + " -> " + Height(p));
+	}
+
+	[Fact]
+	public void DigToolLowersTheGroundAndTheTileGetsWater() {
+		Start();
+		Vector3 p = DryTile();
+		NatureSegment tile = TileAt(p);
+		var water = tile.GetComponentsInChildren<SegmentWater>(true)[0];
+		float before = Height(p);
+		Assert.False(water.gameObject.activeSelf);
+		Run("tap DigButton");
+		for(int i = 0; i < 6 && !water.gameObject.activeSelf; i++) {
+			Run(string.Format("drag map {0} {1} map {2} {1} 1", F(p.x - 3), F(p.z), F(p.x + 3)));
+		}
+		Assert.True(Height(p) < before - 1, "height " + before + " -> " + Height(p));
+		Assert.True(tile.MinY < MainScene.WaterLevel);
+		Assert.True(water.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void TreeToolPlantsTheChosenKindAndHoldingGrowsThem() {
+		Start();
+		Vector3 p = DryTile();
+		Run("tap TreeButton");
+		Assert.True(Gui.treeBar.Showing);
+		Run("tap Tree_Oak");
+		Assert.Equal(TreeCategory.Oak, ((TreeTool)Tool).SelectedBrush);
+
+		Run(string.Format("press map {0} {1}", F(p.x), F(p.z)), "wait 1.5");
+		Assert.False(Gui.treeBar.Showing);
+		var planted = MainScene.Trees().Where(t => t.OriginTreeBrush.BrushId == TreeCategory.Oak
+			&& Vector2.Distance(new Vector2(t.Positions.x, t.Positions.z), new Vector2(p.x, p.z)) < 6).ToList();
+		Run("release");
+		Assert.NotEmpty(planted);
+		Assert.Contains(planted, t => t.Growth >= t.MaxGrowth);
+	}
+
+	[Fact]
+	public void AxeFellsTheTreesUnderItAndTheyAreRemoved() {
+		Start();
+		Vector3 p = DryTile();
+		Run("tap TreeButton", "tap Tree_Pine", string.Format("press map {0} {1}", F(p.x), F(p.z)), "wait 1", "release");
+		var near = MainScene.Trees().Where(t => Vector2.Distance(new Vector2(t.Positions.x, t.Positions.z), new Vector2(p.x, p.z)) < 2).ToList();
+		Assert.NotEmpty(near);
+		float size = near[0].Scale.y;
+
+		Run("tap AxeButton", string.Format("drag map {0} {1} map {2} {1} 0.5", F(p.x - 3), F(p.z), F(p.x + 3)), "frames 3");
+		Assert.True(near[0].Scale.y < size, "the tree falls");
+		Run("wait 3");
+		Assert.Empty(MainScene.Trees().Intersect(near));
+	}
+
+	[Fact]
+	public void MagnifierDraggedOntoTheMapZoomsThereAndBackReturns() {
+		Start();
+		Vector2 from = ScreenOf("MagnifierButton");
+		Run(string.Format("drag {0} {1} map 50 50 1", F(from.x), F(from.y)), "wait 1.5");
+		Assert.Equal(NatureViewMode.ZoomView, NatureController.Instance.ViewMode);
+		Vector3 look = MainScene.LookPoint(CameraController.Instance.MainCamera);
+		Assert.True(Vector2.Distance(new Vector2(look.x, look.z), new Vector2(50, 50)) < 5, "looking at " + look);
+		string screen = Run("show");
+		Assert.Contains("BackButton", screen);
+		Assert.Contains("CameraButton", screen);
+		Assert.DoesNotContain("RaiseButton", screen);
+
+		Run("tap BackButton", "wait 1");
+		Assert.Equal(NatureViewMode.OverView, NatureController.Instance.ViewMode);
+		Assert.Contains("RaiseButton", Run("show"));
+	}
+
+	[Fact]
+	public void ShortMagnifierDragDoesNotZoom() {
+		Start();
+		Vector2 from = ScreenOf("MagnifierButton");
+		Run(string.Format("drag {0} {1} map 50 50 0.2", F(from.x), F(from.y)), "wait 1");
+		Assert.Equal(NatureViewMode.OverView, NatureController.Instance.ViewMode);
+	}
+
+	[Fact]
+	public void PhotoIsTakenShownAndClosedByBack() {
+		Start();
+		Vector2 from = ScreenOf("MagnifierButton");
+		Run(string.Format("drag {0} {1} map 50 50 1", F(from.x), F(from.y)), "wait 1.5", "tap CameraButton");
+		Assert.IsType<CameraTool>(Tool);
+		Run("tap Shutter(Clone)", "wait 1.5");
+		Assert.True(Gui.PreviewPhotoIsShowing);
+		Assert.Contains("photo preview: showing Photo", Run("show"));
+
+		Run("tap BackButton");
+		Assert.False(Gui.PreviewPhotoIsShowing);
+		Assert.Equal(NatureViewMode.ZoomView, NatureController.Instance.ViewMode);
+		Run("key escape", "wait 1");
+		Assert.Equal(NatureViewMode.OverView, NatureController.Instance.ViewMode);
+	}
+
+	[Fact]
+	public void ToolBarSelectsReselectsTogglesAndDragsOut() {
+		Start();
+		Run("tap RaiseButton");
+		Assert.IsType<RaiseTool>(Tool);
+		Run("tap DigButton");
+		Assert.IsType<DigTool>(Tool);
+		Assert.Contains("DigButton*", Run("show"));
+		Run("tap DigButton");
+		Assert.Null(Tool);
+
+		// The tree bar opens with its tool and closes with another tool or its close button.
+		Run("tap TreeButton");
+		Assert.True(Gui.treeBar.Showing);
+		Run("tap AxeButton");
+		Assert.False(Gui.treeBar.Showing);
+		Run("tap TreeButton", "tap CloseButton");
+		Assert.False(Gui.treeBar.Showing);
+		Assert.IsType<TreeTool>(Tool);
+
+		// Dragged out of its button, a tool is picked up and works on the map at once.
+		Run("tap TreeButton");
+		Assert.Null(Tool);
+		Vector3 p = DryTile();
+		float before = Height(p);
+		Vector2 from = ScreenOf("RaiseButton");
+		Run(string.Format("drag {0} {1} map {2} {3} 1", F(from.x), F(from.y), F(p.x), F(p.z)));
+		Assert.IsType<RaiseTool>(Tool);
+		Assert.True(Height(p) > before);
+	}
+}

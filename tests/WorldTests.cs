@@ -1,0 +1,164 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[Collection("Engine")]
+public class WorldTests {
+
+	static string Run(params string[] lines) {
+		var w = new StringWriter();
+		foreach(var line in lines) {
+			Commands.Execute(line, w);
+		}
+		return w.ToString();
+	}
+
+	static void LoadMain() {
+		Scenes.Boot();
+		EngineHost.LoadScene("Main");
+		EngineHost.Step();
+	}
+
+	/// <summary>How far the point lies from the camera's line of sight.</summary>
+	static float OffSight(Camera cam, Vector3 point) {
+		return Vector3.Cross(cam.transform.forward, point - cam.transform.position).magnitude;
+	}
+
+	static Vector3 MapPoint(float x, float z) {
+		return new Vector3(x, NatureLib.GetDepth(x, z), z);
+	}
+
+	[Fact]
+	public void MainComesUpAsAnIslandWithHillsWaterAndForests() {
+		LoadMain();
+		string screen = Run("wait 1", "show", "height 50 50", "height 0 0");
+
+		var nc = NatureController.Instance;
+		var tiles = nc.GetComponentsInChildren<NatureSegment>();
+		Assert.Equal(nc.Segments * nc.Segments, tiles.Length);
+		// Land above the water, sea floor under it; the border lies at its lowest.
+		Assert.True(tiles.Max(t => t.MaxY) > nc.WaterLevel + 2);
+		Assert.True(tiles.Min(t => t.MinY) < nc.WaterLevel);
+		Assert.Equal(nc.EdgeMinY, NatureLib.GetDepth(0, 0));
+		// Water shows on exactly the tiles whose ground dips under the level; the border tiles all do.
+		foreach(var t in tiles) {
+			Assert.Equal(t.MinY < nc.WaterLevel, t.GetComponentsInChildren<SegmentWater>().Length > 0);
+		}
+		Assert.Contains(tiles, t => t.MinY > nc.WaterLevel);
+
+		var trees = MainScene.Trees();
+		Assert.NotEmpty(trees);
+		Assert.All(trees, t => Assert.Equal(NatureLib.GetDepth(t.Positions.x, t.Positions.z), t.Positions.y, 3));
+
+		Assert.Contains("view: OverView", screen);
+		Assert.Matches(@"tiles: 100, \d+ with water, \d+ with beach, \d+ with snow", screen);
+		Assert.Matches(@"trees: \d+ (Pine|Birch|Spruce|Alder|Oak)", screen);
+		Assert.Contains("height 0 0: -4", screen);
+	}
+
+	[Fact]
+	public void TheOverviewCameraSeesTheWholeMap() {
+		LoadMain();
+		Camera cam = CameraController.Instance.MainCamera;
+		Assert.Same(CameraController.Instance.overviewCamera.GetCamera(), cam);
+		float size = NatureController.Instance.Size;
+		foreach(var corner in new[] { MapPoint(0, 0), MapPoint(size, 0), MapPoint(0, size), MapPoint(size, size) }) {
+			Vector3 p = cam.WorldToScreenPoint(corner);
+			Assert.InRange(p.x, 0, Screen.width);
+			Assert.InRange(p.y, 0, Screen.height);
+		}
+	}
+
+	[Fact]
+	public void ZoomingInLooksAtTheMapPointAndBackFliesOverTheMapAgain() {
+		LoadMain();
+		var cams = CameraController.Instance;
+		var nc = NatureController.Instance;
+		var overview = cams.overviewCamera;
+		Vector3 home = overview.transform.position;
+		Vector3 target = MapPoint(40, 60);
+
+		cams.SwitchToZoomView(target);
+		EngineHost.Step();
+
+		Camera zoom = cams.zoomviewCamera.GetCamera();
+		Assert.Equal(NatureViewMode.ZoomView, nc.ViewMode);
+		Assert.Same(zoom, cams.MainCamera);
+		Assert.True(zoom.gameObject.activeInHierarchy);
+		Assert.False(overview.gameObject.activeInHierarchy);
+		target.y = Mathf.Max(target.y, nc.WaterLevel);
+		Assert.InRange(OffSight(zoom, target), 0, 0.5f);
+		Assert.InRange(Vector3.Distance(zoom.transform.position, target), 5, 15);
+		Assert.Matches(@"zoom camera: at \(.*\) looking at map", Run("show"));
+
+		Vector3 from = zoom.transform.position;
+		cams.SwtichToOverView();
+
+		Assert.Equal(NatureViewMode.OverView, nc.ViewMode);
+		Assert.Same(overview.GetCamera(), cams.MainCamera);
+		Assert.False(zoom.gameObject.activeInHierarchy);
+		Assert.True(overview.Zooming);
+		Assert.Equal(from, overview.transform.position);
+
+		EngineHost.Run(overview.ZoomDuration / 2);
+		Assert.True(overview.Zooming);
+		float halfway = Vector3.Distance(overview.transform.position, home);
+		Assert.InRange(halfway, 1, Vector3.Distance(from, home) - 1);
+
+		EngineHost.Run(overview.ZoomDuration / 2 + 0.1f);
+		Assert.False(overview.Zooming);
+		Assert.Equal(home, overview.transform.position);
+		Assert.True(overview.ZoomTimer > -2);
+		EngineHost.Run(2);
+		Assert.Equal(-2, overview.ZoomTimer);
+	}
+
+	[Fact]
+	public void TreesOnTheLineOfSightFadeWhileTheOverviewFliesBackAndReturnAfter() {
+		LoadMain();
+		var cams = CameraController.Instance;
+		var trees = TreeController.Instance;
+		// A tree on dry land (one under water would wither) where the zoom camera looks.
+		Vector3 target = Enumerable.Range(0, 400).Select(i => MapPoint(20 + i % 20 * 3, 20 + i / 20 * 3))
+			.First(p => p.y > NatureController.Instance.WaterLevel + 1);
+		var brush = trees.treeBrushes[0];
+		var tree = trees.PlaceTree(new Vector2(target.x, target.z), brush, brush.Trees[0], true);
+		tree.GrowTo(tree.MaxGrowth);
+		cams.SwitchToZoomView(target);
+		EngineHost.Run(0.5f);
+		Assert.Equal(1, tree.Fade);
+
+		cams.SwtichToOverView();
+		float least = 1;
+		while(cams.overviewCamera.Zooming) {
+			EngineHost.Step();
+			least = Mathf.Min(least, tree.Fade);
+		}
+		Assert.True(least < 0.5f);
+
+		EngineHost.Run(2.5f);
+		Assert.Equal(1, tree.Fade);
+	}
+
+	[Fact]
+	public void APhotoLooksAtItsTargetOrAlongTheZoomCamera() {
+		LoadMain();
+		var cams = CameraController.Instance;
+		cams.SwitchToZoomView(MapPoint(50, 50));
+		EngineHost.Step();
+		var shooter = ScreenShotCameraController.Instance;
+		Camera shot = shooter.GetComponent<Camera>(), zoom = cams.zoomviewCamera.GetCamera();
+
+		shooter.TakeScreenShot(null);
+		Assert.Equal(zoom.transform.position, shot.transform.position);
+		Assert.InRange(Vector3.Angle(zoom.transform.forward, shot.transform.forward), 0, 0.01f);
+		Assert.Equal(Screen.width, shooter.Photo.width);
+		Assert.Equal(Screen.height, shooter.Photo.height);
+
+		var target = new GameObject("Target").transform;
+		target.position = MapPoint(52, 55);
+		shooter.TakeScreenShot(target);
+		Assert.InRange(OffSight(shot, target.position), 0, 0.01f);
+	}
+}
