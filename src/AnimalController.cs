@@ -36,12 +36,13 @@ public class AnimalController : SingleBehaviour<AnimalController>
 	public Mesh ThoughtModel;
 
 	public GameObject TrailPrefab;
-	public float TrailDuration = 0.8f;
+
+	const float TRAIL_DURATION = 0.8f;
 	/// <summary>
-	/// Tries to find free ground for a new animal around the spot that asked for it.
+	/// A new animal gets free ground within this distance of the spot that asked for it.
 	/// </summary>
-	public int SpawnTries = 10;
-	public float SpawnDistance = 4f;
+	const int SPAWN_TRIES = 10;
+	const float SPAWN_DISTANCE = 4f;
 
 	private List<AnimalObjectInstance> animals = new List<AnimalObjectInstance>();
 	private NatureLib.CollisionConfig animalConfig;
@@ -112,8 +113,8 @@ public class AnimalController : SingleBehaviour<AnimalController>
 			population.HasBeenActivated = true;
 			SingleBehaviour<HabitatBoom>.Instance.Fire(position);
 		}
-		AnimalTrail.MakeTrails(mapPos, position, TrailDuration);
-		SingleBehaviour<BoomEffect>.Instance.Fire(position, TrailDuration);
+		AnimalTrail.MakeTrails(mapPos, position, TRAIL_DURATION);
+		SingleBehaviour<BoomEffect>.Instance.Fire(position, TRAIL_DURATION);
 
 		if (OnAnimalSpawned != null)
 		{
@@ -125,9 +126,9 @@ public class AnimalController : SingleBehaviour<AnimalController>
 	bool FindSpawnPosition(BioSphere sphere, Vector2 near, out Vector2 pos)
 	{
 		int mask = CollisionMask.TreeStem | CollisionMask.Animal | CollisionMask.SolidSubFoilage | CollisionMask.Nest;
-		for (int i = 0; i < SpawnTries; i++)
+		for (int i = 0; i < SPAWN_TRIES; i++)
 		{
-			pos = near + Vec2.RandomRangeDonut(SpawnDistance, 0);
+			pos = near + Vec2.RandomRangeDonut(SPAWN_DISTANCE, 0);
 			if (!sphere.HitTest(pos) || !nc.IsSafePos(pos, ANIMAL_SPAWN_RADIUS))
 			{
 				continue;

@@ -212,7 +212,7 @@ public class BioSphere
 			treeShares[i] = 0;
 		}
 		int trees = 0, density = 0;
-		int count = NatureLib.TestAllCollisionsMasked(nc.PosSafe2D(Position), Radius, CollisionMask.Tree);
+		int count = NatureLib.TestAllCollisionsMasked(Position, Radius, CollisionMask.Tree);
 		if (count > 0)
 		{
 			NatureLib.GetCollisionRegister();

@@ -17,12 +17,16 @@ public class FoodGameObject : MonoBehaviour
 	/// Offset from the food's position to the point the mouth holds while chewing.
 	/// </summary>
 	public Vector3 EatOffset;
-	public float GrowTime = 2f;
-	public float DragHeight = 1.5f;
-	public float Gravity = 20f;
-	public float DieTime = 0.5f;
-	public float ShakeTime = 0.5f;
 	public Color EatColor = Color.white;
+
+	const float GROW_TIME = 1f;
+	/// <summary>
+	/// Dragged food hangs this high over the ground under the finger.
+	/// </summary>
+	const float DRAG_HEIGHT = 1.5f;
+	const float GRAVITY = 20f;
+	const float DIE_TIME = 0.5f;
+	const float SHAKE_TIME = 0.5f;
 
 	[HideInInspector]
 	public SubFoilageHabitat OriginHabitat;
@@ -120,7 +124,7 @@ public class FoodGameObject : MonoBehaviour
 		Vector3 mapPos = SingleBehaviour<ToolController>.Instance.ScreenToMapPosSafe(TouchPos, Radius);
 		if (mapPos != Vector3.zero)
 		{
-			mapPos.y = Mathf.Max(mapPos.y, nc.WaterLevel) + DragHeight;
+			mapPos.y = Mathf.Max(mapPos.y, nc.WaterLevel) + DRAG_HEIGHT;
 			trans.position = mapPos;
 		}
 	}
@@ -154,7 +158,7 @@ public class FoodGameObject : MonoBehaviour
 			SingleBehaviour<PickFoodEffect>.Instance.Fire(trans.position);
 		}
 		RemoveCollision();
-		trans.position += Vector3.up * DragHeight;
+		trans.position += Vector3.up * DRAG_HEIGHT;
 		Drop();
 	}
 
@@ -184,7 +188,7 @@ public class FoodGameObject : MonoBehaviour
 
 	public void DoShake()
 	{
-		shakeTimer = ShakeTime;
+		shakeTimer = SHAKE_TIME;
 		shakeCenter = trans.position;
 	}
 
@@ -210,7 +214,7 @@ public class FoodGameObject : MonoBehaviour
 			return;
 		}
 		state = FoodState.Absorbing;
-		dieTimer = DieTime;
+		dieTimer = DIE_TIME;
 		RemoveCollision();
 	}
 
@@ -221,7 +225,7 @@ public class FoodGameObject : MonoBehaviour
 		case FoodState.Grow:
 			if (growth < 1)
 			{
-				growth = Mathf.Min(1, growth + Time.deltaTime / GrowTime);
+				growth = Mathf.Min(1, growth + Time.deltaTime / GROW_TIME);
 				trans.localScale = fullScale * growth;
 				if (growth >= 1)
 				{
@@ -232,7 +236,7 @@ public class FoodGameObject : MonoBehaviour
 		case FoodState.Droping:
 			Vector3 p = trans.position;
 			float ground = Mathf.Max(NatureLib.GetDepth(Vec2.XZ(p)), nc.WaterLevel);
-			fallSpeed += Gravity * Time.deltaTime;
+			fallSpeed += GRAVITY * Time.deltaTime;
 			p.y -= fallSpeed * Time.deltaTime;
 			if (p.y <= ground)
 			{
@@ -253,7 +257,7 @@ public class FoodGameObject : MonoBehaviour
 			break;
 		case FoodState.Absorbing:
 			dieTimer -= Time.deltaTime;
-			trans.localScale = fullScale * Mathf.Clamp01(dieTimer / DieTime);
+			trans.localScale = fullScale * Mathf.Clamp01(dieTimer / DIE_TIME);
 			if (dieTimer <= 0)
 			{
 				RemoveMe();

@@ -47,6 +47,20 @@ public class GuiController : SingleBehaviour<GuiController> {
 	}
 
 	private void Update() {
+		if (openBar == treeBar) {
+			for (int i = 0; i < treeButtons.Length; i++) {
+				if (treeButtons[i].OnPressRelease) {
+					treeTool.SelectBrush(treeKinds[i]);
+				}
+				treeButtons[i].Selected = treeKinds[i] == treeTool.SelectedBrush;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Late, so the bars follow a view switch or a tool choice made in this frame's updates.
+	/// </summary>
+	private void LateUpdate() {
 		if (natureController.ViewMode != shownView) {
 			ShowView(natureController.ViewMode);
 		}
@@ -56,15 +70,6 @@ public class GuiController : SingleBehaviour<GuiController> {
 			lastTool = toolController.currentTool;
 			if (lastTool != null && lastTool == treeTool) {
 				ShowTreeBar();
-			}
-		}
-
-		if (openBar == treeBar) {
-			for (int i = 0; i < treeButtons.Length; i++) {
-				if (treeButtons[i].OnPressRelease) {
-					treeTool.SelectBrush(treeKinds[i]);
-				}
-				treeButtons[i].Selected = treeKinds[i] == treeTool.SelectedBrush;
 			}
 		}
 	}

@@ -23,7 +23,8 @@ public class Moon : SingleBehaviour<Moon>
 
     void Update()
     {
-
+        // The moon's holder follows the camera that shows the world.
+        UpdateHolder(SingleBehaviour<CameraController>.Instance.MainCamera.transform.position);
     }
 
     public void UpdateHolder(Vector3 p)

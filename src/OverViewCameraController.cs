@@ -3,8 +3,9 @@ using UnityEngine;
 /// <summary>
 /// The overview camera: it looks at the middle of the island from Dist away (and Dist * Angle up),
 /// from the side CameraRotation gives. Coming back from the zoom view it flies from the zoom camera
-/// back to that place in ZoomDuration seconds; meanwhile the tiles fade the trees on its line of sight
-/// (Zooming, CullRay), and for two seconds after it they let them fade back (ZoomTimer > -2).
+/// back to that place in ZoomDuration seconds; meanwhile the tiles fade the trees between it and the
+/// ground the zoom camera looked at (Zooming, CullRay), and for two seconds after it they let them fade
+/// back (ZoomTimer > -2).
 /// </summary>
 public class OverViewCameraController : SingleBehaviour<OverViewCameraController>, IMainCameraController
 {
@@ -31,6 +32,7 @@ public class OverViewCameraController : SingleBehaviour<OverViewCameraController
 	Vector3 fromPos;
 	Quaternion fromRot;
 	float fromFov;
+	Vector3 focus;
 
 	void Start()
 	{
@@ -74,6 +76,7 @@ public class OverViewCameraController : SingleBehaviour<OverViewCameraController
 		fromPos = from.transform.position;
 		fromRot = from.transform.rotation;
 		fromFov = from.fieldOfView;
+		focus = NatureLib.GetPointByRay(new Ray(fromPos, from.transform.forward), 0.001f, 10);
 
 		ZoomTimer = ZoomDuration;
 		Zooming = true;
@@ -109,8 +112,9 @@ public class OverViewCameraController : SingleBehaviour<OverViewCameraController
 		trans.rotation = Quaternion.Slerp(fromRot, rot, t);
 		cam.fieldOfView = Mathf.Lerp(fromFov, fov, t);
 
-		// The trees between the camera and the place it looks at fade while it flies.
-		cc.CullRay = new Ray(trans.position, trans.forward);
+		Vector3 sight = focus - trans.position;
+		cc.CullRayLength = sight.magnitude;
+		cc.CullRay = new Ray(trans.position, sight);
 	}
 
 	void PlaceOverMap()

@@ -64,6 +64,8 @@ public class ToolBar : MonoBehaviour {
 			} else if (button.OnPressRelease) {
 				OnButtonRelease(button);
 			}
+		}
+		foreach (Button button in Buttons) {
 			button.Selected = button == selectedToolButton;
 		}
 	}

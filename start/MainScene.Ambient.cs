@@ -15,6 +15,7 @@ public static partial class MainScene {
 
 	static partial void BuildAmbient() {
 		var key = new GameObject("KeyLight").AddComponent<Light>();
+		key.shadows = LightShadows.Soft;
 		// Shadows only on devices with a fast GPU.
 		var shadows = key.gameObject.AddComponent<ShadowFilter>();
 		shadows.ShadowDeviceLockFilter = Filter("Shadows", ScriptableObject.CreateInstance<DeviceLockAndroidFastGPU>());
@@ -36,7 +37,7 @@ public static partial class MainScene {
 		};
 		lights.gameObject.AddComponent<FrameRate>();
 
-		// The moon circles its holder, which follows the view.
+		// The moon circles its holder once a day, as far as Moon.UpdateHolder(view position) is called.
 		var holder = new GameObject("MoonHolder").transform;
 		var moon = new GameObject("Moon");
 		moon.transform.SetParent(holder, false);

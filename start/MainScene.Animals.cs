@@ -91,7 +91,7 @@ public static partial class MainScene {
 
 		var grid = new GameObject("BioGrid").AddComponent<BioGrid>();
 		grid.SphereCount = 6;
-		grid.MaxFoodPerSphere = 2;
+		grid.MaxFoodPerSphere = 1;
 		grid.AnimalPopulations = populations.ToArray();
 		grid.SubFoilageHabitats = new[] {
 			Habitat("Forest floor", h => h.TreePercent = 0.1f, Plant("Fern", 0.5f, false, false), foods[FoodCategory.Mushroom], foods[FoodCategory.BlueBerry]),
@@ -190,12 +190,16 @@ public static partial class MainScene {
 		food.WaterFood = kind == FoodCategory.Fish;
 		food.MinWaterDepth = 0.5f;
 		food.EatOffset = Vector3.zero;
+		food.EatColor = FoodColors[(int)kind];
 		go.AddComponent<SphereCollider>().radius = 0.5f;
 		go.AddComponent<MeshFilter>().sharedMesh = Placeholders.Box(Vector3.one * 0.6f);
 		go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Nature/Food"));
 		EngineHost.MakePrefab(go);
 		return food;
 	}
+
+	/// <summary>The crumbs of each food kind, by FoodCategory.</summary>
+	static readonly Color[] FoodColors = { new Color(0.6f, 0.45f, 0.3f), new Color(0.7f, 0.55f, 0.2f), new Color(0.2f, 0.3f, 0.8f), new Color(0.85f, 0.15f, 0.15f), new Color(0.75f, 0.8f, 0.85f) };
 
 	/// <summary>Size of each kind in world units, and the food it loves.</summary>
 	static readonly Dictionary<AnimalCategory, KeyValuePair<float, FoodCategory>> Kinds = new Dictionary<AnimalCategory, KeyValuePair<float, FoodCategory>> {
@@ -437,13 +441,14 @@ public static partial class MainScene {
 
 	static string AnimalState(AnimalGameObject a) {
 		var b = a.animalBehaviour;
-		string state = b == null ? "appearing" : b.state.ToString().ToLowerInvariant();
+		string state = b == null ? "appearing" : b.state == AnimalBehaviour.AnimationState.SLEEP ? "sleeping" : b.state.ToString().ToLowerInvariant();
 		var t = b as TerrestrialBehaviour;
-		if(t != null && t.terrestrialBehaviour != null) {
-			state = t.eating ? "eating" : t.swiming ? "swimming" : state == "none" || state == "move" ? t.terrestrialState.ToString().ToLowerInvariant() : state;
+		if(t != null && t.terrestrialBehaviour != null && b.state != AnimalBehaviour.AnimationState.SLEEP) {
+			state = t.eating ? "eating" : t.terrestrialState == TerrestrialBehaviour.TerrestrialState.EAT ? "going to eat" : t.swiming ? "swimming"
+				: b.state == AnimalBehaviour.AnimationState.MOVE ? t.terrestrialState.ToString().ToLowerInvariant() : state;
 		}
 		var f = b as FlyerBehaviour;
-		if(f != null) {
+		if(f != null && b.state != AnimalBehaviour.AnimationState.DIE && b.state != AnimalBehaviour.AnimationState.EMIGRATE) {
 			state = f.flyingState == FlyingState.PECKING ? "perched" : "flying";
 		}
 		Vector3 p = a.transform.position;

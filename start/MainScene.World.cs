@@ -45,26 +45,26 @@ public static partial class MainScene {
 		shotCamera.cullingMask = ~(1 << GuiLayer);
 		shot.AddComponent<ScreenShotCameraController>();
 
-		// An island 100 units wide in 10 x 10 tiles: land around 2 units up, hills to 12 with snow from
-		// 6, sand up to half a unit above the water, the sea floor at -4 along the border.
+		// An island 100 units wide in 10 x 10 tiles: land around 3.5 units up, hills to 14 with snow from
+		// 7, sand up to half a unit above the water, the sea floor at -4 along the border.
 		var natureGo = new GameObject("Nature");
 		var nature = natureGo.AddComponent<NatureController>();
 		nature.Size = 100;
 		nature.Segments = 10;
 		nature.SubSegments = 1;
 		nature.WaterLevel = WaterLevel;
-		nature.MountainLevel = 6;
+		nature.MountainLevel = 7;
 		nature.BeachOffset = 0.5f;
 		nature.MinY = -4;
-		nature.MaxY = 12;
+		nature.MaxY = 14;
 		nature.EdgeMinY = -4;
 		nature.MaxDiff = 1.5f;
 		nature.RandomScale = 0.035f;
 		nature.RandomOctaves = 3;
 		nature.RandomPersistence = 0.5f;
 		nature.RandomResolution = 2;
-		nature.RandomStartFactor = 2;
-		nature.RandomMaxFactor = 9;
+		nature.RandomStartFactor = 3.5f;
+		nature.RandomMaxFactor = 12;
 		nature.WaterDepth = 1.2f;
 		nature.HighWaterLayers = 4;
 		nature.LowWaterLayers = 2;

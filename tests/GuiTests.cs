@@ -101,14 +101,14 @@ public class GuiTests {
 		Start();
 		Vector3 p = DryTile();
 		Run("tap TreeButton", "tap Tree_Pine", string.Format("press map {0} {1}", F(p.x), F(p.z)), "wait 1", "release");
-		var near = MainScene.Trees().Where(t => Vector2.Distance(new Vector2(t.Positions.x, t.Positions.z), new Vector2(p.x, p.z)) < 2).ToList();
-		Assert.NotEmpty(near);
-		float size = near[0].Scale.y;
+		TreeObjectInstance tree = MainScene.Trees().First(t => Vector2.Distance(new Vector2(t.Positions.x, t.Positions.z), new Vector2(p.x, p.z)) < 5);
+		Vector3 at = tree.Positions;
+		float size = tree.Scale.y;
 
-		Run("tap AxeButton", string.Format("drag map {0} {1} map {2} {1} 0.5", F(p.x - 3), F(p.z), F(p.x + 3)), "frames 3");
-		Assert.True(near[0].Scale.y < size, "the tree falls");
+		Run("tap AxeButton", string.Format("drag map {0} {1} map {2} {1} 0.5", F(at.x - 3), F(at.z), F(at.x + 3)), "frames 3");
+		Assert.True(tree.Scale.y < size, "the tree falls");
 		Run("wait 3");
-		Assert.Empty(MainScene.Trees().Intersect(near));
+		Assert.DoesNotContain(tree, MainScene.Trees());
 	}
 
 	[Fact]

@@ -1,0 +1,298 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[Collection("Engine")]
+public class AnimalTests {
+
+	static string Run(params string[] lines) {
+		var w = new StringWriter();
+		foreach(var line in lines) {
+			Commands.Execute(line, w);
+		}
+		return w.ToString();
+	}
+
+	static string N(float v) {
+		return v.ToString("0.##", CultureInfo.InvariantCulture);
+	}
+
+	static void LoadMain(int seed) {
+		Scenes.Boot();
+		UnityEngine.Random.InitState(seed);
+		EngineHost.LoadScene("Main");
+		EngineHost.Run(0.5f);
+	}
+
+	static List<AnimalGameObject> Animals(AnimalCategory kind) {
+		return EngineHost.AllObjects.Select(o => o.GetComponent<AnimalGameObject>())
+			.Where(a => a != null && a.AnimalInstance != null && a.AnimalCategory == kind).ToList();
+	}
+
+	/// <summary>Dry middle ground with no tree within 12 units, away from the spots already taken.</summary>
+	static Vector2 FreeLand(params Vector2[] taken) {
+		var nc = NatureController.Instance;
+		for(float z = 20; z <= 80; z += 4) {
+			for(float x = 20; x <= 80; x += 4) {
+				var p = new Vector2(x, z);
+				bool dry = Enumerable.Range(0, 9).All(i => {
+					float d = NatureLib.GetDepth(p + new Vector2(i % 3 - 1, i / 3 - 1) * 6);
+					return d > nc.WaterLevel + 0.5f && d < nc.MountainLevel;
+				});
+				// Clear of the bars at the bottom of the screen, where presses go to the buttons.
+				Vector3 screen = Commands.MapToScreen(x, z);
+				bool onScreen = screen.x > 150 && screen.x < 870 && screen.y > 330 && screen.y < 650;
+				if(dry && onScreen && !NatureLib.TestCollisionMasked(p, 12, CollisionMask.Tree) && taken.All(t => (t - p).magnitude > 30)) {
+					return p;
+				}
+			}
+		}
+		throw new Xunit.Sdk.XunitException("no free land");
+	}
+
+	/// <summary>Plants birches around p with the tree tool until a hare lives there.</summary>
+	static AnimalGameObject GrowHares(Vector2 p) {
+		if(!(ToolController.Instance.currentTool is TreeTool)) {
+			Run("tap TreeButton", "wait 1");
+		}
+		Run("tap Tree_Birch", "wait 0.5");
+		for(int pass = 0; pass < 6; pass++) {
+			float a = pass * 1.1f;
+			Vector2 from = p + new Vector2(Mathf.Sin(a), Mathf.Cos(a)) * 4, to = p - new Vector2(Mathf.Sin(a), Mathf.Cos(a)) * 4;
+			Run(string.Format("drag map {0} {1} map {2} {3} 2", N(from.x), N(from.y), N(to.x), N(to.y)), "wait 1.5");
+			var hare = Animals(AnimalCategory.Hare).FirstOrDefault(h => (Vec3.XZ(h.transform.position) - p).magnitude < 15);
+			if(hare != null) {
+				return hare;
+			}
+		}
+		return null;
+	}
+
+	static void Cut(Vector2 p) {
+		if(!(ToolController.Instance.currentTool is RemoveTreeTool)) {
+			Run("tap AxeButton");
+		}
+		for(float dz = -9; dz <= 9; dz += 2.5f) {
+			Run(string.Format("drag map {0} {1} map {2} {1} 1", N(p.x - 10), N(p.y + dz), N(p.x + 10)));
+		}
+	}
+
+	static void ZoomTo(Vector2 p) {
+		var magnifier = GuiController.Instance.GuiCamera.WorldToScreenPoint(GuiController.Instance.toolBar.Buttons[4].transform.position);
+		Run(string.Format("drag {0} {1} map {2} {3} 1", N(magnifier.x), N(magnifier.y), N(p.x), N(p.y)), "wait 2");
+		Assert.Equal(NatureViewMode.ZoomView, NatureController.Instance.ViewMode);
+	}
+
+	[Fact]
+	public void AnimalsAppearAfterTreesOfABrushAreGrownInAFittingPlace() {
+		LoadMain(71);
+		Vector2 spot = FreeLand();
+		Assert.Empty(Animals(AnimalCategory.Hare));
+
+		var hare = GrowHares(spot);
+
+		Assert.NotNull(hare);
+		Assert.Contains("Hare", Run("show").Split('\n').Single(l => l.StartsWith("animals:")));
+		Assert.True(hare.AnimalInstance.BioSphere.HitTest(Vec3.XZ(hare.transform.position)) || hare.animalBehaviour.state == AnimalBehaviour.AnimationState.MOVE);
+	}
+
+	[Fact]
+	public void AnAnimalWhoseHabitatGoesEmigratesAndDiesWhenNoneIsLeft() {
+		// An island whose first forests have no birches, so the hares live only where the test plants them.
+		for(int seed = 72; seed == 72 || MainScene.Trees().Any(t => t.OriginTreeBrush.BrushId == TreeCategory.Birch); seed++) {
+			LoadMain(seed);
+		}
+		Vector2 a = FreeLand(), b = FreeLand(a);
+		var hare = GrowHares(a);
+		Assert.NotNull(GrowHares(b));
+		var population = hare.AnimalInstance.PopulationInstance;
+
+		var seen = new HashSet<AnimalBehaviour.AnimationState>();
+		Cut(a);
+		for(int f = 0; f < 150 && hare != null; f++) {
+			EngineHost.Step();
+			if(hare != null) {
+				seen.Add(hare.animalBehaviour.state);
+			}
+		}
+		Assert.Contains(AnimalBehaviour.AnimationState.EMIGRATE, seen);
+
+		Cut(b);
+		Run("wait 4");
+		Assert.Empty(population.AvailableBioSpheres);
+		Assert.All(population.Animals, h => Assert.Equal(AnimalBehaviour.AnimationState.DIE, h.animalGameObject.animalBehaviour.state));
+		Run("wait 25");
+		Assert.Empty(population.Animals);
+		Assert.Empty(Animals(AnimalCategory.Hare));
+	}
+
+	[Fact]
+	public void PlantsAndFoodGrowWhereTheirHabitatsFit() {
+		LoadMain(72);
+		Run("wait 3");
+		var nc = NatureController.Instance;
+		int count = NatureLib.TestAllCollisionsMasked(new Vector2(50, 50), 100, CollisionMask.SubFoilage);
+		NatureLib.GetCollisionRegister();
+		var plants = NatureLib.CollisionRegister.Take(count).Select(h => CollisionRefObject.GetByPtr(h) as SubFoilageInstance).Where(s => s != null).ToList();
+		Assert.Contains(plants, s => s.MasterObject.name == "Reed");
+		Assert.Contains(plants, s => s.MasterObject.name == "Bush");
+		Assert.All(plants.Where(s => s.MasterObject.WaterFoilage), s => Assert.True(s.Positions.y < nc.WaterLevel));
+		Assert.All(plants.Where(s => !s.MasterObject.WaterFoilage), s => Assert.True(s.Positions.y >= nc.WaterLevel));
+		var food = EngineHost.AllObjects.Select(o => o.GetComponent<FoodGameObject>()).Where(f => f != null).ToList();
+		Assert.Contains(food, f => f.FoodCategory == FoodCategory.Fish);
+		Assert.Contains(food, f => f.FoodCategory == FoodCategory.RedBerry);
+
+		// Food is hidden in the overview; in the zoom view it ripens.
+		ZoomTo(FreeLand());
+		Assert.Contains(" ripe", Run("wait 1", "show"));
+	}
+
+	[Fact]
+	public void FeedingTakesOneFromTheStockAndAHungryAnimalComesToEatIt() {
+		LoadMain(73);
+		Vector2 spot = FreeLand();
+		var hare = GrowHares(spot);
+		ZoomTo(Vec3.XZ(hare.transform.position));
+		var stock = FoodInventoryController.Instance;
+		Vector2 at = Vec3.XZ(hare.transform.position) + new Vector2(1.5f, 0);
+		Vector3 box = GuiController.Instance.GuiCamera.WorldToScreenPoint(MainScene.Food.view.BlueBerryToolButton.transform.position);
+
+		string screen = Run(string.Format("drag {0} {1} map {2} {3} 1", N(box.x), N(box.y), N(at.x), N(at.y)), "wait 1", "show");
+
+		Assert.True(stock.Count(FoodCategory.BlueBerry) == 4, screen);
+		var berry = EngineHost.AllObjects.Select(o => o.GetComponent<FoodGameObject>()).Single(f => f != null && f.FoodCategory == FoodCategory.BlueBerry && f.IsDroped());
+		Assert.True((Vec3.XZ(berry.transform.position) - at).magnitude < 1.5f);
+		for(int s = 0; s < 20 && berry != null; s++) {
+			Run("wait 1");
+		}
+		Assert.True(berry == null);
+		Assert.Contains(Animals(AnimalCategory.Hare), h => h.GetComponent<TerrestrialBehaviour>().numberTimesAteFavouriteFood > 0);
+	}
+
+	[Fact]
+	public void TappingAnAnimalInTheZoomViewMakesTheCameraFollowIt() {
+		LoadMain(74);
+		var hare = GrowHares(FreeLand());
+		ZoomTo(Vec3.XZ(hare.transform.position));
+		var zoom = MainScene.Cameras.zoomviewCamera;
+		Vector3 p = zoom.GetCamera().WorldToScreenPoint(hare.GetComponent<Collider>().bounds.center);
+
+		Run(string.Format("press {0} {1}", N(p.x), N(p.y)), "release", "wait 3");
+
+		Transform target = zoom.GetTarget();
+		while(target != null && target != hare.transform) {
+			target = target.parent;
+		}
+		Assert.True(target == hare.transform);
+		Vector3 look = MainScene.LookPoint(zoom.GetCamera());
+		Assert.True((Vec3.XZ(look) - Vec3.XZ(hare.transform.position)).magnitude < 2, "camera looks at " + look + ", hare at " + hare.transform.position);
+	}
+
+	static AnimalPopulationInstance Needing(System.Action<AnimalPopulation> needs) {
+		var p = ScriptableObject.CreateInstance<AnimalPopulation>();
+		p.Animals = new[] { BioGridPrefab() };
+		needs(p);
+		return new AnimalPopulationInstance(p);
+	}
+
+	static AnimalGameObject BioGridPrefab() {
+		return BioGrid.Instance.AnimalPopulations.First(p => p.Name == "Hares").Animals[0];
+	}
+
+	[Fact]
+	public void EvaluateOffersASphereToEveryHabitatItFitsAndWithdrawsItWhenItNoLongerFits() {
+		LoadMain(75);
+		Vector2 spot = FreeLand();
+		var sphere = new BioSphere(spot, 6, 2, true);
+		sphere.Start();
+		AnimalPopulationInstance any = Needing(p => { }), wet = Needing(p => p.WaterPercent = 0.5f),
+			mid = Needing(p => p.MidPercent = 0.8f), wooded = Needing(p => p.GeneralTreeDensity = new Vector2(1, 100));
+		var populations = new[] { any, wet, mid, wooded };
+		var habitats = new SubFoilageHabitat[0];
+
+		sphere.Evaluate(ref populations, ref habitats);
+
+		Assert.Equal(new[] { true, false, true, false }, populations.Select(p => p.AvailableBioSpheres.Contains(sphere)));
+		mid.MasterPopulation.MidPercent = 1.5f;
+		wet.MasterPopulation.WaterPercent = 0;
+		sphere.Evaluate(ref populations, ref habitats);
+		Assert.Equal(new[] { true, true, false, false }, populations.Select(p => p.AvailableBioSpheres.Contains(sphere)));
+	}
+
+	static SubFoilageHabitat PlantHabitat(System.Action<SubFoilageHabitat> needs) {
+		var h = ScriptableObject.CreateInstance<SubFoilageHabitat>();
+		var plant = ScriptableObject.CreateInstance<SubFoilageObject>();
+		plant.SharedMesh = Placeholders.Quad();
+		h.Plants = new[] { plant };
+		h.Food = BioGrid.Instance.SubFoilageHabitats[0].Food;
+		h.PlantsPerSphere = 3;
+		needs(h);
+		return h;
+	}
+
+	static int PlantsOf(SubFoilageHabitat h, Vector2 at) {
+		int count = NatureLib.TestAllCollisionsMasked(at, 7, CollisionMask.SubFoilage);
+		NatureLib.GetCollisionRegister();
+		return NatureLib.CollisionRegister.Take(count).Count(p => CollisionRefObject.GetByPtr(p) is SubFoilageInstance s && s.MasterObject == h.Plants[0]);
+	}
+
+	[Fact]
+	public void EvaluateGrowsThePlantsAndFoodOfTheHabitatsItFitsAndRemovesThemWhenItNoLongerFits() {
+		LoadMain(77);
+		Vector2 spot = FreeLand();
+		var sphere = new BioSphere(spot, 6, 2, true);
+		sphere.Start();
+		var populations = new AnimalPopulationInstance[0];
+		SubFoilageHabitat dry = PlantHabitat(h => { }), wet = PlantHabitat(h => h.WaterPercent = 0.5f);
+		var habitats = new[] { dry, wet };
+
+		sphere.Evaluate(ref populations, ref habitats);
+		sphere.Evaluate(ref populations, ref habitats);
+
+		Assert.InRange(PlantsOf(dry, spot), 1, 3);
+		Assert.Equal(0, PlantsOf(wet, spot));
+		var food = EngineHost.AllObjects.Select(o => o.GetComponent<FoodGameObject>()).Where(f => f != null && f.OriginHabitat == dry).ToList();
+		Assert.InRange(food.Count, 1, 2);
+		dry.MidPercent = 1.5f;
+		sphere.Evaluate(ref populations, ref habitats);
+		Assert.Equal(0, PlantsOf(dry, spot));
+	}
+
+	[Fact]
+	public void SpawningWaitsForTreesForTheDelayAndStopsAtTheMaximumPopulation() {
+		LoadMain(76);
+		Vector2 spot = FreeLand();
+		var sphere = new BioSphere(spot, 8, 2, true);
+		sphere.Start();
+		var hares = Needing(p => { p.TreeDelayBase = 2; p.TreeDelayMultiplier = 1; p.MinimumSpawnDelay = 1; p.MaxPopulation = 2; });
+		Run("wait 1");
+		var populations = new[] { hares };
+		var habitats = new SubFoilageHabitat[0];
+		sphere.Evaluate(ref populations, ref habitats);
+		Vector3 at = new Vector3(spot.x, 0, spot.y);
+
+		hares.TreeCount = 2;
+		sphere.SpawnAnimals(hares, at);
+		Assert.Empty(hares.Animals);
+
+		hares.TreeCount = 3;
+		sphere.SpawnAnimals(hares, at);
+		Assert.Single(hares.Animals);
+		Assert.Equal(0, hares.TreeCount);
+
+		hares.TreeCount = 10;
+		sphere.SpawnAnimals(hares, at);
+		Assert.Single(hares.Animals);
+
+		Run("wait 1.2");
+		sphere.SpawnAnimals(hares, at);
+		Assert.Equal(2, hares.Animals.Count);
+		Run("wait 1.2");
+		hares.TreeCount = 10;
+		sphere.SpawnAnimals(hares, at);
+		Assert.Equal(2, hares.Animals.Count);
+	}
+}
