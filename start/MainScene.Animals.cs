@@ -104,8 +104,7 @@ public static partial class MainScene {
 		subFoilage.FoodPrefabs = foods.Values.ToArray();
 		subFoilage.EateCurve = AnimationCurve.Linear(0, 0, 1, 1);
 		var stock = new GameObject("FoodInventoryController").AddComponent<FoodInventoryController>();
-		stock.StartCount = stock.MaxCount = 5;
-		stock.RefillTime = 60;
+		stock.StartCount = 5;
 
 		var popup = Prefab(new GameObject("Popup"), go => {
 			go.AddComponent<MeshFilter>().sharedMesh = Placeholders.Quad();

@@ -1,35 +1,11 @@
 using System.Collections.Generic;
-using System.Globalization;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 [Collection("Engine")]
 public class AmbientTests {
-
-	static string Run(params string[] lines) {
-		var w = new StringWriter();
-		foreach(var line in lines) {
-			Commands.Execute(line, w);
-		}
-		return w.ToString();
-	}
-
-	static string N(float v) {
-		return v.ToString("0.##", CultureInfo.InvariantCulture);
-	}
-
-	/// <summary>A seed only where the island matters; TreeController keeps its trees' places in a static tree
-	/// across loads, so the same island loaded thrice in a run would stack three trees on one place.</summary>
-	static void LoadMain(int seed = 0) {
-		Scenes.Boot();
-		if(seed != 0) {
-			UnityEngine.Random.InitState(seed);
-		}
-		EngineHost.LoadScene("Main");
-		EngineHost.Run(0.5f);
-	}
 
 	/// <summary>Scrolls the light controller to the start of the light set of that time of day.</summary>
 	static void ScrollTo(DayTime time) {
@@ -47,35 +23,19 @@ public class AmbientTests {
 		Assert.Equal(time, lc.DayTime);
 	}
 
-	/// <summary>Dry ground in the middle of the map, on screen above the bars, with no tree within 12 units.</summary>
-	static Vector2 DryLand() {
-		var nc = NatureController.Instance;
-		for(float z = 20; z <= 80; z += 4) {
-			for(float x = 20; x <= 80; x += 4) {
-				var p = new Vector2(x, z);
-				bool dry = Enumerable.Range(0, 9).All(i => NatureLib.GetDepth(p + new Vector2(i % 3 - 1, i / 3 - 1) * 6) > nc.WaterLevel + 0.5f);
-				Vector3 screen = Commands.MapToScreen(x, z);
-				if(dry && screen.x > 150 && screen.x < 870 && screen.y > 330 && screen.y < 650 && !NatureLib.TestCollisionMasked(p, 12, CollisionMask.Tree)) {
-					return p;
-				}
-			}
-		}
-		throw new Xunit.Sdk.XunitException("no dry land");
-	}
-
 	static List<AudioSource> Playing(string clip) {
 		return EngineHost.AllObjects.SelectMany(o => o.GetComponents<AudioSource>()).Where(s => s.isPlaying && s.clip.name == clip).ToList();
 	}
 
 	[Fact]
 	public void DayTurnsToNightAndOnLightChangedReportsIt() {
-		LoadMain();
+		LoadMain(11, 0.5f);
 		var lc = LightController.Instance;
 		ScrollTo(DayTime.Dusk);
 		var reported = new List<(DayTime time, DayTime now)>();
 		lc.OnLightChanged += t => reported.Add((t, lc.DayTime));
 
-		string screen = Run("show", "wait " + N(MainScene.DuskLength + 0.5f), "show");
+		string screen = Run("show", Line("wait {0}", MainScene.DuskLength + 0.5f), "show");
 
 		// Announced while dusk is still blending towards the night, then the night comes.
 		Assert.Equal(new[] { (DayTime.Night, DayTime.Dusk) }, reported);
@@ -86,7 +46,7 @@ public class AmbientTests {
 
 	[Fact]
 	public void AWholeDayTakesAMinuteAndAnnouncesEachTimeOfDayOnce() {
-		LoadMain();
+		LoadMain(12, 0.5f);
 		ScrollTo(DayTime.Day);
 		var reported = new List<DayTime>();
 		LightController.Instance.OnLightChanged += t => reported.Add(t);
@@ -100,15 +60,8 @@ public class AmbientTests {
 
 	[Fact]
 	public void AnAnimalSleepsAtNightAndWakesInTheDay() {
-		LoadMain(81);
-		Vector2 spot = DryLand();
-		Run("tap TreeButton", "wait 1", "tap Tree_Birch", "wait 0.5");
-		AnimalGameObject hare = null;
-		for(int pass = 0; pass < 6 && hare == null; pass++) {
-			Vector2 d = new Vector2(Mathf.Sin(pass * 1.1f), Mathf.Cos(pass * 1.1f)) * 4;
-			Run(string.Format("drag map {0} {1} map {2} {3} 2", N(spot.x + d.x), N(spot.y + d.y), N(spot.x - d.x), N(spot.y - d.y)), "wait 1.5");
-			hare = EngineHost.AllObjects.Select(o => o.GetComponent<AnimalGameObject>()).FirstOrDefault(a => a != null && a.AnimalInstance != null && a.AnimalCategory == AnimalCategory.Hare);
-		}
+		LoadMain(81, 0.5f);
+		var hare = GrowHares(FreeLand());
 		Assert.NotNull(hare);
 		var behaviour = hare.animalBehaviour;
 		ScrollTo(DayTime.Night);
@@ -129,11 +82,11 @@ public class AmbientTests {
 
 	[Fact]
 	public void TheRaiseToolsLoopPlaysWhileDraggingAndFadesAfter() {
-		LoadMain();
-		Vector2 p = DryLand();
-		Run("tap RaiseButton", string.Format("press map {0} {1}", N(p.x - 3), N(p.y)));
+		LoadMain(13, 0.5f);
+		Vector2 p = FreeLand();
+		Run("tap RaiseButton", Line("press map {0} {1}", p.x - 3, p.y));
 		for(int i = 0; i <= 10; i++) {
-			Run(string.Format("move map {0} {1}", N(p.x - 3 + i * 0.6f), N(p.y)));
+			Run(Line("move map {0} {1}", p.x - 3 + i * 0.6f, p.y));
 		}
 		var loop = Playing("RaiseLoop");
 		Assert.Single(loop);
@@ -152,13 +105,13 @@ public class AmbientTests {
 
 	[Fact]
 	public void AFilterThatFailsChangesWhatItsCallerChooses() {
-		LoadMain();
+		LoadMain(14, 0.5f);
 		var nc = NatureController.Instance;
 		Assert.Equal(nc.HighWaterLayers, nc.WaterLayers);
 		Assert.Equal("grassTexture01_2048", TextureController.Instance.GroundMaterial.GetTexture("_MainTex").name);
 
 		// A small device: little memory and textures of at most 1024 pixels.
-		Scenes.Boot();
+		Boot(14);
 		SystemInfo.systemMemorySize = 512;
 		SystemInfo.graphicsMemorySize = 256;
 		SystemInfo.maxTextureSize = 1024;
@@ -172,7 +125,7 @@ public class AmbientTests {
 
 	[Fact]
 	public void TheKeyLightCastsNoShadowsWithoutAFastGpu() {
-		LoadMain();
+		LoadMain(15, 0.5f);
 		Assert.DoesNotContain("Adreno", SystemInfo.graphicsDeviceName);
 		Assert.Equal(LightShadows.None, LightController.Instance.KeyLight.shadows);
 		Assert.True(LightController.Instance.FillLight.gameObject.activeSelf);
@@ -180,7 +133,7 @@ public class AmbientTests {
 
 	[Fact]
 	public void TheLabelsShowTheFrameRateAndTheBuild() {
-		LoadMain();
+		LoadMain(16, 0.5f);
 		string screen = Run("wait 1", "show");
 		Assert.Matches(@"label at \(10, 10\): \d+\.\d FPS \d+\.\d ms", screen);
 		Assert.Contains("label at (0, 10): Build: 1.0", screen);

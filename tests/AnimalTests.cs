@@ -1,94 +1,30 @@
 using System.Collections.Generic;
-using System.Globalization;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 [Collection("Engine")]
 public class AnimalTests {
-
-	static string Run(params string[] lines) {
-		var w = new StringWriter();
-		foreach(var line in lines) {
-			Commands.Execute(line, w);
-		}
-		return w.ToString();
-	}
-
-	static string N(float v) {
-		return v.ToString("0.##", CultureInfo.InvariantCulture);
-	}
-
-	static void LoadMain(int seed) {
-		Scenes.Boot();
-		UnityEngine.Random.InitState(seed);
-		EngineHost.LoadScene("Main");
-		EngineHost.Run(0.5f);
-	}
-
-	static List<AnimalGameObject> Animals(AnimalCategory kind) {
-		return EngineHost.AllObjects.Select(o => o.GetComponent<AnimalGameObject>())
-			.Where(a => a != null && a.AnimalInstance != null && a.AnimalCategory == kind).ToList();
-	}
-
-	/// <summary>Dry middle ground with no tree within 12 units, away from the spots already taken.</summary>
-	static Vector2 FreeLand(params Vector2[] taken) {
-		var nc = NatureController.Instance;
-		for(float z = 20; z <= 80; z += 4) {
-			for(float x = 20; x <= 80; x += 4) {
-				var p = new Vector2(x, z);
-				bool dry = Enumerable.Range(0, 9).All(i => {
-					float d = NatureLib.GetDepth(p + new Vector2(i % 3 - 1, i / 3 - 1) * 6);
-					return d > nc.WaterLevel + 0.5f && d < nc.MountainLevel;
-				});
-				// Clear of the bars at the bottom of the screen, where presses go to the buttons.
-				Vector3 screen = Commands.MapToScreen(x, z);
-				bool onScreen = screen.x > 150 && screen.x < 870 && screen.y > 330 && screen.y < 650;
-				if(dry && onScreen && !NatureLib.TestCollisionMasked(p, 12, CollisionMask.Tree) && taken.All(t => (t - p).magnitude > 30)) {
-					return p;
-				}
-			}
-		}
-		throw new Xunit.Sdk.XunitException("no free land");
-	}
-
-	/// <summary>Plants birches around p with the tree tool until a hare lives there.</summary>
-	static AnimalGameObject GrowHares(Vector2 p) {
-		if(!(ToolController.Instance.currentTool is TreeTool)) {
-			Run("tap TreeButton", "wait 1");
-		}
-		Run("tap Tree_Birch", "wait 0.5");
-		for(int pass = 0; pass < 6; pass++) {
-			float a = pass * 1.1f;
-			Vector2 from = p + new Vector2(Mathf.Sin(a), Mathf.Cos(a)) * 4, to = p - new Vector2(Mathf.Sin(a), Mathf.Cos(a)) * 4;
-			Run(string.Format("drag map {0} {1} map {2} {3} 2", N(from.x), N(from.y), N(to.x), N(to.y)), "wait 1.5");
-			var hare = Animals(AnimalCategory.Hare).FirstOrDefault(h => (Vec3.XZ(h.transform.position) - p).magnitude < 15);
-			if(hare != null) {
-				return hare;
-			}
-		}
-		return null;
-	}
 
 	static void Cut(Vector2 p) {
 		if(!(ToolController.Instance.currentTool is RemoveTreeTool)) {
 			Run("tap AxeButton");
 		}
 		for(float dz = -9; dz <= 9; dz += 2.5f) {
-			Run(string.Format("drag map {0} {1} map {2} {1} 1", N(p.x - 10), N(p.y + dz), N(p.x + 10)));
+			Run(Line("drag map {0} {1} map {2} {1} 1", p.x - 10, p.y + dz, p.x + 10));
 		}
 	}
 
 	static void ZoomTo(Vector2 p) {
 		var magnifier = GuiController.Instance.GuiCamera.WorldToScreenPoint(GuiController.Instance.toolBar.Buttons[4].transform.position);
-		Run(string.Format("drag {0} {1} map {2} {3} 1", N(magnifier.x), N(magnifier.y), N(p.x), N(p.y)), "wait 2");
+		Run(Line("drag {0} {1} map {2} {3} 1", magnifier.x, magnifier.y, p.x, p.y), "wait 2");
 		Assert.Equal(NatureViewMode.ZoomView, NatureController.Instance.ViewMode);
 	}
 
 	[Fact]
 	public void AnimalsAppearAfterTreesOfABrushAreGrownInAFittingPlace() {
-		LoadMain(71);
+		LoadMain(71, 0.5f);
 		Vector2 spot = FreeLand();
 		Assert.Empty(Animals(AnimalCategory.Hare));
 
@@ -103,7 +39,7 @@ public class AnimalTests {
 	public void AnAnimalWhoseHabitatGoesEmigratesAndDiesWhenNoneIsLeft() {
 		// An island whose first forests have no birches, so the hares live only where the test plants them.
 		for(int seed = 72; seed == 72 || MainScene.Trees().Any(t => t.OriginTreeBrush.BrushId == TreeCategory.Birch); seed++) {
-			LoadMain(seed);
+			LoadMain(seed, 0.5f);
 		}
 		Vector2 a = FreeLand(), b = FreeLand(a);
 		var hare = GrowHares(a);
@@ -131,7 +67,7 @@ public class AnimalTests {
 
 	[Fact]
 	public void PlantsAndFoodGrowWhereTheirHabitatsFit() {
-		LoadMain(72);
+		LoadMain(72, 0.5f);
 		Run("wait 3");
 		var nc = NatureController.Instance;
 		int count = NatureLib.TestAllCollisionsMasked(new Vector2(50, 50), 100, CollisionMask.SubFoilage);
@@ -152,7 +88,7 @@ public class AnimalTests {
 
 	[Fact]
 	public void FeedingTakesOneFromTheStockAndAHungryAnimalComesToEatIt() {
-		LoadMain(73);
+		LoadMain(73, 0.5f);
 		Vector2 spot = FreeLand();
 		var hare = GrowHares(spot);
 		ZoomTo(Vec3.XZ(hare.transform.position));
@@ -160,7 +96,7 @@ public class AnimalTests {
 		Vector2 at = Vec3.XZ(hare.transform.position) + new Vector2(1.5f, 0);
 		Vector3 box = GuiController.Instance.GuiCamera.WorldToScreenPoint(MainScene.Food.view.BlueBerryToolButton.transform.position);
 
-		string screen = Run(string.Format("drag {0} {1} map {2} {3} 1", N(box.x), N(box.y), N(at.x), N(at.y)), "wait 1", "show");
+		string screen = Run(Line("drag {0} {1} map {2} {3} 1", box.x, box.y, at.x, at.y), "wait 1", "show");
 
 		Assert.True(stock.Count(FoodCategory.BlueBerry) == 4, screen);
 		var berry = EngineHost.AllObjects.Select(o => o.GetComponent<FoodGameObject>()).Single(f => f != null && f.FoodCategory == FoodCategory.BlueBerry && f.IsDroped());
@@ -174,13 +110,13 @@ public class AnimalTests {
 
 	[Fact]
 	public void TappingAnAnimalInTheZoomViewMakesTheCameraFollowIt() {
-		LoadMain(74);
+		LoadMain(74, 0.5f);
 		var hare = GrowHares(FreeLand());
 		ZoomTo(Vec3.XZ(hare.transform.position));
 		var zoom = MainScene.Cameras.zoomviewCamera;
 		Vector3 p = zoom.GetCamera().WorldToScreenPoint(hare.GetComponent<Collider>().bounds.center);
 
-		Run(string.Format("press {0} {1}", N(p.x), N(p.y)), "release", "wait 3");
+		Run(Line("press {0} {1}", p.x, p.y), "release", "wait 3");
 
 		Transform target = zoom.GetTarget();
 		while(target != null && target != hare.transform) {
@@ -202,12 +138,17 @@ public class AnimalTests {
 		return BioGrid.Instance.AnimalPopulations.First(p => p.Name == "Hares").Animals[0];
 	}
 
+	/// <summary>A started interior sphere on free land of the seeded island.</summary>
+	static BioSphere Sphere(int seed, float radius) {
+		LoadMain(seed, 0.5f);
+		var sphere = new BioSphere(FreeLand(), radius, 2, true);
+		sphere.Start();
+		return sphere;
+	}
+
 	[Fact]
 	public void EvaluateOffersASphereToEveryHabitatItFitsAndWithdrawsItWhenItNoLongerFits() {
-		LoadMain(75);
-		Vector2 spot = FreeLand();
-		var sphere = new BioSphere(spot, 6, 2, true);
-		sphere.Start();
+		var sphere = Sphere(75, 6);
 		AnimalPopulationInstance any = Needing(p => { }), wet = Needing(p => p.WaterPercent = 0.5f),
 			mid = Needing(p => p.MidPercent = 0.8f), wooded = Needing(p => p.GeneralTreeDensity = new Vector2(1, 100));
 		var populations = new[] { any, wet, mid, wooded };
@@ -241,10 +182,7 @@ public class AnimalTests {
 
 	[Fact]
 	public void EvaluateGrowsThePlantsAndFoodOfTheHabitatsItFitsAndRemovesThemWhenItNoLongerFits() {
-		LoadMain(77);
-		Vector2 spot = FreeLand();
-		var sphere = new BioSphere(spot, 6, 2, true);
-		sphere.Start();
+		var sphere = Sphere(77, 6);
 		var populations = new AnimalPopulationInstance[0];
 		SubFoilageHabitat dry = PlantHabitat(h => { }), wet = PlantHabitat(h => h.WaterPercent = 0.5f);
 		var habitats = new[] { dry, wet };
@@ -252,27 +190,24 @@ public class AnimalTests {
 		sphere.Evaluate(ref populations, ref habitats);
 		sphere.Evaluate(ref populations, ref habitats);
 
-		Assert.InRange(PlantsOf(dry, spot), 1, 3);
-		Assert.Equal(0, PlantsOf(wet, spot));
+		Assert.InRange(PlantsOf(dry, sphere.Position), 1, 3);
+		Assert.Equal(0, PlantsOf(wet, sphere.Position));
 		var food = EngineHost.AllObjects.Select(o => o.GetComponent<FoodGameObject>()).Where(f => f != null && f.OriginHabitat == dry).ToList();
 		Assert.InRange(food.Count, 1, 2);
 		dry.MidPercent = 1.5f;
 		sphere.Evaluate(ref populations, ref habitats);
-		Assert.Equal(0, PlantsOf(dry, spot));
+		Assert.Equal(0, PlantsOf(dry, sphere.Position));
 	}
 
 	[Fact]
 	public void SpawningWaitsForTreesForTheDelayAndStopsAtTheMaximumPopulation() {
-		LoadMain(76);
-		Vector2 spot = FreeLand();
-		var sphere = new BioSphere(spot, 8, 2, true);
-		sphere.Start();
+		var sphere = Sphere(76, 8);
 		var hares = Needing(p => { p.TreeDelayBase = 2; p.TreeDelayMultiplier = 1; p.MinimumSpawnDelay = 1; p.MaxPopulation = 2; });
 		Run("wait 1");
 		var populations = new[] { hares };
 		var habitats = new SubFoilageHabitat[0];
 		sphere.Evaluate(ref populations, ref habitats);
-		Vector3 at = new Vector3(spot.x, 0, spot.y);
+		Vector3 at = new Vector3(sphere.Position.x, 0, sphere.Position.y);
 
 		hares.TreeCount = 2;
 		sphere.SpawnAnimals(hares, at);

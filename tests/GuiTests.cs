@@ -1,8 +1,7 @@
-using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 /// <summary>The tool bar and the tools, the zoom view and the photo, played through the start's commands.</summary>
 [Collection("Engine")]
@@ -11,34 +10,20 @@ public class GuiTests {
 	static GuiController Gui { get { return GuiController.Instance; } }
 	static NatureTool Tool { get { return ToolController.Instance.currentTool; } }
 
-	static void Start() {
-		Scenes.Boot();
-		EngineHost.LoadScene("Main");
-		EngineHost.Run(1f);
+	/// <summary>Drags the magnifier from its button onto the map point (50, 50).</summary>
+	static void DragMagnifier(float seconds) {
+		Vector3 from = Commands.ObjectToScreen("MagnifierButton");
+		Run(Line("drag {0} {1} map 50 50 {2}", from.x, from.y, seconds));
 	}
 
-	static string Run(params string[] lines) {
-		var w = new StringWriter();
-		foreach(string line in lines) {
-			Commands.Execute(line, w);
-		}
-		Assert.DoesNotContain("error:", w.ToString());
-		return w.ToString();
-	}
-
-	static string F(float v) { return Commands.F(v); }
-
-	static Vector2 ScreenOf(string button) {
-		Vector3 p = Commands.ObjectToScreen(button);
-		return new Vector2(p.x, p.y);
-	}
-
-	/// <summary>The middle of a tile whose ground is well above the water, away from the border.</summary>
+	/// <summary>The middle of a tile whose ground is well above the water, away from the border and the forests,
+	/// on screen above the bars (a press under the open tree bar hits its buttons).</summary>
 	static Vector3 DryTile() {
 		var tile = NatureController.Instance.GetComponentsInChildren<NatureSegment>()
 			.Where(s => s.MinY > MainScene.WaterLevel + 0.5f)
 			.Select(s => s.GetComponent<Collider>().bounds.center)
-			.First(c => c.x > 20 && c.x < 80 && c.z > 20 && c.z < 80);
+			.First(c => c.x > 20 && c.x < 80 && c.z > 20 && c.z < 80 && AboveBars(c.x, c.z)
+				&& !NatureLib.TestCollisionMasked(new Vector2(c.x, c.z), 8, CollisionMask.Tree));
 		return new Vector3(tile.x, 0, tile.z);
 	}
 
@@ -53,17 +38,17 @@ public class GuiTests {
 
 	[Fact]
 	public void RaiseToolLiftsTheGroundUnderTheDrag() {
-		Start();
+		LoadMain(21, 1f);
 		Vector3 p = DryTile();
 		float before = Height(p);
-		Run("tap RaiseButton", string.Format("drag map {0} {1} map {2} {1} 1", F(p.x - 3), F(p.z), F(p.x + 3)));
+		Run("tap RaiseButton", Line("drag map {0} {1} map {2} {1} 1", p.x - 3, p.z, p.x + 3));
 		Assert.IsType<RaiseTool>(Tool);
 		Assert.True(Height(p) > before + 0.5f, "height " + before + " -> " + Height(p));
 	}
 
 	[Fact]
 	public void DigToolLowersTheGroundAndTheTileGetsWater() {
-		Start();
+		LoadMain(22, 1f);
 		Vector3 p = DryTile();
 		NatureSegment tile = TileAt(p);
 		var water = tile.GetComponentsInChildren<SegmentWater>(true)[0];
@@ -71,7 +56,7 @@ public class GuiTests {
 		Assert.False(water.gameObject.activeSelf);
 		Run("tap DigButton");
 		for(int i = 0; i < 6 && !water.gameObject.activeSelf; i++) {
-			Run(string.Format("drag map {0} {1} map {2} {1} 1", F(p.x - 3), F(p.z), F(p.x + 3)));
+			Run(Line("drag map {0} {1} map {2} {1} 1", p.x - 3, p.z, p.x + 3));
 		}
 		Assert.True(Height(p) < before - 1, "height " + before + " -> " + Height(p));
 		Assert.True(tile.MinY < MainScene.WaterLevel);
@@ -80,14 +65,14 @@ public class GuiTests {
 
 	[Fact]
 	public void TreeToolPlantsTheChosenKindAndHoldingGrowsThem() {
-		Start();
+		LoadMain(23, 1f);
 		Vector3 p = DryTile();
 		Run("tap TreeButton");
 		Assert.True(Gui.treeBar.Showing);
 		Run("tap Tree_Oak");
 		Assert.Equal(TreeCategory.Oak, ((TreeTool)Tool).SelectedBrush);
 
-		Run(string.Format("press map {0} {1}", F(p.x), F(p.z)), "wait 1.5");
+		Run(Line("press map {0} {1}", p.x, p.z), "wait 1.5");
 		Assert.False(Gui.treeBar.Showing);
 		var planted = MainScene.Trees().Where(t => t.OriginTreeBrush.BrushId == TreeCategory.Oak
 			&& Vector2.Distance(new Vector2(t.Positions.x, t.Positions.z), new Vector2(p.x, p.z)) < 6).ToList();
@@ -98,14 +83,14 @@ public class GuiTests {
 
 	[Fact]
 	public void AxeFellsTheTreesUnderItAndTheyAreRemoved() {
-		Start();
+		LoadMain(24, 1f);
 		Vector3 p = DryTile();
-		Run("tap TreeButton", "tap Tree_Pine", string.Format("press map {0} {1}", F(p.x), F(p.z)), "wait 1", "release");
+		Run("tap TreeButton", "tap Tree_Pine", Line("press map {0} {1}", p.x, p.z), "wait 1", "release");
 		TreeObjectInstance tree = MainScene.Trees().First(t => Vector2.Distance(new Vector2(t.Positions.x, t.Positions.z), new Vector2(p.x, p.z)) < 5);
 		Vector3 at = tree.Positions;
 		float size = tree.Scale.y;
 
-		Run("tap AxeButton", string.Format("drag map {0} {1} map {2} {1} 0.5", F(at.x - 3), F(at.z), F(at.x + 3)), "frames 3");
+		Run("tap AxeButton", Line("drag map {0} {1} map {2} {1} 0.5", at.x - 3, at.z, at.x + 3), "frames 3");
 		Assert.True(tree.Scale.y < size, "the tree falls");
 		Run("wait 3");
 		Assert.DoesNotContain(tree, MainScene.Trees());
@@ -113,9 +98,9 @@ public class GuiTests {
 
 	[Fact]
 	public void MagnifierDraggedOntoTheMapZoomsThereAndBackReturns() {
-		Start();
-		Vector2 from = ScreenOf("MagnifierButton");
-		Run(string.Format("drag {0} {1} map 50 50 1", F(from.x), F(from.y)), "wait 1.5");
+		LoadMain(25, 1f);
+		DragMagnifier(1);
+		Run("wait 1.5");
 		Assert.Equal(NatureViewMode.ZoomView, NatureController.Instance.ViewMode);
 		Vector3 look = MainScene.LookPoint(CameraController.Instance.MainCamera);
 		Assert.True(Vector2.Distance(new Vector2(look.x, look.z), new Vector2(50, 50)) < 5, "looking at " + look);
@@ -131,17 +116,17 @@ public class GuiTests {
 
 	[Fact]
 	public void ShortMagnifierDragDoesNotZoom() {
-		Start();
-		Vector2 from = ScreenOf("MagnifierButton");
-		Run(string.Format("drag {0} {1} map 50 50 0.2", F(from.x), F(from.y)), "wait 1");
+		LoadMain(26, 1f);
+		DragMagnifier(0.2f);
+		Run("wait 1");
 		Assert.Equal(NatureViewMode.OverView, NatureController.Instance.ViewMode);
 	}
 
 	[Fact]
 	public void PhotoIsTakenShownAndClosedByBack() {
-		Start();
-		Vector2 from = ScreenOf("MagnifierButton");
-		Run(string.Format("drag {0} {1} map 50 50 1", F(from.x), F(from.y)), "wait 1.5", "tap CameraButton");
+		LoadMain(27, 1f);
+		DragMagnifier(1);
+		Run("wait 1.5", "tap CameraButton");
 		Assert.IsType<CameraTool>(Tool);
 		Run("tap Shutter(Clone)", "wait 1.5");
 		Assert.True(Gui.PreviewPhotoIsShowing);
@@ -156,7 +141,7 @@ public class GuiTests {
 
 	[Fact]
 	public void ToolBarSelectsReselectsTogglesAndDragsOut() {
-		Start();
+		LoadMain(28, 1f);
 		Run("tap RaiseButton");
 		Assert.IsType<RaiseTool>(Tool);
 		Run("tap DigButton");
@@ -179,8 +164,8 @@ public class GuiTests {
 		Assert.Null(Tool);
 		Vector3 p = DryTile();
 		float before = Height(p);
-		Vector2 from = ScreenOf("RaiseButton");
-		Run(string.Format("drag {0} {1} map {2} {3} 1", F(from.x), F(from.y), F(p.x), F(p.z)));
+		Vector3 from = Commands.ObjectToScreen("RaiseButton");
+		Run(Line("drag {0} {1} map {2} {3} 1", from.x, from.y, p.x, p.z));
 		Assert.IsType<RaiseTool>(Tool);
 		Assert.True(Height(p) > before);
 	}

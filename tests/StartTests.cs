@@ -1,14 +1,14 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 [Collection("Engine")]
 public class StartTests {
 
 	[Fact]
 	public void LoaderFadesLoadsMainAndSwitchesToIt() {
-		Scenes.Boot();
+		Boot(41);
 		var loader = EngineHost.AllObjects.Select(o => o.GetComponent<LoaderController>()).Single(c => c != null);
 		Assert.Equal("Loader", EngineHost.ActiveScene);
 
@@ -24,8 +24,6 @@ public class StartTests {
 		Assert.Equal("Main", EngineHost.ActiveScene);
 		Assert.True(loader == null);
 
-		var screen = new StringWriter();
-		Commands.Execute("show", screen);
-		Assert.StartsWith("scene: Main", screen.ToString());
+		Assert.StartsWith("scene: Main", Run("show"));
 	}
 }

@@ -1,24 +1,10 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 [Collection("Engine")]
 public class WorldTests {
-
-	static string Run(params string[] lines) {
-		var w = new StringWriter();
-		foreach(var line in lines) {
-			Commands.Execute(line, w);
-		}
-		return w.ToString();
-	}
-
-	static void LoadMain() {
-		Scenes.Boot();
-		EngineHost.LoadScene("Main");
-		EngineHost.Step();
-	}
 
 	/// <summary>How far the point lies from the camera's line of sight.</summary>
 	static float OffSight(Camera cam, Vector3 point) {
@@ -31,7 +17,7 @@ public class WorldTests {
 
 	[Fact]
 	public void MainComesUpAsAnIslandWithHillsWaterAndForests() {
-		LoadMain();
+		LoadMain(31, 0.03f);
 		string screen = Run("wait 1", "show", "height 50 50", "height 0 0");
 
 		var nc = NatureController.Instance;
@@ -59,7 +45,7 @@ public class WorldTests {
 
 	[Fact]
 	public void TheOverviewCameraSeesTheWholeMap() {
-		LoadMain();
+		LoadMain(32, 0.03f);
 		Camera cam = CameraController.Instance.MainCamera;
 		Assert.Same(CameraController.Instance.overviewCamera.GetCamera(), cam);
 		float size = NatureController.Instance.Size;
@@ -72,7 +58,7 @@ public class WorldTests {
 
 	[Fact]
 	public void ZoomingInLooksAtTheMapPointAndBackFliesOverTheMapAgain() {
-		LoadMain();
+		LoadMain(33, 0.03f);
 		var cams = CameraController.Instance;
 		var nc = NatureController.Instance;
 		var overview = cams.overviewCamera;
@@ -116,16 +102,20 @@ public class WorldTests {
 
 	[Fact]
 	public void TreesOnTheLineOfSightFadeWhileTheOverviewFliesBackAndReturnAfter() {
-		LoadMain();
+		LoadMain(34, 0.03f);
 		var cams = CameraController.Instance;
 		var trees = TreeController.Instance;
-		// A tree on dry land (one under water would wither) where the zoom camera looks.
+		// A tree on dry land (one under water would wither) where the zoom camera's sight meets the ground:
+		// a hill between the camera and the target may hide the target.
 		Vector3 target = Enumerable.Range(0, 400).Select(i => MapPoint(20 + i % 20 * 3, 20 + i / 20 * 3))
 			.First(p => p.y > NatureController.Instance.WaterLevel + 1);
-		var brush = trees.treeBrushes[0];
-		var tree = trees.PlaceTree(new Vector2(target.x, target.z), brush, brush.Trees[0], true);
-		tree.GrowTo(tree.MaxGrowth);
 		cams.SwitchToZoomView(target);
+		EngineHost.Step();
+		Transform zoom = cams.zoomviewCamera.transform;
+		Vector3 seen = NatureLib.GetPointByRay(new Ray(zoom.position, zoom.forward), 0.001f, 10);
+		var brush = trees.treeBrushes[0];
+		var tree = trees.PlaceTree(new Vector2(seen.x, seen.z), brush, brush.Trees[0], true);
+		tree.GrowTo(tree.MaxGrowth);
 		EngineHost.Run(0.5f);
 		Assert.Equal(1, tree.Fade);
 
@@ -143,7 +133,7 @@ public class WorldTests {
 
 	[Fact]
 	public void APhotoLooksAtItsTargetOrAlongTheZoomCamera() {
-		LoadMain();
+		LoadMain(35, 0.03f);
 		var cams = CameraController.Instance;
 		cams.SwitchToZoomView(MapPoint(50, 50));
 		EngineHost.Step();
