@@ -621,15 +621,8 @@ public static class NatureLib
 				triangles[t++] = a; triangles[t++] = c; triangles[t++] = d;
 			}
 		}
-		var mesh = new Mesh();
-		mesh.name = "Ground_" + segmentId;
 		FillGround(i0, j0, vertices, normals, out minY, out maxY);
-		mesh.vertices = vertices;
-		mesh.normals = normals;
-		mesh.uv = uv;
-		mesh.triangles = triangles;
-		mesh.RecalculateBounds();
-		return mesh;
+		return NewMesh("Ground_" + segmentId, vertices, normals, uv, triangles);
 	}
 
 	/// <summary>Refreshes the tile's ground heights and normals in place and in the mesh.</summary>
@@ -705,6 +698,11 @@ public static class NatureLib
 		{
 			normals[k] = outward;
 		}
+		return NewMesh(name, vertices, normals, uv, triangles);
+	}
+
+	static Mesh NewMesh(string name, Vector3[] vertices, Vector3[] normals, Vector2[] uv, int[] triangles)
+	{
 		var mesh = new Mesh();
 		mesh.name = name;
 		mesh.vertices = vertices;
@@ -790,14 +788,7 @@ public static class NatureLib
 			int[] quad = { v, v + 1, v + 2, v, v + 2, v + 3 };
 			quad.CopyTo(triangles, l * 6);
 		}
-		var mesh = new Mesh();
-		mesh.name = "Water_" + segmentId;
-		mesh.vertices = vertices;
-		mesh.normals = normals;
-		mesh.uv = uv;
-		mesh.triangles = triangles;
-		mesh.RecalculateBounds();
-		return mesh;
+		return NewMesh("Water_" + segmentId, vertices, normals, uv, triangles);
 	}
 
 	/// <summary>
