@@ -30,7 +30,6 @@ namespace UnityEngine {
 		public AnimationClip clip { get; private set; }
 		public float time { get; set; }
 		public float length { get { return clip != null ? clip.length : 0f; } }
-		public float normalizedTime { get { return length > 0f ? time / length : 0f; } set { time = value * length; } }
 		public float speed { get; set; } = 1f;
 		public float weight { get; set; }
 		public bool enabled { get; set; }

@@ -20,7 +20,6 @@ namespace UnityEngine {
 		float level = 1f;
 		public float pitch = 1f;
 		public bool loop;
-		public bool mute;
 		public bool playOnAwake = true;
 		public float spatialBlend;
 		public float panStereo;

@@ -13,7 +13,7 @@ namespace UnityEngine {
 	public class Mesh : Object {
 		internal Vector3[] verts = new Vector3[0];
 		Vector3[] norms = new Vector3[0];
-		Vector2[] uvs = new Vector2[0], uvs2 = new Vector2[0];
+		Vector2[] uvs = new Vector2[0];
 		Color[] cols = new Color[0];
 		Vector4[] tans = new Vector4[0];
 		Matrix4x4[] poses = new Matrix4x4[0];
@@ -35,12 +35,10 @@ namespace UnityEngine {
 		}
 		public Vector3[] normals { get { return Copy(norms); } set { norms = Copy(value); } }
 		public Vector2[] uv { get { return Copy(uvs); } set { uvs = Copy(value); } }
-		public Vector2[] uv2 { get { return Copy(uvs2); } set { uvs2 = Copy(value); } }
 		public Color[] colors { get { return Copy(cols); } set { cols = Copy(value); } }
 		public Vector4[] tangents { get { return Copy(tans); } set { tans = Copy(value); } }
 		public Matrix4x4[] bindposes { get { return Copy(poses); } set { poses = Copy(value); } }
 		public BoneWeight[] boneWeights { get { return Copy(weights); } set { weights = Copy(value); } }
-		public int vertexCount { get { return verts.Length; } }
 		public Bounds bounds { get; private set; }
 
 		// Setting the triangles makes one sub-mesh and recomputes the bounds.
@@ -104,7 +102,7 @@ namespace UnityEngine {
 		public void Clear() {
 			verts = new Vector3[0];
 			norms = new Vector3[0];
-			uvs = uvs2 = new Vector2[0];
+			uvs = new Vector2[0];
 			cols = new Color[0];
 			tans = new Vector4[0];
 			poses = new Matrix4x4[0];
@@ -113,8 +111,6 @@ namespace UnityEngine {
 			allTriangles = null;
 			vertexBounds = bounds = new Bounds(Vector3.zero, Vector3.zero);
 		}
-
-		public void MarkDynamic() {}
 
 		// Vertices go through each instance's matrix, normals and tangents through its rotation part;
 		// meshes that are null are skipped. One sub-mesh in all, or one per instance.
@@ -125,7 +121,6 @@ namespace UnityEngine {
 			var n = new List<Vector3>();
 			var tan = new List<Vector4>();
 			var u = new List<Vector2>();
-			var u2 = new List<Vector2>();
 			var col = new List<Color>();
 			var subs = new List<int[]>();
 			var merged = new List<int>();
@@ -145,7 +140,6 @@ namespace UnityEngine {
 					Vector3 tr = rotate(new Vector3(t.x, t.y, t.z));
 					tan.Add(new Vector4(tr.x, tr.y, tr.z, t.w));
 					u.Add(i < m.uvs.Length ? m.uvs[i] : Vector2.zero);
-					u2.Add(i < m.uvs2.Length ? m.uvs2[i] : Vector2.zero);
 					col.Add(i < m.cols.Length ? m.cols[i] : Color.white);
 				}
 				int[] src = c.subMeshIndex < m.subMeshes.Count ? m.subMeshes[Math.Max(c.subMeshIndex, 0)] : new int[0];
@@ -160,7 +154,6 @@ namespace UnityEngine {
 			if (parts.Exists(c => c.mesh.norms.Length > 0)) norms = n.ToArray();
 			if (parts.Exists(c => c.mesh.tans.Length > 0)) tans = tan.ToArray();
 			if (parts.Exists(c => c.mesh.uvs.Length > 0)) uvs = u.ToArray();
-			if (parts.Exists(c => c.mesh.uvs2.Length > 0)) uvs2 = u2.ToArray();
 			if (parts.Exists(c => c.mesh.cols.Length > 0)) cols = col.ToArray();
 			subMeshes = mergeSubMeshes ? new List<int[]> { merged.ToArray() } : subs;
 			if (subMeshes.Count == 0) subMeshes.Add(new int[0]);

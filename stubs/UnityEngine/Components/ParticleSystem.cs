@@ -7,7 +7,6 @@ namespace UnityEngine {
 		public Color startColor = Color.white;
 		public float startRotation;
 		public float startSize = 1f;
-		public float startSpeed = 5f;
 		public float startLifetime = 5f;
 		public float emissionRate = 10f;
 		public float duration = 5f;
@@ -18,7 +17,6 @@ namespace UnityEngine {
 		bool started;
 
 		public bool isPlaying { get; private set; }
-		public int particleCount { get { return lifeLeft.Count; } }
 
 		public void Emit(int count) { for (int i = 0; i < count; i++) lifeLeft.Add(startLifetime); }
 

@@ -15,7 +15,6 @@ namespace UnityEngine {
 		// Every collider ever made; destroyed ones are dropped as queries meet them.
 		static readonly List<Collider> all = new List<Collider>();
 		public bool enabled = true;
-		public bool isTrigger;
 
 		public Collider() { all.Add(this); }
 

@@ -106,7 +106,6 @@ namespace UnityEngine {
 
 	public class GUIStyle {
 		public TextAnchor alignment { get; set; }
-		public int fontSize { get; set; }
 		public GUIStyleState normal { get; set; } = new GUIStyleState();
 	}
 

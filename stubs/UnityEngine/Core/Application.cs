@@ -6,13 +6,9 @@ namespace UnityEngine {
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
 		public static int targetFrameRate { get; set; }
-		public static string loadedLevelName { get { return EngineHost.ActiveScene; } }
 
 		static Application() { Reset(); }
 		internal static void Reset() { targetFrameRate = -1; }
-
-		// Immediate: the old scene's objects are destroyed and the scene is built.
-		public static void LoadLevel(string name) { EngineHost.LoadScene(name); }
 
 		// Progress climbs to 0.9 over a few frames and waits there for allowSceneActivation; the frame
 		// after that, the scene is switched and the operation is done.

@@ -48,6 +48,5 @@ namespace UnityEngine {
 
 		internal virtual void EnabledChanged() {}
 
-		public bool isActiveAndEnabled { get { return _enabled && (object)go != null && go.activeInHierarchy; } }
 	}
 }

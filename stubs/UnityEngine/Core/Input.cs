@@ -13,17 +13,13 @@ namespace UnityEngine {
 
 		static bool Button(bool[] set, int b) { return b >= 0 && b < set.Length && set[b]; }
 		public static bool GetMouseButton(int button) { return Button(buttons, button); }
-		// Down/Up: during the first frame the state differs from the previous frame's.
-		public static bool GetMouseButtonDown(int button) { return Button(buttons, button) && !Button(lastButtons, button); }
 		public static bool GetMouseButtonUp(int button) { return !Button(buttons, button) && Button(lastButtons, button); }
 
 		public static bool GetKey(KeyCode key) { return keys.Contains(key); }
-		public static bool GetKeyDown(KeyCode key) { return keys.Contains(key) && !lastKeys.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return !keys.Contains(key) && lastKeys.Contains(key); }
 
 		// A desktop has no touches.
 		public static Touch[] touches { get { return noTouches; } }
-		public static int touchCount { get { return 0; } }
 
 		internal static void SetMousePosition(Vector3 position) { mouse = position; }
 		internal static void SetMouseButton(int button, bool down) { if (button >= 0 && button < buttons.Length) buttons[button] = down; }

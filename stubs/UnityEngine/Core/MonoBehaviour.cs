@@ -61,10 +61,6 @@ namespace UnityEngine {
 			return c;
 		}
 
-		public void StopCoroutine(Coroutine routine) {
-			if (routine != null && routine.owner == this) routine.Stop();
-		}
-
 		public void StopAllCoroutines() {
 			if (coroutines == null) return;
 			foreach (Coroutine c in coroutines) c.Stop();

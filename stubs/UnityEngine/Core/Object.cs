@@ -14,8 +14,6 @@ namespace UnityEngine {
 
 		public HideFlags hideFlags { get; set; }
 
-		public int GetInstanceID() { return instanceId; }
-
 		// As in the engine: a destroyed object equals null; live objects compare by reference.
 		static bool Same(Object a, Object b) {
 			bool aNull = (object)a == null, bNull = (object)b == null;

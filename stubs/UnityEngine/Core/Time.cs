@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine {
 	public static class Time {
-		static double now, realtime;
+		static double now;
 		static float frameDelta;
 		internal static bool inFixedStep;
 
@@ -13,7 +13,6 @@ namespace UnityEngine {
 		public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : frameDelta; } }
 		public static float fixedDeltaTime { get; set; }
 		public static int frameCount { get; private set; }
-		public static float realtimeSinceStartup { get { return (float)realtime; } }
 
 		static float scale = 1f;
 		public static float timeScale { get { return scale; } set { scale = Math.Max(0f, value); } }
@@ -21,14 +20,13 @@ namespace UnityEngine {
 		static Time() { Reset(); }
 
 		internal static void Advance(float dt) {
-			realtime += dt;
 			frameDelta = dt * scale;
 			now += frameDelta;
 			frameCount++;
 		}
 
 		internal static void Reset() {
-			now = realtime = 0;
+			now = 0;
 			frameDelta = 0f;
 			frameCount = 0;
 			scale = 1f;

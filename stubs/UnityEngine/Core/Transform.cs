@@ -44,7 +44,6 @@ namespace UnityEngine {
 				return (object)parentInternal == null ? m : parentInternal.localToWorldMatrix * m;
 			}
 		}
-		public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
 
 		public Vector3 TransformPoint(Vector3 p) {
 			Vector3 v = lpos + lrot * Vector3.Scale(lscale, p);
@@ -85,7 +84,6 @@ namespace UnityEngine {
 		}
 
 		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
 
 		// A child by name, or a path of names separated by '/'.
 		public Transform Find(string name) {

@@ -33,20 +33,6 @@ namespace UnityEngine {
 		public int length { get { return m_Keys.Count; } }
 		public Keyframe this[int index] { get { return m_Keys[index]; } }
 
-		/// <summary>Adds a key with smooth tangents (the slope between its neighbours); -1 when a key
-		/// already sits at that time.</summary>
-		public int AddKey(float time, float value) {
-			int i = 0;
-			while (i < m_Keys.Count && m_Keys[i].time < time) i++;
-			if (i < m_Keys.Count && m_Keys[i].time == time) return -1;
-			Keyframe prev = i > 0 ? m_Keys[i - 1] : new Keyframe(time, value);
-			Keyframe next = i < m_Keys.Count ? m_Keys[i] : new Keyframe(time, value);
-			float dt = next.time - prev.time;
-			float slope = dt > 0f ? (next.value - prev.value) / dt : 0f;
-			m_Keys.Insert(i, new Keyframe(time, value, slope, slope));
-			return i;
-		}
-
 		/// <summary>The curve's value at time; no keys gives 0, and times outside the keys give the end values.</summary>
 		public float Evaluate(float time) {
 			int n = m_Keys.Count;

@@ -62,8 +62,6 @@ namespace UnityEngine {
 		public static int RoundToInt(float f) { return (int)Math.Round(f); }
 		public static float Floor(float f) { return (float)Math.Floor(f); }
 		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
-		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
-		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
 
 		public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
 		public static int Clamp(int v, int min, int max) { return v < min ? min : v > max ? max : v; }
@@ -71,7 +69,6 @@ namespace UnityEngine {
 
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 		public static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }
-		public static float InverseLerp(float a, float b, float v) { return a != b ? Clamp01((v - a) / (b - a)) : 0f; }
 
 		/// <summary>Lerp between angles in degrees, the shorter way round.</summary>
 		public static float LerpAngle(float a, float b, float t) { return a + DeltaAngle(a, b) * Clamp01(t); }
@@ -95,10 +92,6 @@ namespace UnityEngine {
 			return from + (to - from) * t;
 		}
 
-		public static bool Approximately(float a, float b) {
-			return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8f);
-		}
-
 		/// <summary>t wrapped into [0, length].</summary>
 		public static float Repeat(float t, float length) { return Clamp(t - (float)Math.Floor(t / length) * length, 0f, length); }
 
@@ -112,29 +105,6 @@ namespace UnityEngine {
 		public static float DeltaAngle(float current, float target) {
 			float d = Repeat(target - current, 360f);
 			return d > 180f ? d - 360f : d;
-		}
-
-		/// <summary>Smooth 2-D gradient noise in [0, 1] (0.5 on whole-number coordinates).</summary>
-		public static float PerlinNoise(float x, float y) {
-			int x0 = (int)Math.Floor(x), y0 = (int)Math.Floor(y);
-			float fx = x - x0, fy = y - y0;
-			float u = Fade(fx), v = Fade(fy);
-			float n0 = Lerp(Grad(x0, y0, fx, fy), Grad(x0 + 1, y0, fx - 1f, fy), u);
-			float n1 = Lerp(Grad(x0, y0 + 1, fx, fy - 1f), Grad(x0 + 1, y0 + 1, fx - 1f, fy - 1f), u);
-			// Unit gradients keep the noise within ±√½.
-			return Clamp01(0.5f + LerpUnclamped(n0, n1, v) * 0.70710678f);
-		}
-
-		static float Fade(float t) { return t * t * t * (t * (t * 6f - 15f) + 10f); }
-
-		static float Grad(int ix, int iy, float dx, float dy) {
-			unchecked {
-				uint h = (uint)ix * 374761393u + (uint)iy * 668265263u;
-				h = (h ^ (h >> 13)) * 1274126177u;
-				h ^= h >> 16;
-				double a = (h & 0xFFFF) / 65536.0 * 2.0 * Math.PI;
-				return (float)(Math.Cos(a) * dx + Math.Sin(a) * dy);
-			}
 		}
 	}
 }

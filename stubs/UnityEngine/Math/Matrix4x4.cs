@@ -34,10 +34,6 @@ namespace UnityEngine {
 			get { return new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f }; }
 		}
 
-		public Vector4 GetColumn(int i) { return new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]); }
-		public Vector4 GetRow(int i) { return new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]); }
-		public void SetColumn(int i, Vector4 c) { this[0, i] = c.x; this[1, i] = c.y; this[2, i] = c.z; this[3, i] = c.w; }
-
 		public static Matrix4x4 Translate(Vector3 v) {
 			Matrix4x4 m = identity;
 			m.m03 = v.x; m.m13 = v.y; m.m23 = v.z;
@@ -63,36 +59,6 @@ namespace UnityEngine {
 			m.m20 = (xz - wy) * s.x; m.m21 = (yz + wx) * s.y; m.m22 = (1f - xx - yy) * s.z; m.m23 = pos.z;
 			m.m30 = 0f; m.m31 = 0f; m.m32 = 0f; m.m33 = 1f;
 			return m;
-		}
-
-		/// <summary>OpenGL-style projection: the camera looks down -Z, clip z in [-1, 1].</summary>
-		public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar) {
-			float f = 1f / (float)Math.Tan(fov * Mathf.Deg2Rad * 0.5f);
-			return new Matrix4x4 {
-				m00 = f / aspect, m11 = f,
-				m22 = (zFar + zNear) / (zNear - zFar), m23 = 2f * zFar * zNear / (zNear - zFar),
-				m32 = -1f
-			};
-		}
-
-		public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar) {
-			return new Matrix4x4 {
-				m00 = 2f / (right - left), m03 = -(right + left) / (right - left),
-				m11 = 2f / (top - bottom), m13 = -(top + bottom) / (top - bottom),
-				m22 = -2f / (zFar - zNear), m23 = -(zFar + zNear) / (zFar - zNear),
-				m33 = 1f
-			};
-		}
-
-		public Matrix4x4 transpose {
-			get {
-				Matrix4x4 r;
-				r.m00 = m00; r.m01 = m10; r.m02 = m20; r.m03 = m30;
-				r.m10 = m01; r.m11 = m11; r.m12 = m21; r.m13 = m31;
-				r.m20 = m02; r.m21 = m12; r.m22 = m22; r.m23 = m32;
-				r.m30 = m03; r.m31 = m13; r.m32 = m23; r.m33 = m33;
-				return r;
-			}
 		}
 
 		/// <summary>General inverse (cofactors); the zero matrix when not invertible.</summary>
@@ -141,13 +107,6 @@ namespace UnityEngine {
 				m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
 		}
 
-		/// <summary>Transforms a point with the full matrix, dividing by the resulting w.</summary>
-		public Vector3 MultiplyPoint(Vector3 p) {
-			Vector4 r = this * new Vector4(p.x, p.y, p.z, 1f);
-			float w = r.w == 0f ? 1f : 1f / r.w;
-			return new Vector3(r.x * w, r.y * w, r.z * w);
-		}
-
 		/// <summary>Transforms a point by an affine matrix (the bottom row is ignored).</summary>
 		public Vector3 MultiplyPoint3x4(Vector3 p) {
 			return new Vector3(
@@ -156,11 +115,5 @@ namespace UnityEngine {
 				m20 * p.x + m21 * p.y + m22 * p.z + m23);
 		}
 
-		public Vector3 MultiplyVector(Vector3 v) {
-			return new Vector3(
-				m00 * v.x + m01 * v.y + m02 * v.z,
-				m10 * v.x + m11 * v.y + m12 * v.z,
-				m20 * v.x + m21 * v.y + m22 * v.z);
-		}
 	}
 }

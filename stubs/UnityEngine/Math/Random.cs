@@ -23,30 +23,11 @@ namespace UnityEngine {
 		/// <summary>An integer in [min, max); min when max &lt;= min.</summary>
 		public static int Range(int min, int max) { return max <= min ? min : s_Rng.Next(min, max); }
 
-		public static Vector2 insideUnitCircle {
-			get {
-				while (true) {
-					Vector2 p = new Vector2(Range(-1f, 1f), Range(-1f, 1f));
-					if (p.sqrMagnitude <= 1f) return p;
-				}
-			}
-		}
-
 		public static Vector3 insideUnitSphere {
 			get {
 				while (true) {
 					Vector3 p = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
 					if (p.sqrMagnitude <= 1f) return p;
-				}
-			}
-		}
-
-		public static Vector3 onUnitSphere {
-			get {
-				while (true) {
-					Vector3 p = insideUnitSphere;
-					float m = p.sqrMagnitude;
-					if (m > 1e-4f) return p / (float)Math.Sqrt(m);
 				}
 			}
 		}

@@ -86,8 +86,6 @@ namespace UnityEngine {
 			return n < 1e-15f ? zero : onNormal * (Dot(v, onNormal) / n);
 		}
 
-		public static Vector3 ProjectOnPlane(Vector3 v, Vector3 planeNormal) { return v - Project(v, planeNormal); }
-
 		/// <summary>Turns current towards target by at most maxRadiansDelta (direction) and maxMagnitudeDelta (length).</summary>
 		public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta) {
 			float la = current.magnitude, lb = target.magnitude;
