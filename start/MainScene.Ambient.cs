@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -37,7 +36,7 @@ public static partial class MainScene {
 		};
 		lights.gameObject.AddComponent<FrameRate>();
 
-		// The moon circles its holder once a day, as far as Moon.UpdateHolder(view position) is called.
+		// The moon circles its holder, which follows the camera, once a day.
 		var holder = new GameObject("MoonHolder").transform;
 		var moon = new GameObject("Moon");
 		moon.transform.SetParent(holder, false);
@@ -74,15 +73,14 @@ public static partial class MainScene {
 	}
 
 	/// <summary>
-	/// A device filter asset with its checks, evaluated on the stand-in's SystemInfo and Screen as when the
-	/// engine loads the asset: its fields first, then OnEnable.
+	/// A device filter asset with its checks; it evaluates them on the stand-in's SystemInfo and Screen in
+	/// its OnEnable, which runs once the scene is built, as when the engine loads the asset.
 	/// </summary>
 	internal static DeviceLockFilter Filter(string name, params DeviceLockAndroid[] checks) {
 		var filter = ScriptableObject.CreateInstance<DeviceLockFilter>();
 		filter.name = name;
 		filter.LockObjects = checks;
 		filter.LockObjectsOptional = new DeviceLockAndroid[0];
-		typeof(DeviceLockFilter).GetMethod("OnEnable", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(filter, null);
 		return filter;
 	}
 
