@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -14,8 +15,12 @@ public class CameraController : SingleBehaviour<CameraController>
 	/// <summary>Seconds that BlockInput keeps touches away.</summary>
 	public float InputBlockTime = 1f;
 
+	/// <summary>Seconds of the zoom camera's way out, as StartZoomOutCutscene runs it.</summary>
+	const float ZOOM_OUT_CUTSCENE_TIME = 1f;
+
 	IMainCameraController mainCamera;
 	bool zoomPending;
+	bool zoomingOut;
 	Vector3 zoomTarget;
 	float blockTimer;
 
@@ -36,7 +41,8 @@ public class CameraController : SingleBehaviour<CameraController>
 	}
 
 	/// <summary>
-	/// Enables the camera of the given controller and disables the other one.
+	/// Enables the camera of the given controller and disables the other one; the sounds are heard
+	/// from it.
 	/// </summary>
 	public void SetMainCamera(IMainCameraController controller)
 	{
@@ -44,12 +50,14 @@ public class CameraController : SingleBehaviour<CameraController>
 		other.DisableCamera();
 		controller.EnableCamera();
 		mainCamera = controller;
+		SingleBehaviour<SimplyAudio>.Instance.SetListener(controller.GetTrans());
 	}
 
 	/// <summary>
 	/// Switches to the zoom view looking at the target (a map point). The switch is made in
 	/// LateUpdate, after this frame's tiles have been drawn from the overview camera: the zoom camera
 	/// then updates its culling planes at the start of the next frame, before the tiles cull with it.
+	/// The zoom camera then comes in from far out (its zoom-in cutscene).
 	/// </summary>
 	public void SwitchToZoomView(Vector3 target)
 	{
@@ -58,11 +66,25 @@ public class CameraController : SingleBehaviour<CameraController>
 	}
 
 	/// <summary>
-	/// Back to the overview: the overview camera flies from where the zoom camera is back over the map.
+	/// Back to the overview: the zoom camera plays its way out (its zoom-out cutscene), then the view
+	/// switches and the overview camera flies from where the zoom camera is back over the map. The
+	/// switch is made in a coroutine, after the touches of the frame have been handed out.
 	/// </summary>
 	public void SwtichToOverView()
 	{
 		zoomPending = false;
+		if (!zoomingOut)
+		{
+			zoomingOut = true;
+			StartCoroutine(ZoomOut());
+		}
+	}
+
+	IEnumerator ZoomOut()
+	{
+		zoomviewCamera.StartZoomOutCutscene();
+		yield return new WaitForSeconds(ZOOM_OUT_CUTSCENE_TIME);
+		zoomingOut = false;
 		NatureController.Instance.SetViewMode(NatureViewMode.OverView);
 		overviewCamera.ZoomOutFrom(zoomviewCamera.GetCamera());
 	}
@@ -96,6 +118,7 @@ public class CameraController : SingleBehaviour<CameraController>
 			zoomPending = false;
 			zoomviewCamera.ResetAt(zoomTarget);
 			NatureController.Instance.SetViewMode(NatureViewMode.ZoomView);
+			zoomviewCamera.StartZoomInCutscene();
 		}
 	}
 }

@@ -35,6 +35,12 @@ public static partial class MainScene {
 		zoom.Angle = 0.6f;
 		zoom.ScrollFactor = 0.05f;
 		zoom.MinCamGroundDist = 2;
+		// The cutscenes: in from 30 units out with a narrow view, and back out there on the way to the overview.
+		var ease = AnimationCurve.EaseInOut(0, 0, 1, 1);
+		zoom.CutsceneInDist = zoom.CutsceneDist = 30;
+		zoom.CutsceneInAngle = zoom.CutsceneAngle = overviewController.Angle;
+		zoom.CutsceneFov = 30;
+		zoom.CutsceneInCurve = zoom.CutsceneDistCurve = zoom.CutsceneAimCurve = zoom.CutsceneFovCurve = ease;
 
 		Cameras.overviewCamera = overviewController;
 		Cameras.zoomviewCamera = zoom;

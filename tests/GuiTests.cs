@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -99,19 +101,36 @@ public class GuiTests {
 	[Fact]
 	public void MagnifierDraggedOntoTheMapZoomsThereAndBackReturns() {
 		LoadMain(25, 1f);
-		DragMagnifier(1);
-		Run("wait 1.5");
-		Assert.Equal(NatureViewMode.ZoomView, NatureController.Instance.ViewMode);
-		Vector3 look = MainScene.LookPoint(CameraController.Instance.MainCamera);
-		Assert.True(Vector2.Distance(new Vector2(look.x, look.z), new Vector2(50, 50)) < 5, "looking at " + look);
-		string screen = Run("show");
-		Assert.Contains("BackButton", screen);
-		Assert.Contains("CameraButton", screen);
-		Assert.DoesNotContain("RaiseButton", screen);
+		TextWriter stderr = Console.Error;
+		var log = new StringWriter();
+		Console.SetError(log);
+		try {
+			DragMagnifier(1);
+			// The zoom camera comes in from far out and takes no drag meanwhile.
+			Assert.Equal(NatureViewMode.ZoomView, NatureController.Instance.ViewMode);
+			Transform zoom = CameraController.Instance.MainCamera.transform;
+			var point = new Vector3(50, Mathf.Max(NatureLib.GetDepth(50, 50), MainScene.WaterLevel), 50);
+			Assert.True(Vector3.Distance(zoom.position, point) > 25, "at " + zoom.position);
+			Run("drag 300 400 700 400 0.3", "wait 1");
+			Vector3 look = MainScene.LookPoint(CameraController.Instance.MainCamera);
+			Assert.True(Vector2.Distance(new Vector2(look.x, look.z), new Vector2(50, 50)) < 5, "looking at " + look);
+			Assert.InRange(Vector3.Distance(zoom.position, point), 5, 15);
+			string screen = Run("show");
+			Assert.Contains("BackButton", screen);
+			Assert.Contains("CameraButton", screen);
+			Assert.DoesNotContain("RaiseButton", screen);
 
-		Run("tap BackButton", "wait 1");
-		Assert.Equal(NatureViewMode.OverView, NatureController.Instance.ViewMode);
-		Assert.Contains("RaiseButton", Run("show"));
+			// Back: the way out first, then the overview.
+			Run("tap BackButton", "wait 0.5");
+			Assert.Equal(NatureViewMode.ZoomView, NatureController.Instance.ViewMode);
+			Assert.True(Vector3.Distance(zoom.position, point) > 20, "on the way out at " + zoom.position);
+			Run("wait 0.6");
+			Assert.Equal(NatureViewMode.OverView, NatureController.Instance.ViewMode);
+			Assert.Contains("RaiseButton", Run("show"));
+		} finally {
+			Console.SetError(stderr);
+		}
+		Assert.DoesNotContain("Exception", log.ToString());
 	}
 
 	[Fact]

@@ -74,14 +74,21 @@ public class WorldTests {
 		Assert.True(zoom.gameObject.activeInHierarchy);
 		Assert.False(overview.gameObject.activeInHierarchy);
 		target.y = Mathf.Max(target.y, nc.WaterLevel);
+		Assert.True(Vector3.Distance(zoom.transform.position, target) > 25, "the zoom camera comes in from far out");
+		EngineHost.Run(1);
 		Assert.InRange(OffSight(zoom, target), 0, 0.5f);
 		Assert.InRange(Vector3.Distance(zoom.transform.position, target), 5, 15);
 		Assert.Matches(@"zoom camera: at \(.*\) looking at map", Run("show"));
 
-		Vector3 from = zoom.transform.position;
+		// Back: the zoom camera first plays its way out for a second, then the overview flies from there.
 		cams.SwtichToOverView();
-
-		Assert.Equal(NatureViewMode.OverView, nc.ViewMode);
+		float start = Time.time;
+		while(nc.ViewMode == NatureViewMode.ZoomView) {
+			EngineHost.Step();
+		}
+		Assert.InRange(Time.time - start, 1, 1.1f);
+		Vector3 from = zoom.transform.position;
+		Assert.True(Vector3.Distance(from, target) > 25, "the way out ends far out");
 		Assert.Same(overview.GetCamera(), cams.MainCamera);
 		Assert.False(zoom.gameObject.activeInHierarchy);
 		Assert.True(overview.Zooming);
@@ -110,7 +117,7 @@ public class WorldTests {
 		Vector3 target = Enumerable.Range(0, 400).Select(i => MapPoint(20 + i % 20 * 3, 20 + i / 20 * 3))
 			.First(p => p.y > NatureController.Instance.WaterLevel + 1);
 		cams.SwitchToZoomView(target);
-		EngineHost.Step();
+		EngineHost.Run(1);
 		Transform zoom = cams.zoomviewCamera.transform;
 		Vector3 seen = NatureLib.GetPointByRay(new Ray(zoom.position, zoom.forward), 0.001f, 10);
 		var brush = trees.treeBrushes[0];
@@ -120,6 +127,7 @@ public class WorldTests {
 		Assert.Equal(1, tree.Fade);
 
 		cams.SwtichToOverView();
+		EngineHost.Run(1);
 		float least = 1;
 		while(cams.overviewCamera.Zooming) {
 			EngineHost.Step();
