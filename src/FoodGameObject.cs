@@ -5,7 +5,7 @@ using UnityEngine;
 /// One piece of food. It either grows beside a plant (InitGrow) or is dragged out of a food box by
 /// the finger (InitDrag); tapped when grown, or let go while dragged, it drops to the ground, where
 /// animals find it through its Food collision, chew it (AnimateChew) and finish it (FinishEating).
-/// KillMe makes it shrink away.
+/// KillMe makes it shrink away; brought back over its box (Release), it shrinks away into the box.
 /// </summary>
 public class FoodGameObject : MonoBehaviour
 {
@@ -47,6 +47,7 @@ public class FoodGameObject : MonoBehaviour
 	private float shakeTimer;
 	private Vector3 shakeCenter;
 	private FoodCollsionObject collision;
+	private bool backToBox;
 	private NatureController nc;
 
 	public bool Feedable
@@ -130,13 +131,14 @@ public class FoodGameObject : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Let go over the food bar: the food drops where it hangs.
+	/// Brought back over its box: the food is absorbed and, once gone, the box has it back.
 	/// </summary>
 	public void Release()
 	{
 		if (state == FoodState.Draging)
 		{
-			Drop();
+			backToBox = true;
+			KillMe();
 		}
 	}
 
@@ -260,6 +262,10 @@ public class FoodGameObject : MonoBehaviour
 			trans.localScale = fullScale * Mathf.Clamp01(dieTimer / DIE_TIME);
 			if (dieTimer <= 0)
 			{
+				if (backToBox)
+				{
+					SingleBehaviour<FoodInventoryController>.Instance.Add(FoodCategory);
+				}
 				RemoveMe();
 			}
 			break;

@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The player's food boxes: a stock per FoodCategory that feeding takes from.
+/// The player's food boxes: a stock per FoodCategory that feeding takes from and food brought back
+/// returns to.
 /// </summary>
 public class FoodInventoryController : SingleBehaviour<FoodInventoryController>
 {
@@ -38,5 +39,13 @@ public class FoodInventoryController : SingleBehaviour<FoodInventoryController>
 		}
 		stock[(int)category]--;
 		return true;
+	}
+
+	/// <summary>
+	/// Puts one item back, as when food is brought back into its box.
+	/// </summary>
+	public void Add(FoodCategory category)
+	{
+		stock[(int)category]++;
 	}
 }

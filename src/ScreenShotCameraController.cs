@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Takes the photos of the zoom view. Its camera (disabled: it renders only when asked) stands where
 /// the zoom camera is and looks at the target, or along the zoom camera when there is none, and renders
-/// one frame of the screen's size into Photo.
+/// one frame of the screen's size, which is read into Photo.
 /// </summary>
 public class ScreenShotCameraController : SingleBehaviour<ScreenShotCameraController>
 {
@@ -35,7 +35,12 @@ public class ScreenShotCameraController : SingleBehaviour<ScreenShotCameraContro
 		cam.Render();
 		cam.targetTexture = null;
 
+		RenderTexture.active = shot;
 		Photo = new Texture2D(width, height);
 		Photo.name = "Photo";
+		Photo.ReadPixels(new Rect(0, 0, width, height), 0, 0);
+		Photo.Apply();
+		RenderTexture.active = null;
+		shot.Release();
 	}
 }

@@ -123,6 +123,7 @@ public static partial class MainScene {
 			typeof(EatIntenceEffect), typeof(WaterRingEffect), typeof(FoodBoxDust));
 
 		BuildFoodBar();
+		BuildAnimalIcons();
 	}
 
 	static GameObject Prefab(GameObject go, Action<GameObject> build) {
@@ -395,6 +396,19 @@ public static partial class MainScene {
 		Gui.foodBar = Food;
 	}
 
+	/// <summary>The height of the animal icons in the GUI, when at rest.</summary>
+	const float IconY = 8.5f;
+
+	/// <summary>A row of icons at the top right of the GUI, one per animal kind; each lifts when one of its kind arrives.</summary>
+	static void BuildAnimalIcons() {
+		var material = new Material(Shader.Find("Nature/Gui"));
+		var kinds = Enum.GetValues(typeof(AnimalCategory)).Cast<AnimalCategory>().ToArray();
+		for(int i = 0; i < kinds.Length; i++) {
+			var icon = GuiObject(kinds[i] + "Icon", Gui.transform, new Vector3(6 - (kinds.Length - 1 - i) * 0.8f, IconY, 0), Vector3.one * 0.6f, material);
+			icon.AddComponent<AnimalIcon>().Animal = kinds[i];
+		}
+	}
+
 	/// <summary>A food box: the button (dragged out of) with its box, which holds one item a unit of stock.</summary>
 	static FoodButton FoodButton(Transform bar, FoodCategory kind, int i, Material material) {
 		var go = new GameObject(kind + "Button");
@@ -436,6 +450,8 @@ public static partial class MainScene {
 		if(stock != null) {
 			w.WriteLine("food stock: {0}", string.Join(", ", Enum.GetValues(typeof(FoodCategory)).Cast<FoodCategory>().Select(k => k + " " + stock.Count(k))));
 		}
+		var lifted = EngineHost.AllObjects.Select(o => o.GetComponent<AnimalIcon>()).Where(i => i != null && i.transform.localPosition.y > IconY + 0.001f);
+		w.WriteLine("animal icons lifted: {0}", Counted(lifted.Select(i => i.Animal.ToString()).ToList()));
 	}
 
 	static string AnimalState(AnimalGameObject a) {

@@ -33,6 +33,15 @@ public class AnimalTests {
 		Assert.NotNull(hare);
 		Assert.Contains("Hare", Run("show").Split('\n').Single(l => l.StartsWith("animals:")));
 		Assert.True(hare.AnimalInstance.BioSphere.HitTest(Vec3.XZ(hare.transform.position)) || hare.animalBehaviour.state == AnimalBehaviour.AnimationState.MOVE);
+
+		// Planting on brings more; an arrival lifts the icon of its kind for a moment.
+		bool arrived = false;
+		AnimalController.Instance.OnAnimalSpawned += kind => arrived |= kind == AnimalCategory.Hare;
+		Run(Line("press map {0} {1}", spot.x, spot.y));
+		for(int f = 0; f < 300 && !arrived; f++) {
+			EngineHost.Step();
+		}
+		Assert.Contains("animal icons lifted: 1 Hare", Run("frames 1", "show", "release"));
 	}
 
 	[Fact]
@@ -95,6 +104,16 @@ public class AnimalTests {
 		var stock = FoodInventoryController.Instance;
 		Vector2 at = Vec3.XZ(hare.transform.position) + new Vector2(1.5f, 0);
 		Vector3 box = GuiController.Instance.GuiCamera.WorldToScreenPoint(MainScene.Food.view.BlueBerryToolButton.transform.position);
+		System.Func<int> berries = () => EngineHost.AllObjects.Count(o => o.GetComponent<FoodGameObject>() != null && o.GetComponent<FoodGameObject>().FoodCategory == FoodCategory.BlueBerry);
+		int growing = berries();
+
+		// Food brought back over its box goes back into it.
+		Run(Line("press {0} {1}", box.x, box.y), Line("move {0} {1}", box.x, box.y + 250), "frames 5");
+		Assert.Equal(4, stock.Count(FoodCategory.BlueBerry));
+		Assert.Equal(growing + 1, berries());
+		Run(Line("move {0} {1}", box.x, box.y), "release", "wait 1");
+		Assert.Equal(5, stock.Count(FoodCategory.BlueBerry));
+		Assert.Equal(growing, berries());
 
 		string screen = Run(Line("drag {0} {1} map {2} {3} 1", box.x, box.y, at.x, at.y), "wait 1", "show");
 

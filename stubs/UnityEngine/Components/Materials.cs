@@ -106,10 +106,15 @@ namespace UnityEngine {
 	// Blank: no pixels are kept.
 	public class Texture2D : Texture {
 		public Texture2D(int width, int height) : base(width, height) {}
+		// Reads from RenderTexture.active, which is blank as every render is.
+		public void ReadPixels(Rect source, int destX, int destY) {}
+		public void Apply() {}
 	}
 
 	public class RenderTexture : Texture {
 		public RenderTexture(int width, int height, int depth) : base(width, height) { this.depth = depth; }
 		public int depth { get; set; }
+		public static RenderTexture active { get; set; }
+		public void Release() {}
 	}
 }
