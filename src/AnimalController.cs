@@ -38,10 +38,10 @@ public class AnimalController : SingleBehaviour<AnimalController>
 	public GameObject TrailPrefab;
 
 	const float TRAIL_DURATION = 0.8f;
+	const int SPAWN_TRIES = 10;
 	/// <summary>
 	/// A new animal gets free ground within this distance of the spot that asked for it.
 	/// </summary>
-	const int SPAWN_TRIES = 10;
 	const float SPAWN_DISTANCE = 4f;
 
 	private List<AnimalObjectInstance> animals = new List<AnimalObjectInstance>();

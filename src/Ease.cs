@@ -5,16 +5,16 @@ using UnityEngine;
 /// </summary>
 public static class Ease {
 
-	const float BackOvershoot = 1.70158f;
+	const float BACK_OVERSHOOT = 1.70158f;
 
 	public static float BackEaseIn(float t, float b, float c, float d) {
 		t /= d;
-		return c * t * t * ((BackOvershoot + 1) * t - BackOvershoot) + b;
+		return c * t * t * ((BACK_OVERSHOOT + 1) * t - BACK_OVERSHOOT) + b;
 	}
 
 	public static float BackEaseOut(float t, float b, float c, float d) {
 		t = t / d - 1;
-		return c * (t * t * ((BackOvershoot + 1) * t + BackOvershoot) + 1) + b;
+		return c * (t * t * ((BACK_OVERSHOOT + 1) * t + BACK_OVERSHOOT) + 1) + b;
 	}
 
 	public static float CircEaseIn(float t, float b, float c, float d) {

@@ -62,12 +62,12 @@ public static class NatureLib
 	public static IntPtr[] CollisionRegister = new IntPtr[0];
 
 	// The ground skirt ends this far below edgeMinY.
-	const float SkirtDrop = 1f;
+	const float SKIRT_DROP = 1f;
 	// The water of a border tile reaches this share of a tile past the map border, so its edge wall
 	// stands just in front of the ground skirt.
-	const float WaterPush = 0.02f;
+	const float WATER_PUSH = 0.02f;
 	// The island falls to edgeMinY within this share of the map size from the border.
-	const float ShoreBand = 0.15f;
+	const float SHORE_BAND = 0.15f;
 
 	static MapConfig config;
 	static bool hasMap;
@@ -113,8 +113,6 @@ public static class NatureLib
 			return false;
 		}
 		config = mapConfig;
-		config.segments = Math.Max(1, config.segments);
-		config.size = config.size > 0 ? config.size : 1;
 		tileSize = config.size / config.segments;
 		cellsPerTile = Math.Max(1, (int)Math.Round(tileSize * Math.Max(1, config.subSegments)));
 		cell = tileSize / cellsPerTile;
@@ -137,7 +135,7 @@ public static class NatureLib
 		}
 		float offX = UnityEngine.Random.Range(0f, 256f), offZ = UnityEngine.Random.Range(0f, 256f);
 		int octaves = Math.Max(1, (int)Math.Round(config.randOctaves));
-		float band = ShoreBand * config.size;
+		float band = SHORE_BAND * config.size;
 
 		for (int j = 0; j < points; j++)
 		{
@@ -283,13 +281,9 @@ public static class NatureLib
 
 	#region Height queries
 
-	/// <summary>Ground height at (x, z), bilinear between grid points; outside the map the nearest border height; 0 without a map.</summary>
+	/// <summary>Ground height at (x, z), bilinear between grid points; outside the map the nearest border height.</summary>
 	public static float _GetDepth(float x, float z)
 	{
-		if (!hasMap)
-		{
-			return 0;
-		}
 		int i, j;
 		float tx, tz;
 		Locate(x, z, out i, out j, out tx, out tz);
@@ -307,14 +301,9 @@ public static class NatureLib
 		return _GetDepth(pos.x, pos.y);
 	}
 
-	/// <summary>Unit normal of the interpolated ground at (x, z); up without a map.</summary>
+	/// <summary>Unit normal of the interpolated ground at (x, z).</summary>
 	public static void _GetNormal(float x, float z, ref Vector3 normal)
 	{
-		if (!hasMap)
-		{
-			normal = Vector3.up;
-			return;
-		}
 		int i, j;
 		float tx, tz;
 		Locate(x, z, out i, out j, out tx, out tz);
@@ -348,14 +337,10 @@ public static class NatureLib
 	/// </summary>
 	public static Vector3 GetPointByRay(Ray ray, float precision, int maxRefinements)
 	{
-		if (!hasMap)
-		{
-			return Vector3.zero;
-		}
 		Vector3 o = ray.origin, dir = ray.direction.normalized;
 		float t0 = 0, t1 = float.MaxValue;
 		if (!Clip(o.x, dir.x, 0, config.size, ref t0, ref t1) || !Clip(o.z, dir.z, 0, config.size, ref t0, ref t1)
-			|| !Clip(o.y, dir.y, Math.Min(gridMinY, config.edgeMinY - SkirtDrop), gridMaxY + 0.001f, ref t0, ref t1))
+			|| !Clip(o.y, dir.y, Math.Min(gridMinY, config.edgeMinY - SKIRT_DROP), gridMaxY + 0.001f, ref t0, ref t1))
 		{
 			return Vector3.zero;
 		}
@@ -421,10 +406,6 @@ public static class NatureLib
 	/// </summary>
 	public static void ToolRaise(Vector2 position, float radius, float strength, float smoothStrength, float resistance)
 	{
-		if (!hasMap || radius <= 0)
-		{
-			return;
-		}
 		int i0 = Math.Max(1, (int)Math.Ceiling((position.x - radius) / cell)), i1 = Math.Min(points - 2, (int)Math.Floor((position.x + radius) / cell));
 		int j0 = Math.Max(1, (int)Math.Ceiling((position.y - radius) / cell)), j1 = Math.Min(points - 2, (int)Math.Floor((position.y + radius) / cell));
 		// The points in the circle, outer ones first (the order the maxDiff passes want).
@@ -549,13 +530,9 @@ public static class NatureLib
 		}
 	}
 
-	/// <summary>Copies the ids of the tiles the last ToolRaise changed to the start of register (grown if too short).</summary>
+	/// <summary>Copies the ids of the tiles the last ToolRaise changed to the start of register.</summary>
 	public static void GetSegmentRegister(ref int[] register)
 	{
-		if (register == null || register.Length < segmentRegister.Count)
-		{
-			register = new int[segmentRegister.Count];
-		}
 		segmentRegister.CopyTo(register);
 	}
 
@@ -563,21 +540,8 @@ public static class NatureLib
 
 	#region Meshes
 
-	static void RequireMap()
-	{
-		if (!hasMap)
-		{
-			throw new InvalidOperationException("NatureLib: no map; call CreateMap first.");
-		}
-	}
-
 	static void TileOrigin(int segmentId, out int i0, out int j0)
 	{
-		RequireMap();
-		if (segmentId < 0 || segmentId >= config.segments * config.segments)
-		{
-			throw new ArgumentOutOfRangeException("segmentId");
-		}
 		i0 = segmentId % config.segments * cellsPerTile;
 		j0 = segmentId / config.segments * cellsPerTile;
 	}
@@ -715,7 +679,7 @@ public static class NatureLib
 
 	/// <summary>
 	/// The border skirt of the tile on side (see EdgeLine): from the ground along that edge down to
-	/// SkirtDrop below edgeMinY; uv = (position along the edge, height above the skirt's bottom) *
+	/// SKIRT_DROP below edgeMinY; uv = (position along the edge, height above the skirt's bottom) *
 	/// edgeTextureScale.
 	/// </summary>
 	public static Mesh InitSegmentEdgeMesh(int segmentId, out Vector3[] vertices, out Vector2[] uv, int side)
@@ -742,7 +706,7 @@ public static class NatureLib
 		int m = gi.Length;
 		if (vertices == null || vertices.Length != 2 * m) vertices = new Vector3[2 * m];
 		if (uv == null || uv.Length != 2 * m) uv = new Vector2[2 * m];
-		float bottom = config.edgeMinY - SkirtDrop, s = config.edgeTextureScale;
+		float bottom = config.edgeMinY - SKIRT_DROP, s = config.edgeTextureScale;
 		for (int k = 0; k < m; k++)
 		{
 			float x = gi[k] * cell, z = gj[k] * cell, along = side == 0 || side == 2 ? x : z;
@@ -758,13 +722,13 @@ public static class NatureLib
 	/// <summary>
 	/// The tile's water: waterLayers (at least 1) horizontal quads, the top one at waterLevel, each
 	/// next one waterDepth / waterLayers lower; uv = world xz / size. edgeX / edgeZ = -1 or 1 push the
-	/// quads' -x / +x (-z / +z) side WaterPush tiles past the map border, 0 leaves them on the tile.
+	/// quads' -x / +x (-z / +z) side WATER_PUSH tiles past the map border, 0 leaves them on the tile.
 	/// </summary>
 	public static Mesh InitSegmentWaterMesh(int segmentId, int edgeX, int edgeZ)
 	{
 		int i0, j0;
 		TileOrigin(segmentId, out i0, out j0);
-		float push = WaterPush * tileSize;
+		float push = WATER_PUSH * tileSize;
 		float x0 = i0 * cell - (edgeX < 0 ? push : 0), x1 = (i0 + cellsPerTile) * cell + (edgeX > 0 ? push : 0);
 		float z0 = j0 * cell - (edgeZ < 0 ? push : 0), z1 = (j0 + cellsPerTile) * cell + (edgeZ > 0 ? push : 0);
 		int layers = Math.Max(1, config.waterLayers);
@@ -792,7 +756,7 @@ public static class NatureLib
 	}
 
 	/// <summary>
-	/// The water's wall on side (see EdgeLine), WaterPush tiles outside that edge: from waterLevel down
+	/// The water's wall on side (see EdgeLine), WATER_PUSH tiles outside that edge: from waterLevel down
 	/// to the ground along the edge (no wall where the ground is above the water); uv = (position
 	/// along the edge * edgeTextureScale, 0 on top, 1 below).
 	/// </summary>
@@ -826,7 +790,7 @@ public static class NatureLib
 		EdgeLine(segmentId, side, out gi, out gj, out outward);
 		int m = gi.Length;
 		if (vertices == null || vertices.Length != 2 * m) vertices = new Vector3[2 * m];
-		Vector3 push = outward * (WaterPush * tileSize);
+		Vector3 push = outward * (WATER_PUSH * tileSize);
 		float top = config.waterLevel;
 		for (int k = 0; k < m; k++)
 		{
@@ -854,7 +818,6 @@ public static class NatureLib
 	/// </summary>
 	public static int PlaceCollision(Vector2 position, float radius, out IntPtr collisionRefPtr, ref CollisionConfig collisionConfig)
 	{
-		RequireMap();
 		var c = new Circle { Id = ++lastHandle, Mask = collisionConfig.mask, Position = position, Radius = radius, Bucket = TileOf(position) };
 		circles.Add(c.Id, c);
 		buckets[c.Bucket].Add(c);
@@ -867,7 +830,7 @@ public static class NatureLib
 	public static void MoveCollision(Vector2 position, float radius, IntPtr collisionRefPtr)
 	{
 		Circle c;
-		if (!hasMap || !circles.TryGetValue((int)collisionRefPtr.ToInt64(), out c))
+		if (!circles.TryGetValue((int)collisionRefPtr.ToInt64(), out c))
 		{
 			return;
 		}
@@ -887,7 +850,7 @@ public static class NatureLib
 	public static void RemoveCollision(IntPtr collisionRefPtr)
 	{
 		Circle c;
-		if (!hasMap || !circles.TryGetValue((int)collisionRefPtr.ToInt64(), out c))
+		if (!circles.TryGetValue((int)collisionRefPtr.ToInt64(), out c))
 		{
 			return;
 		}
@@ -935,10 +898,6 @@ public static class NatureLib
 		if (!any)
 		{
 			hits.Clear();
-		}
-		if (!hasMap)
-		{
-			return 0;
 		}
 		int n = config.segments, count = 0;
 		float reach = radius + maxRadius;

@@ -58,7 +58,7 @@ public static class Commands {
 			default:
 				throw new FormatException("unknown command '" + a[0] + "'");
 			}
-			if(i < a.Length && a[0] != "tap" && a[0] != "key") {
+			if(i < a.Length && a[0].ToLowerInvariant() != "tap" && a[0].ToLowerInvariant() != "key") {
 				throw new FormatException("too many values");
 			}
 		} catch(Exception e) when(e is FormatException || e is InvalidOperationException || e is IndexOutOfRangeException) {

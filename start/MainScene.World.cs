@@ -210,8 +210,11 @@ public static partial class MainScene {
 		var tiles = nc.GetComponentsInChildren<NatureSegment>();
 		if(tiles.Length > 0) {
 			int water = tiles.Count(t => t.GetComponentsInChildren<SegmentWater>().Length > 0);
-			int beach = tiles.Count(t => t.MinY <= nc.WaterLevel + nc.BeachOffset);
-			int snow = tiles.Count(t => t.MaxY >= nc.MountainLevel);
+			var field = typeof(NatureSegment).GetField("ActiveGroundMaterial", BindingFlags.Instance | BindingFlags.NonPublic);
+			var ground = tiles.Select(t => (Material)field.GetValue(t)).ToList();
+			var texc = TextureController.Instance;
+			int beach = ground.Count(m => m == texc.GroundSand || m == texc.GroundSnowSand);
+			int snow = ground.Count(m => m == texc.GroundSnow || m == texc.GroundSnowSand);
 			w.WriteLine("ground: {0} to {1}, water at {2}", Commands.F(tiles.Min(t => t.MinY)), Commands.F(tiles.Max(t => t.MaxY)), Commands.F(nc.WaterLevel));
 			w.WriteLine("tiles: {0}, {1} with water, {2} with beach, {3} with snow", tiles.Length, water, beach, snow);
 		}

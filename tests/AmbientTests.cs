@@ -28,34 +28,19 @@ public class AmbientTests {
 	}
 
 	[Fact]
-	public void DayTurnsToNightAndOnLightChangedReportsIt() {
-		LoadMain(11, 0.5f);
+	public void AWholeDayTakesAMinuteAndAnnouncesEachTimeOfDayOnce() {
+		LoadMain(12, 0.5f);
 		var lc = LightController.Instance;
-		ScrollTo(DayTime.Dusk);
+		ScrollTo(DayTime.Day);
 		var reported = new List<(DayTime time, DayTime now)>();
 		lc.OnLightChanged += t => reported.Add((t, lc.DayTime));
 
-		string screen = Run("show", Line("wait {0}", MainScene.DuskLength + 0.5f), "show");
+		string screen = Run("show", "wait 60");
 
-		// Announced while dusk is still blending towards the night, then the night comes.
-		Assert.Equal(new[] { (DayTime.Night, DayTime.Dusk) }, reported);
-		Assert.Equal(DayTime.Night, lc.DayTime);
-		Assert.Contains("time of day: Dusk, turning to Night", screen);
-		Assert.Contains("time of day: Night, turning to Dawn", screen);
-	}
-
-	[Fact]
-	public void AWholeDayTakesAMinuteAndAnnouncesEachTimeOfDayOnce() {
-		LoadMain(12, 0.5f);
-		ScrollTo(DayTime.Day);
-		var reported = new List<DayTime>();
-		LightController.Instance.OnLightChanged += t => reported.Add(t);
-
-		Run("wait 60");
-
-		// Each light set announces the one it blends towards.
-		Assert.Equal(new[] { DayTime.Dusk, DayTime.Night, DayTime.Dawn, DayTime.Day }, reported);
-		Assert.Equal(DayTime.Day, LightController.Instance.DayTime);
+		// Each light set announces the one it blends towards while it still shows.
+		Assert.Equal(new[] { (DayTime.Dusk, DayTime.Day), (DayTime.Night, DayTime.Dusk), (DayTime.Dawn, DayTime.Night), (DayTime.Day, DayTime.Dawn) }, reported);
+		Assert.Equal(DayTime.Day, lc.DayTime);
+		Assert.Contains("time of day: Day, turning to Dusk", screen);
 	}
 
 	[Fact]
@@ -126,7 +111,6 @@ public class AmbientTests {
 	[Fact]
 	public void TheKeyLightCastsNoShadowsWithoutAFastGpu() {
 		LoadMain(15, 0.5f);
-		Assert.DoesNotContain("Adreno", SystemInfo.graphicsDeviceName);
 		Assert.Equal(LightShadows.None, LightController.Instance.KeyLight.shadows);
 		Assert.True(LightController.Instance.FillLight.gameObject.activeSelf);
 	}

@@ -58,7 +58,6 @@ public class NatureLibTests : IDisposable
 	{
 		Assert.False(NatureLib.CreateMap(ref config));
 		NatureLib.DestroyCurrentMap();
-		Assert.Equal(0, NatureLib.GetDepth(20, 20));
 		Assert.True(NatureLib.CreateMap(ref config));
 	}
 

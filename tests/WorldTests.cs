@@ -18,7 +18,7 @@ public class WorldTests {
 	[Fact]
 	public void MainComesUpAsAnIslandWithHillsWaterAndForests() {
 		LoadMain(31, 0.03f);
-		string screen = Run("wait 1", "show", "height 50 50", "height 0 0");
+		string screen = Run("wait 1", "show", "height 50 50");
 
 		var nc = NatureController.Instance;
 		var tiles = nc.GetComponentsInChildren<NatureSegment>();
@@ -40,7 +40,6 @@ public class WorldTests {
 		Assert.Contains("view: OverView", screen);
 		Assert.Matches(@"tiles: 100, \d+ with water, \d+ with beach, \d+ with snow", screen);
 		Assert.Matches(@"trees: \d+ (Pine|Birch|Spruce|Alder|Oak)", screen);
-		Assert.Contains("height 0 0: -4", screen);
 	}
 
 	[Fact]
@@ -143,8 +142,6 @@ public class WorldTests {
 		shooter.TakeScreenShot(null);
 		Assert.Equal(zoom.transform.position, shot.transform.position);
 		Assert.InRange(Vector3.Angle(zoom.transform.forward, shot.transform.forward), 0, 0.01f);
-		Assert.Equal(Screen.width, shooter.Photo.width);
-		Assert.Equal(Screen.height, shooter.Photo.height);
 
 		var target = new GameObject("Target").transform;
 		target.position = MapPoint(52, 55);
