@@ -218,9 +218,9 @@ public static partial class MainScene {
 			int water = tiles.Count(t => t.GetComponentsInChildren<SegmentWater>().Length > 0);
 			var field = typeof(NatureSegment).GetField("ActiveGroundMaterial", BindingFlags.Instance | BindingFlags.NonPublic);
 			var ground = tiles.Select(t => (Material)field.GetValue(t)).ToList();
-			var texc = TextureController.Instance;
-			int beach = ground.Count(m => m == texc.GroundSand || m == texc.GroundSnowSand);
-			int snow = ground.Count(m => m == texc.GroundSnow || m == texc.GroundSnowSand);
+			var textures = TextureController.Instance;
+			int beach = ground.Count(m => m == textures.GroundSand || m == textures.GroundSnowSand);
+			int snow = ground.Count(m => m == textures.GroundSnow || m == textures.GroundSnowSand);
 			w.WriteLine("ground: {0} to {1}, water at {2}", Commands.F(tiles.Min(t => t.MinY)), Commands.F(tiles.Max(t => t.MaxY)), Commands.F(nc.WaterLevel));
 			w.WriteLine("tiles: {0}, {1} with water, {2} with beach, {3} with snow", tiles.Length, water, beach, snow);
 		}
