@@ -190,7 +190,7 @@ public class NatureLibTests : IDisposable
 	[Fact]
 	public void GetPointByRayMeetsTheGround()
 	{
-		Vector3 p = NatureLib.GetPointByRay(new Ray(new Vector3(20, 100, 20), Vector3.down), 0.001f, 10);
+		Vector3 p = NatureLib.GetPointByRay(new Ray(new Vector3(20, 100, 20), new Vector3(0, -1, 0)), 0.001f, 10);
 		Assert.Equal(NatureLib.GetDepth(20, 20), p.y, 3);
 		Assert.Equal(20, p.x, 3);
 
@@ -202,6 +202,6 @@ public class NatureLibTests : IDisposable
 		Assert.True(p.x <= 25.01f);
 
 		Assert.Equal(Vector3.zero, NatureLib.GetPointByRay(new Ray(new Vector3(20, 100, 20), Vector3.up), 0.001f, 10));
-		Assert.Equal(Vector3.zero, NatureLib.GetPointByRay(new Ray(new Vector3(60, 100, 20), Vector3.down), 0.001f, 10));
+		Assert.Equal(Vector3.zero, NatureLib.GetPointByRay(new Ray(new Vector3(60, 100, 20), new Vector3(0, -1, 0)), 0.001f, 10));
 	}
 }

@@ -73,7 +73,6 @@ namespace UnityEngine {
 		}
 
 		public AnimationState this[string name] { get { return states.Find(s => s.name == name); } }
-		public bool isPlaying { get { return states.Exists(s => s.enabled); } }
 		public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled; }
 		public int GetClipCount() { return states.Count; }
 		public IEnumerator GetEnumerator() { return states.ToArray().GetEnumerator(); }

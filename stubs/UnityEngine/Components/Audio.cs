@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: AudioSource (keeps time, no sound), AudioClip, AudioListener.
+// Stand-in for the Unity engine: AudioSource (keeps time, no sound), AudioClip.
 namespace UnityEngine {
 	public class AudioClip : Object {
 		AudioClip() {}
@@ -11,8 +11,6 @@ namespace UnityEngine {
 			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
 		}
 	}
-
-	public class AudioListener : Behaviour {}
 
 	// A playing source advances time by deltaTime * pitch; without loop it stops at the clip's end.
 	public class AudioSource : Behaviour {

@@ -37,12 +37,6 @@ namespace UnityEngine {
 		public Color GetColor(string name) { return GetColor(Shader.PropertyToID(name)); }
 		public void SetFloat(int id, float value) { props.Set(id, value); }
 		public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
-		public float GetFloat(int id) { return props.Get<float>(id); }
-		public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
-		public void SetVector(int id, Vector4 value) { props.Set(id, value); }
-		public void SetVector(string name, Vector4 value) { SetVector(Shader.PropertyToID(name), value); }
-		public Vector4 GetVector(int id) { return props.Get<Vector4>(id); }
-		public Vector4 GetVector(string name) { return GetVector(Shader.PropertyToID(name)); }
 		public void SetTexture(int id, Texture value) { props.Set(id, value); }
 		public void SetTexture(string name, Texture value) { SetTexture(Shader.PropertyToID(name), value); }
 		public Texture GetTexture(int id) { return props.Get<Texture>(id); }
@@ -52,8 +46,6 @@ namespace UnityEngine {
 	public class MaterialPropertyBlock {
 		readonly PropertySheet props = new PropertySheet();
 		public void AddFloat(int id, float value) { props.Set(id, value); }
-		public void SetFloat(int id, float value) { props.Set(id, value); }
-		public float GetFloat(int id) { return props.Get<float>(id); }
 		public void Clear() { props.Clear(); }
 	}
 
@@ -80,21 +72,9 @@ namespace UnityEngine {
 		public static void WarmupAllShaders() {}
 
 		public static void SetGlobalColor(int id, Color value) { globals.Set(id, value); }
-		public static void SetGlobalColor(string name, Color value) { SetGlobalColor(PropertyToID(name), value); }
-		public static Color GetGlobalColor(int id) { return globals.Get<Color>(id); }
-		public static Color GetGlobalColor(string name) { return GetGlobalColor(PropertyToID(name)); }
 		public static void SetGlobalFloat(int id, float value) { globals.Set(id, value); }
 		public static void SetGlobalFloat(string name, float value) { SetGlobalFloat(PropertyToID(name), value); }
-		public static float GetGlobalFloat(int id) { return globals.Get<float>(id); }
-		public static float GetGlobalFloat(string name) { return GetGlobalFloat(PropertyToID(name)); }
 		public static void SetGlobalVector(int id, Vector4 value) { globals.Set(id, value); }
-		public static void SetGlobalVector(string name, Vector4 value) { SetGlobalVector(PropertyToID(name), value); }
-		public static Vector4 GetGlobalVector(int id) { return globals.Get<Vector4>(id); }
-		public static Vector4 GetGlobalVector(string name) { return GetGlobalVector(PropertyToID(name)); }
-		public static void SetGlobalTexture(int id, Texture value) { globals.Set(id, value); }
-		public static void SetGlobalTexture(string name, Texture value) { SetGlobalTexture(PropertyToID(name), value); }
-		public static Texture GetGlobalTexture(int id) { return globals.Get<Texture>(id); }
-		public static Texture GetGlobalTexture(string name) { return GetGlobalTexture(PropertyToID(name)); }
 	}
 
 	public class Texture : Object {

@@ -31,8 +31,6 @@ namespace UnityEngine {
 			isPlaying = false;
 		}
 
-		public void Clear() { lifeLeft.Clear(); }
-
 		// While playing with emission on, emits emissionRate a second; without loop it plays for duration.
 		internal override void EngineTick(float deltaTime) {
 			if (!started && playOnAwake) Play();

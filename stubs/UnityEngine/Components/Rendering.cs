@@ -60,7 +60,6 @@ namespace UnityEngine {
 
 	public class Light : Behaviour {
 		public Color color = Color.white;
-		public float intensity = 1f;
 		public LightShadows shadows = LightShadows.None;
 		public float shadowStrength = 1f;
 		public float shadowBias = 0.05f;

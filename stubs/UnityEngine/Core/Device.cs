@@ -9,7 +9,6 @@ namespace UnityEngine {
 
 		static Screen() { Reset(); }
 
-		internal static void SetSize(int w, int h) { width = w; height = h; }
 		internal static void Reset() { width = 1024; height = 768; dpi = 160f; }
 	}
 

@@ -25,10 +25,9 @@ namespace UnityEngine {
 		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		static double fixedTime;
 
-		static readonly string defaultResources = Path.Combine(AppContext.BaseDirectory, "Resources");
+		internal static readonly string ResourcesRoot = Path.Combine(AppContext.BaseDirectory, "Resources");
 
 		public static float FrameTime { get; set; } = 1f / 30f;
-		public static string ResourcesRoot { get; set; } = defaultResources;
 		public static string ActiveScene { get; private set; }
 
 		public static IEnumerable<GameObject> AllObjects {
@@ -66,10 +65,8 @@ namespace UnityEngine {
 			GameObject.ActivityChanged(go, was);
 		}
 
-		public static void Step() { Step(FrameTime); }
-
-		public static void Step(float deltaTime) {
-			Time.Advance(deltaTime);
+		public static void Step() {
+			Time.Advance(FrameTime);
 			Graphics.BeginFrame();
 			GUI.BeginFrame();
 			RunLoads();
@@ -112,7 +109,6 @@ namespace UnityEngine {
 			ActiveScene = null;
 			fixedTime = 0;
 			FrameTime = 1f / 30f;
-			ResourcesRoot = defaultResources;
 			Time.Reset();
 			Input.Reset();
 			Screen.Reset();

@@ -18,19 +18,14 @@ namespace UnityEngine {
 		public string tag { get; set; }
 		public bool isStatic { get; set; }
 
-		public GameObject() : this("New Game Object") {}
 		public GameObject(string name) {
 			this.name = name;
 			tag = "Untagged";
 			_transform = (Transform)CreateComponent(typeof(Transform));
 			EngineHost.objects.Add(this);
 		}
-		public GameObject(string name, params Type[] components) : this(name) {
-			foreach (Type t in components) AddComponent(t);
-		}
 
 		public Transform transform { get { return _transform; } }
-		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return _activeSelf; } }
 
 		internal GameObject ParentObject {
@@ -181,11 +176,5 @@ namespace UnityEngine {
 		}
 
 		public Animation animation { get { return GetComponent<Animation>(); } }
-
-		public static GameObject Find(string name) {
-			foreach (GameObject g in EngineHost.objects)
-				if (!g.destroyed && g.name == name && g.activeInHierarchy) return g;
-			return null;
-		}
 	}
 }

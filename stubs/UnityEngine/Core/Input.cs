@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace UnityEngine {
 	public static class Input {
 		static Vector3 mouse;
-		static readonly bool[] buttons = new bool[3], lastButtons = new bool[3];
+		static readonly bool[] buttons = new bool[3];
 		static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), lastKeys = new HashSet<KeyCode>();
 		static readonly Touch[] noTouches = new Touch[0];
 
@@ -13,7 +13,6 @@ namespace UnityEngine {
 
 		static bool Button(bool[] set, int b) { return b >= 0 && b < set.Length && set[b]; }
 		public static bool GetMouseButton(int button) { return Button(buttons, button); }
-		public static bool GetMouseButtonUp(int button) { return !Button(buttons, button) && Button(lastButtons, button); }
 
 		public static bool GetKey(KeyCode key) { return keys.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return !keys.Contains(key) && lastKeys.Contains(key); }
@@ -27,7 +26,6 @@ namespace UnityEngine {
 
 		// End of a frame: this frame's state becomes the previous one.
 		internal static void EndFrame() {
-			Array.Copy(buttons, lastButtons, buttons.Length);
 			lastKeys.Clear();
 			lastKeys.UnionWith(keys);
 		}
@@ -35,7 +33,6 @@ namespace UnityEngine {
 		internal static void Reset() {
 			mouse = Vector3.zero;
 			Array.Clear(buttons, 0, buttons.Length);
-			Array.Clear(lastButtons, 0, lastButtons.Length);
 			keys.Clear();
 			lastKeys.Clear();
 		}

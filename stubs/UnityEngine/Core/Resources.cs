@@ -4,9 +4,6 @@ using System.IO;
 
 namespace UnityEngine {
 	public static class Resources {
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
-		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-
 		// Null when no file has that path (without its extension), as the engine gives.
 		public static Object Load(string path, Type systemTypeInstance) {
 			string file = Find(path);

@@ -1,10 +1,9 @@
 // Stand-in for the Unity engine: Transform (hierarchy, local and world placement, directions, matrices).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-	public class Transform : Component, IEnumerable {
+	public class Transform : Component {
 		Vector3 lpos;
 		Quaternion lrot = Quaternion.identity;
 		Vector3 lscale = Vector3.one;
@@ -63,8 +62,6 @@ namespace UnityEngine {
 
 		public Transform parent { get { return parentInternal; } set { SetParent(value, true); } }
 
-		public void SetParent(Transform parent) { SetParent(parent, true); }
-
 		public void SetParent(Transform parent, bool worldPositionStays) {
 			if (ReferenceEquals(parent, parentInternal)) return;
 			for (Transform t = parent; (object)t != null; t = t.parentInternal)
@@ -83,31 +80,11 @@ namespace UnityEngine {
 			GameObject.ActivityChanged(go, was);
 		}
 
-		public int childCount { get { return children.Count; } }
-
-		// A child by name, or a path of names separated by '/'.
-		public Transform Find(string name) {
-			Transform t = this;
-			foreach (string part in name.Split('/')) {
-				Transform found = null;
-				foreach (Transform c in t.children) if (c.name == part) { found = c; break; }
-				if ((object)found == null) return null;
-				t = found;
-			}
-			return t;
-		}
-
-		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
 		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp) {
 			Vector3 d = worldPosition - position;
 			if (d.sqrMagnitude < 1e-12f) return;
 			rotation = Quaternion.LookRotation(d, worldUp);
 		}
-
-		public void Rotate(Vector3 eulers) { lrot = lrot * Quaternion.Euler(eulers); }
-		public void Translate(Vector3 translation) { position = position + TransformDirection(translation); }
-
-		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 	}
 }

@@ -30,9 +30,6 @@ namespace UnityEngine {
 			}
 		}
 
-		public int length { get { return m_Keys.Count; } }
-		public Keyframe this[int index] { get { return m_Keys[index]; } }
-
 		/// <summary>The curve's value at time; no keys gives 0, and times outside the keys give the end values.</summary>
 		public float Evaluate(float time) {
 			int n = m_Keys.Count;

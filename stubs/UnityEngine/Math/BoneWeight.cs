@@ -1,13 +1,5 @@
 // Stand-in for the Unity engine: BoneWeight, the skinning of one vertex by up to four bones.
 namespace UnityEngine {
 	public struct BoneWeight {
-		public int boneIndex0 { get; set; }
-		public int boneIndex1 { get; set; }
-		public int boneIndex2 { get; set; }
-		public int boneIndex3 { get; set; }
-		public float weight0 { get; set; }
-		public float weight1 { get; set; }
-		public float weight2 { get; set; }
-		public float weight3 { get; set; }
 	}
 }

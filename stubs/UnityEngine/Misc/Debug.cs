@@ -5,7 +5,6 @@ namespace UnityEngine {
 	public static class Debug {
 		public static void Log(object message) { Write("", message); }
 		public static void LogWarning(object message) { Write("Warning: ", message); }
-		public static void LogError(object message) { Write("Error: ", message); }
 
 		static void Write(string prefix, object message) {
 			string text = message == null ? "Null" : message.ToString();
