@@ -17,7 +17,8 @@ public static class Commands {
 		}
 		try {
 			int i = 1;
-			switch(a[0].ToLowerInvariant()) {
+			string command = a[0].ToLowerInvariant();
+			switch(command) {
 			case "wait":
 				EngineHost.Run(Number(a, ref i));
 				break;
@@ -58,7 +59,7 @@ public static class Commands {
 			default:
 				throw new FormatException("unknown command '" + a[0] + "'");
 			}
-			if(i < a.Length && a[0].ToLowerInvariant() != "tap" && a[0].ToLowerInvariant() != "key") {
+			if(i < a.Length && command != "tap" && command != "key") {
 				throw new FormatException("too many values");
 			}
 		} catch(Exception e) when(e is FormatException || e is InvalidOperationException || e is IndexOutOfRangeException) {

@@ -356,12 +356,7 @@ public static partial class MainScene {
 
 	static AnimalAudioHub AnimalSounds(AnimalCategory kind) {
 		var hub = ScriptableObject.CreateInstance<AnimalAudioHub>();
-		Func<string, SAEffect> effect = n => {
-			var e = ScriptableObject.CreateInstance<SAEffect>();
-			e.name = kind + n;
-			e.Clips = new[] { Placeholders.Sound(e.name, 0.5f) };
-			return e;
-		};
+		Func<string, SAEffect> effect = n => Effect(kind + n);
 		hub.Eat = effect("Eat");
 		hub.EatIntense = effect("EatIntense");
 		hub.EatSniff = effect("EatSniff");
