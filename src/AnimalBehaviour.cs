@@ -472,10 +472,10 @@ public class AnimalBehaviour : MonoBehaviour {
 			activeAnimation.Blend (runAnimationName, runBlend);
 		}		
 		if (activeAnimationName != null && !activeAnimation.IsPlaying(activeAnimationName)) {
-			activeAnimationName = null;
 			if (animatingBlendSwim) {
 				UnsetMixingTransforms ();
 			}
+			activeAnimationName = null;
 		}
 	}
 

@@ -28,7 +28,7 @@ public class AnimalFade : MonoBehaviour {
 
 	public void FadeIn(float duration) {
 		if (animalController == null) {
-			animalController = SingleBehaviour<AnimalController>.Instance;
+			Start ();
 		}
 		fadeIn = true;
 		finished = false;
@@ -41,7 +41,7 @@ public class AnimalFade : MonoBehaviour {
 
 	public void FadeOut(float duration) {
 		if (animalController == null) {
-			animalController = SingleBehaviour<AnimalController>.Instance;
+			Start ();
 		}
 		fadeIn = false;
 		finished = false;
@@ -67,10 +67,10 @@ public class AnimalFade : MonoBehaviour {
 
 	private void UpdateProgress(float progress) {
 		if (progress < 1) {
+			animalGameObject.ActiveMeshRenderer.enabled = true;
 			// A shader check is done each step because something else may have swapped the
 			// material back during the tween.
 			if (animalGameObject.ActiveMeshRenderer.material.shader != fadeShader) {
-				animalGameObject.ActiveMeshRenderer.enabled = true;
 				SetShader (animalGameObject.ActiveMeshRenderer, animalController.FadeAnimalShader);
 			}
 			animalGameObject.ActiveMeshRenderer.material.SetFloat (_Fade, progress);

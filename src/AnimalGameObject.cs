@@ -112,8 +112,7 @@ public class AnimalGameObject : MonoBehaviour {
 		beginScaling = new float[System.Enum.GetValues(typeof(TransformType)).Length];
 		baseRandomd = new float[System.Enum.GetValues(typeof(TransformType)).Length];
 		
-		// Starts on the LOD bones regardless of view mode; Start does not reset ActiveBones, so it
-		// only follows the view after a Show...Version call.
+		// Starts on the LOD bones; Start moves it to the full model's bones in the zoom view.
 		ActiveBones = LODBones;
 		orgR = Radius;
 		
@@ -275,6 +274,7 @@ public class AnimalGameObject : MonoBehaviour {
 			AnimalGO.SetActive(true);
 			LODAnimalGO.SetActive(false);			
 			ActiveMeshRenderer = AnimalRender;
+			ActiveBones = Bones;
 		}
 
 		simplyAudio.PlayEffect(AnimalAudioHub.Appear, transform.position);

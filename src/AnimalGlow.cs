@@ -20,11 +20,11 @@ public class AnimalGlow : SingleBehaviour<AnimalGlow>
 
     private IEnumerator FireCO(Vector3 p)
     {
-        trans.position = p;
-
-        // Emission waits for the end of the frame in which it moved, so the particle appears at p.
+        // Emission waits for the end of the frame; the shared emitter moves to p only then, so two
+        // fires in one frame each emit at their own point.
         yield return new WaitForEndOfFrame();
 
+        trans.position = p;
         part.Emit(1);
     }
 }

@@ -48,7 +48,7 @@ public class AnimalTrail : MonoBehaviour
         this.to = to;
 
         Vector3 diff = to - from;
-        mid = from + diff;
+        mid = from + diff * 0.5f;
 
         // Any nonzero side tilts the control point 45 degrees (positive for side 1, negative
         // otherwise), then lifts it 40 units along the rotated up axis.

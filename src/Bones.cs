@@ -267,7 +267,7 @@ public class Bones : MonoBehaviour
 
 		if (localBlend > 0)
 		{
-			toTargetClamped = AngleClamp(toTarget, trans.forward, new Vector2(MaxVerticalHeadRotation, MaxHorizontalHeadRotation));
+			toTargetClamped = AngleClamp(toTarget, trans.forward, new Vector2(MaxHorizontalHeadRotation, MaxVerticalHeadRotation));
 
 			if (toTargetClamped != Vector3.zero)
 			{

@@ -152,8 +152,7 @@ public class Button : MonoBehaviour {
 	
 	protected void OnPressReleaseDelegate(STColliderButton button, STTouch touch) {
 		this.state = ButtonState.RELEASED;
-		// This assigns the parameter, so the touch field keeps the last touch.
-		touch = null;
+		this.touch = null;
 	}
 	
 	protected void OnCancelDelegate(STColliderButton button, STTouch touch) {

@@ -31,9 +31,8 @@ public class CollisionRefObject
 		CollsionRefPtr = collsionRefPtr;
 		CollisionRadius = radius;
 		CollisionPosition = position;
-		// The key is the pointer cut to 32 bits; ToInt32 throws on a 64-bit pointer outside that
-		// range, and two handles with the same key make Add throw.
-		PtrKey = CollsionRefPtr.ToInt32();
+		// The key is the pointer cut to 32 bits; two handles with the same key make Add throw.
+		PtrKey = unchecked((int)CollsionRefPtr.ToInt64());
 		// A zero handle is never registered or removed, so GetByPtr cannot find it.
 		if (CollsionRefPtr != IntPtr.Zero)
 		{
@@ -54,7 +53,7 @@ public class CollisionRefObject
 	public static CollisionRefObject GetByPtr(IntPtr collsionRefPtr)
 	{
 		CollisionRefObject value;
-		if (!objectRegister.TryGetValue(collsionRefPtr.ToInt32(), out value))
+		if (!objectRegister.TryGetValue(unchecked((int)collsionRefPtr.ToInt64()), out value))
 		{
 			return null;
 		}

@@ -75,7 +75,7 @@ public class CullableCamera : MonoBehaviour
 		Plane[] array = frustumPlanes;
 		foreach (Plane plane in array)
 		{
-			if (plane.GetDistanceToPoint(vector) > Radius && !plane.GetSide(vector))
+			if (plane.GetDistanceToPoint(vector) < -Radius && !plane.GetSide(vector))
 			{
 				return false;
 			}

@@ -38,7 +38,8 @@ public class DeviceLockFilter : ScriptableObject {
     private bool Evaluate() {
 		bool result = true;
 
-		// Every required check must pass. An empty array passes.
+		// Every required check must pass, or else one optional check. An empty required array
+		// passes.
 		foreach (DeviceLockAndroid o in LockObjects) {
 			if (!o.Evaluate()) {
 				result = false;
@@ -48,8 +49,8 @@ public class DeviceLockFilter : ScriptableObject {
 
 		if (!result) {
 			foreach (DeviceLockAndroid o in LockObjectsOptional) {
-				if (!o.Evaluate()) {
-					result = false;
+				if (o.Evaluate()) {
+					result = true;
 					break;
 				}
 			}

@@ -36,9 +36,10 @@ public class FPSCounter : MonoBehaviour {
 	}
 
 	IEnumerator FPS() {
+		// The first average waits for a whole interval of frames.
+		yield return new WaitForSeconds(frequency);
 		while (true) {
-			// Average over the last frequency seconds. On the first pass frames is 0, so the
-			// average comes out NaN.
+			// Average over the last frequency seconds.
 			float fps = accum / frames;
 			sMS = (1000.0F / fps).ToString("f1");
 			sFPS = fps.ToString("f" + Mathf.Clamp(nbDecimal, 0, 10));

@@ -101,7 +101,7 @@ public class FoodButton : Button {
 			
 			// Pressing an empty box, before any food has been released, rumbles the box and emits
 			// dust.
-			if (prevValue == 0 && rotateTimer == 0 && ! ftool.HasReleasedFood) {
+			if (prevValue == 0 && rotateTimer == 0 && (ftool == null || ! ftool.HasReleasedFood)) {
 				rotateTimer = rotateMaxTime;
 				SingleBehaviour<FoodBoxDust>.Instance.Fire(trans.position + Vector3.up * 0.25f);
 			}

@@ -112,10 +112,11 @@ public class FoodTool : NatureTool
     }
 
     /// <summary>
-    /// This is true while the stock of the released category has not changed since the release.
+    /// This is true while the stock of the released category has not changed since the release, and
+    /// false before the first release.
     /// </summary>
     public bool HasReleasedFood { get { return releaseFoodCount == foodController.Count(releasedFoodCategory); } }
-    int releaseFoodCount;
+    int releaseFoodCount = -1;
     FoodCategory releasedFoodCategory;
 
     public override void End()

@@ -50,7 +50,7 @@ public class KdNode<T> {
 				SplitLeafNode (point);
 			} else {
 
-				for (int i = 0; i < capacity; i ++) {
+				for (int i = 0; i < points.Length; i ++) {
 					if (points [i] == null) {
 						points [i] = point;
 
@@ -103,7 +103,6 @@ public class KdNode<T> {
 			}
 
 			if (remove == true && destroy) {
-				remove = false;
 				int childCount = left.Count + right.Count;
 
 				// Once both children together fit in one leaf, they are merged back into this
@@ -156,22 +155,31 @@ public class KdNode<T> {
 
     /// <summary>
     /// The split value is the mean of the stored points and the new one along this node's axis,
-    /// e.g. capacity 2 with x values 0, 3 and 6 splits at 3.
+    /// e.g. capacity 2 with x values 0, 3 and 6 splits at 3. Points that all share one position
+    /// cannot be split, so the leaf grows to hold them.
     /// </summary>
     void SplitLeafNode (KdPosition<T> point) {
 
         Vector2 center = new Vector2 (point.position.x, point.position.y);
+		bool same = true;
 		foreach (KdPosition<T> p in points) {
 			if (p != null) {
 				center += p.position;
+				same &= p.position == point.position;
 			}
+		}
+
+		if (same) {
+			System.Array.Resize (ref points, points.Length + 1);
+			points [points.Length - 1] = point;
+			return;
 		}
 
 		// Children split on the other axis, so levels alternate between x and y.
 		left = new KdNode<T> (1-axis, capacity);
 		right = new KdNode<T> (1-axis, capacity);
 
-        splitValue = center[axis] / (capacity + 1);
+        splitValue = center[axis] / nodeCount;
 
 		int count = 0;
 		foreach (KdPosition<T> p in points) {

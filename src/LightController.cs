@@ -114,7 +114,7 @@ public class LightController : SingleBehaviour<LightController> {
 
 		// Position within the whole cycle in 0..1, e.g. totalTime 25 with dayDuration 20 gives
 		// 0.25.
-		NormalizedDayTime = (totalTime % dayDuration)/dayDuration;
+		NormalizedDayTime = Mathf.Repeat(totalTime, dayDuration)/dayDuration;
 
 		// currentTime goes negative only through a backward ScrollTime; it steps back one set per
 		// frame, so a scroll longer than one set is absorbed over several frames.

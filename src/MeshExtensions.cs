@@ -26,6 +26,9 @@ public static class MeshExtensions {
 		newMesh.boneWeights		= mesh.boneWeights;
 		newMesh.tangents		= mesh.tangents;
 		newMesh.subMeshCount	= mesh.subMeshCount;
+		for ( var i = 0; i < mesh.subMeshCount; i++ ) {
+			newMesh.SetTriangles( mesh.GetTriangles( i ), i );
+		}
 		
 		newMesh.RecalculateBounds();
 		

@@ -321,10 +321,7 @@ public class Movement : MonoBehaviour {
 				weight = totalWeight * (1f / 4f);
 				flock = Seek(flockPosition, isDeltaMovement: false);
 				if(flock != Vector3.zero) {
-					// Replaces the blended force instead of adding to it, so in group play the
-					// seek toward flockPosition is all that remains before dividing by
-					// totalWeight.
-					seekForce = flock * weight;
+					seekForce += flock * weight;
 					totalWeight += weight;
 				}
 			}
@@ -584,7 +581,7 @@ public class Movement : MonoBehaviour {
 	/// </summary>
 	private float CollisionAvoidance(Vector3 toTarget) {
 		Vector2 desiredVelocity = new Vector2(toTarget.x, toTarget.z).normalized;
-		float distanceToTarget2 = Vec3.Distance(position, targetPosition);
+		float distanceToTarget2 = Vec3.Distance(position, target);
 		if(!isFlying && !finished && (animalBehaviour.foodTarget == null || distanceToTarget2 > radius)) {
 			// Probe length is 2 to 5 units, reached at 5/35 = about 0.14 units per second; the
 			// side whisker scale grows with it from 0.2 to 0.5.
@@ -704,7 +701,7 @@ public class Movement : MonoBehaviour {
 		// most 2.5 per frame.
 		Vector3 circlePos = (this.RealVelocityMagnitude == 0 ? forward : velocity).normalized * 2;
 		wanderAngle += 5f * UnityEngine.Random.Range(-0.5f,0.5f);
-		return circlePos + Vec3.FromAngle(wanderAngle);
+		return position + circlePos + Vec3.FromAngle(wanderAngle);
 	}
 
 
@@ -762,7 +759,7 @@ public class Movement : MonoBehaviour {
 				alignmentForce /= count;
 				flockPosition /= count;
 
-				cohesionForce = this.position - flockPosition;
+				cohesionForce = flockPosition - this.position;
 				// Separation points away from the mean offset of the flock mates. With no mates,
 				// cohesion keeps its last value.
 				separationForce /= -count;

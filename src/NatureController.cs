@@ -252,8 +252,7 @@ public class NatureController : SingleBehaviour<NatureController> {
             safe.x = padding + UnityEngine.Random.Range(0f, padding * 2);
         } else if (pos.x > Size - padding)
         {
-            // On this side the scatter is at least padding, unlike the other three sides.
-            safe.x = Size - padding - UnityEngine.Random.Range(padding, padding * 2);
+            safe.x = Size - padding - UnityEngine.Random.Range(0f, padding * 2);
         }
 
         if (pos.y < padding)
@@ -340,8 +339,8 @@ public class NatureController : SingleBehaviour<NatureController> {
     internal int GetSegementID(Vector2 pos)
     {
         // Example: Size 100 with 10 segments makes each segment 10 units wide, so (25, 37) gives 3
-        // * 10 + 2 = 32. A position exactly at Size lands outside the array.
-        return Mathf.FloorToInt(pos.y / segments_size) * Segments + Mathf.FloorToInt(pos.x / segments_size);
+        // * 10 + 2 = 32. A position exactly at Size lands in the last segment.
+        return Mathf.FloorToInt(Mathf.Min(pos.y / segments_size, Segments - 1)) * Segments + Mathf.FloorToInt(Mathf.Min(pos.x / segments_size, Segments - 1));
     }
 
     internal NatureSegment GetSegement(int segementId)

@@ -377,7 +377,7 @@ public class NatureSegment : MonoBehaviour
                     {
                         bool rayHit = ao.CullingBounds.IntersectRay(nc.CullingCamera.CullRay, out tempDistance);
 
-                        if (ao.Fade != 0 || rayHit || ao.Fade != 1)
+                        if (rayHit || ao.Fade != 1)
                         {
                             if (rayHit && ovcc.Zooming)
                             {

@@ -92,6 +92,8 @@ public class Popup : MonoBehaviour {
 		// Scale was just set to 0, so the pop-in always starts from zero.
 		fromScale = trans.localScale.x;
 		SingleBehaviour<SimplyTween>.Instance.StartTween(PopInUpdate, speed, PopInCurve, delay);
+		// A reused popup drops the timer of its earlier Pop.
+		StopAllCoroutines();
 		StartCoroutine(DelayCO(duration + delay));
 		poping = true;
 	}
@@ -126,8 +128,9 @@ public class Popup : MonoBehaviour {
 				yield break;
 			}
 		}
-		// The timed scale-out only starts if the pop-in has completed and left the state Idle.
-		if (poping && state == State.Idle) {
+		// The timed scale-out starts unless one is already under way, even if the pop-in has not
+		// completed yet.
+		if (poping && state != State.Hiding) {
 			cancelFlag = true;
 			fromScale = trans.localScale.x;
 			state = State.Hiding;

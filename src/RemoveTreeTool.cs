@@ -52,7 +52,7 @@ public class RemoveTreeTool : NatureTool
 
             for (int i = 0; i < size; ++i)
             {
-                TreeObjectInstance tree = CollisionRefObject.GetByPtr(NatureLib.CollisionRegister[i].ToInt32()) as TreeObjectInstance; 
+                TreeObjectInstance tree = CollisionRefObject.GetByPtr(NatureLib.CollisionRegister[i]) as TreeObjectInstance; 
                 // Only tree objects can be cut, and other objects in range are ignored.
                 if (tree != null && tree.MasterObject.Category == NatureObjectCategory.Tree)
                 {

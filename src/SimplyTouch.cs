@@ -53,9 +53,10 @@ public class SimplyTouch : SingleBehaviour<SimplyTouch> {
 		yield return new WaitForEndOfFrame ();
 		started = true;
 		running = true;
-		// Only Desktop and Handheld get a proxy; on other device types proxy stays null.
+		// Handheld devices get the touch proxy; every other device type reads the mouse.
 		switch (SystemInfo.deviceType) {
 		case DeviceType.Desktop:
+		default:
 			proxy = new STMouseProxy ();
 			break;
 		case DeviceType.Handheld:

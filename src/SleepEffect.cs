@@ -23,7 +23,7 @@ public class SleepEffect : SingleBehaviour<SleepEffect> {
 		if (natureController.ViewMode == NatureViewMode.ZoomView && SimpleCull(p)) {
 			trans.position = p;
 			
-			StartCoroutine(FireCO());
+			StartCoroutine(FireCO(p));
 		}
 	}
 	/// <summary>
@@ -33,9 +33,10 @@ public class SleepEffect : SingleBehaviour<SleepEffect> {
 	bool SimpleCull (Vector3 p) {
 		return Vec3.Distance(zoomCam.position, p) < MaxDistanceEffect && zoomCam.InverseTransformPoint(p).z > 0;
 	}
-	IEnumerator FireCO () {
+	IEnumerator FireCO (Vector3 p) {
 		yield return new WaitForEndOfFrame();
 		yield return new WaitForEndOfFrame();
+		trans.position = p;
 		part.Emit(1);
 	}
 }

@@ -18,11 +18,12 @@ public class SnowEffect : SingleBehaviour<SnowEffect> {
 	}
 
 	/// <summary>
-	/// The move comes before the one-frame wait, so the EmitAmount particles spawn at p.
+	/// The move comes after the one-frame wait, right before the EmitAmount particles spawn, so
+	/// they spawn at p even if another fire came in the same frame.
 	/// </summary>
 	IEnumerator FireCO (Vector3 p) {
-		trans.position = p;
 		yield return new WaitForEndOfFrame();
+		trans.position = p;
 		part.Emit(EmitAmount);
 	}
 }

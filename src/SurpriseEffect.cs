@@ -13,17 +13,18 @@ public class SurpriseEffect : SingleBehaviour<SurpriseEffect> {
 
 	/// <summary>
 	/// Position is set at once. The sound and the particle follow two frame ends later at that same
-	/// position.
+	/// position, even if another fire has moved the effect since.
 	/// </summary>
 	internal void Fire (Vector3 p) {
 		trans.position = p;
-		StartCoroutine(FireCO());
+		StartCoroutine(FireCO(p));
 	}
 
-	IEnumerator FireCO () {
+	IEnumerator FireCO (Vector3 p) {
 		yield return new WaitForEndOfFrame();
 		yield return new WaitForEndOfFrame();
-		SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.AnimalSuprised, trans.position);
+		trans.position = p;
+		SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.AnimalSuprised, p);
 		part.Emit(1);
 	}
 }

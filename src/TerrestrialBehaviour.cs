@@ -380,7 +380,7 @@ public class TerrestrialBehaviour : AnimalBehaviour
 		// target when not already eating.
 		if ((candidateFood != null && candidateFood.Feedable && candidateFood != lastEatenFood) || (foodTarget != null && terrestrialState != TerrestrialState.EAT))
 		{
-			if (candidateFood != null)
+			if (candidateFood != null && candidateFood.Feedable && candidateFood != lastEatenFood)
 			{
 				if (foodTarget != null)
 				{

@@ -110,7 +110,7 @@ public class ToolController : SingleBehaviour<ToolController>
 		{
 			foreach (STTouch touch in touches)
 			{
-				if (!touch.Used && touch.State == STTouchState.Press && currentTool.CaptureTouch(this.touch))
+				if (!touch.Used && touch.State == STTouchState.Press && currentTool.CaptureTouch(touch))
 				{
 					this.touch = touch;
 					this.touch.Used = true;

@@ -52,8 +52,7 @@ public class TreeController : SingleBehaviour<TreeController>
                 NatureLib.GetCollisionRegister();
                 for (int i = 0; i < count; i++)
                 {
-                    // ToInt32 truncates pointers on 64-bit platforms.
-                    TreeObjectInstance otherTree = CollisionRefObject.GetByPtr(NatureLib.CollisionRegister[i].ToInt32()) as TreeObjectInstance;
+                    TreeObjectInstance otherTree = CollisionRefObject.GetByPtr(NatureLib.CollisionRegister[i]) as TreeObjectInstance;
                     if (otherTree != null)
                     {
                         otherTree.Density++;
@@ -99,7 +98,7 @@ public class TreeController : SingleBehaviour<TreeController>
             NatureLib.GetCollisionRegister();
             for (int i = 0; i < count; i++)
             {
-                TreeObjectInstance otherTree = CollisionRefObject.GetByPtr(NatureLib.CollisionRegister[i].ToInt32()) as TreeObjectInstance;
+                TreeObjectInstance otherTree = CollisionRefObject.GetByPtr(NatureLib.CollisionRegister[i]) as TreeObjectInstance;
                 if (otherTree != null)
                 {
                     otherTree.Density--;

@@ -52,7 +52,7 @@ public class TreeObjectInstance : NatureObjectInstance
 
         this.StemCollsionRefPtr = stemCollsionRefPtr;
 
-        CollisionRefObject.objectRegister.Add(this.StemCollsionRefPtr.ToInt32(), this);
+        CollisionRefObject.objectRegister.Add(unchecked((int)this.StemCollsionRefPtr.ToInt64()), this);
 
         // Trees start at a quarter of MaxGrowth, for example 0.25 when MaxGrowth is 1, and Growth
         // overrides the 0.15 field default.
@@ -292,7 +292,7 @@ public class TreeObjectInstance : NatureObjectInstance
         destroyed = true;
         if (Segment != null)
             Segment.RemoveTree(this);
-        CollisionRefObject.objectRegister.Remove(StemCollsionRefPtr.ToInt32());
+        CollisionRefObject.objectRegister.Remove(unchecked((int)StemCollsionRefPtr.ToInt64()));
         NatureLib.RemoveCollision(StemCollsionRefPtr);
         
         foreach (var i in birds)

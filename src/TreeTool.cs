@@ -128,7 +128,7 @@ public class TreeTool : NatureTool
 			NatureLib.GetCollisionRegister();
 			for (int i = 0; i < num2; i++)
 			{
-				TreeObjectInstance treeObjectInstance = CollisionRefObject.GetByPtr(NatureLib.CollisionRegister[i].ToInt32()) as TreeObjectInstance;
+				TreeObjectInstance treeObjectInstance = CollisionRefObject.GetByPtr(NatureLib.CollisionRegister[i]) as TreeObjectInstance;
 				// Skips hits that are not tree instances or whose master object's category is not
 				// 0.
 				if (!(treeObjectInstance != null) || treeObjectInstance.MasterObject.Category != 0)

@@ -105,6 +105,11 @@ public class AmbientTests {
 		nc = NatureController.Instance;
 		Assert.Equal(nc.LowWaterLayers, nc.WaterLayers);
 		Assert.Equal("grassTexture01_1024", TextureController.Instance.GroundMaterial.GetTexture("_MainTex").name);
+		// One optional check that passes lets the device pass after all.
+		var filter = MainScene.Filter("HighResWaterOrSome", nc.HighResWater.LockObjects);
+		filter.LockObjectsOptional = new DeviceLockAndroid[] { ScriptableObject.CreateInstance<DeviceLockAndroidMemory>() };
+		ScriptableObject.Wake(filter);
+		Assert.True(filter.Passed);
 		Scenes.Boot();
 	}
 

@@ -42,6 +42,11 @@ public class AnimalTests {
 			EngineHost.Step();
 		}
 		Assert.Contains("animal icons lifted: 1 Hare", Run("frames 1", "show", "release"));
+
+		// The first hare has faded in: its renderer shows, back on the normal shader.
+		Run("wait 1");
+		Assert.True(hare.ActiveMeshRenderer.enabled);
+		Assert.Same(AnimalController.Instance.AnimalShader, hare.ActiveMeshRenderer.material.shader);
 	}
 
 	[Fact]
@@ -125,6 +130,23 @@ public class AnimalTests {
 		}
 		Assert.True(berry == null);
 		Assert.Contains(Animals(AnimalCategory.Hare), h => h.GetComponent<TerrestrialBehaviour>().numberTimesAteFavouriteFood > 0);
+
+		// A candidate that can no longer be eaten does not take the place of the food the hare goes to.
+		var eater = hare.GetComponent<TerrestrialBehaviour>();
+		var ripe = EngineHost.AllObjects.Select(o => o.GetComponent<FoodGameObject>()).Where(f => f != null && f.Feedable && f.Eater == null).Take(2).ToList();
+		ripe[1].KillMe();
+		eater.terrestrialState = TerrestrialBehaviour.TerrestrialState.NONE;
+		eater.foodTarget = ripe[0];
+		eater.candidateFood = ripe[1];
+		Assert.True(eater.GoEat());
+		Assert.Same(ripe[0], eater.foodTarget);
+		Assert.Null(ripe[1].Eater);
+
+		// A thought shown for less than its pop-in still scales out.
+		var thought = new Texture2D(1, 1);
+		PopupPool.Instance.Pop(hare.transform, Vector3.up, thought, 0, 0.1f, 0.5f, 1);
+		Run("wait 1");
+		Assert.False(PopupPool.Instance.AnyShowsTexture(thought));
 	}
 
 	[Fact]

@@ -27,6 +27,7 @@ public class WorldTests {
 		Assert.True(tiles.Max(t => t.MaxY) > nc.WaterLevel + 2);
 		Assert.True(tiles.Min(t => t.MinY) < nc.WaterLevel);
 		Assert.Equal(nc.EdgeMinY, NatureLib.GetDepth(0, 0));
+		Assert.Equal(nc.Segments * nc.Segments - 1, nc.GetSegementID(new Vector2(nc.Size, nc.Size)));
 		// Water shows on exactly the tiles whose ground dips under the level; the border tiles all do.
 		foreach(var t in tiles) {
 			Assert.Equal(t.MinY < nc.WaterLevel, t.GetComponentsInChildren<SegmentWater>().Length > 0);
@@ -40,6 +41,24 @@ public class WorldTests {
 		Assert.Contains("view: OverView", screen);
 		Assert.Matches(@"tiles: 100, \d+ with water, \d+ with beach, \d+ with snow", screen);
 		Assert.Matches(@"trees: \d+ (Pine|Birch|Spruce|Alder|Oak)", screen);
+	}
+
+	[Fact]
+	public void TheTreeIndexOfTheBirdsHoldsTreesAtOnePlaceAndReportsWhatItRemoves() {
+		var index = new KdTree<string>(2);
+		foreach(float x in new[] { 10f, 20f, 30f, 40f }) {
+			index.Add(new Vector2(x, x), "at " + x);
+		}
+		for(int i = 0; i < 4; i++) {
+			index.Add(new Vector2(5, 5), "at 5");
+		}
+		Assert.Equal(8, index.Count);
+
+		Assert.True(index.Get(new Vector2(30, 30), out string removed, true));
+		Assert.Equal("at 30", removed);
+		Assert.Equal(7, index.Count);
+		Assert.False(index.Get(new Vector2(30, 30), out removed));
+		Assert.Equal("at 20", index.NearestNeighbor(new Vector2(27, 27)).data);
 	}
 
 	[Fact]

@@ -60,6 +60,13 @@ namespace UnityEngine {
 			}
 		}
 
+		public int[] GetTriangles(int submesh) { return Copy(subMeshes[submesh]); }
+
+		public void SetTriangles(int[] triangles, int submesh) {
+			subMeshes[submesh] = Copy(triangles);
+			allTriangles = null;
+		}
+
 		// Every sub-mesh's triangles in one array (not a copy).
 		internal int[] AllTriangles() {
 			if (allTriangles == null) {
