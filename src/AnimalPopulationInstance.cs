@@ -51,7 +51,7 @@ public class AnimalPopulationInstance {
 		{	
 			return false;
 		}
-		if (!(Animals.Count < MasterPopulation.MaxPopulation) )
+		if (Animals.Count >= MasterPopulation.MaxPopulation)
 		{
 			return false;
 		}
@@ -72,12 +72,12 @@ public class AnimalPopulationInstance {
 		// found.
 		float r = 99999;
 		BioSphere found = null;
-		foreach (BioSphere go in AvailableBioSpheres)
+		foreach (BioSphere sphere in AvailableBioSpheres)
 		{
-			float d = (go.Position - pos).sqrMagnitude;
+			float d = (sphere.Position - pos).sqrMagnitude;
 			if (d < r)
 			{
-				found = go;
+				found = sphere;
 				r = d;
 			}
 		}

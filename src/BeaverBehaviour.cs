@@ -162,7 +162,7 @@ public class BeaverBehaviour : TerrestrialBehaviour {
 			
 			// Diving needs more than 2 units of water; shallower water just restarts the surface
 			// timer.
-			bool canDive = ((movement.waterLevel - movement.depth)) > 2f;
+			bool canDive = (movement.waterLevel - movement.depth) > 2f;
 			
 			// Fires once, on the frame the timer crosses preDiveDuration, so the dive animation
 			// plays before Dive runs.
