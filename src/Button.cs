@@ -119,8 +119,8 @@ public class Button : MonoBehaviour {
 			
 			SelectedTarget.rotation = originalRotation * Quaternion.Euler(0, Mathf.Sin(rotationTime) * 10.0f, 0);
 			
-			Vector3 target2 = Selected ? pressedPosition : originalPosition;
-			SelectedTarget.localPosition = Vector3.MoveTowards(SelectedTarget.localPosition, target2, Time.deltaTime);
+			Vector3 targetPosition = Selected ? pressedPosition : originalPosition;
+			SelectedTarget.localPosition = Vector3.MoveTowards(SelectedTarget.localPosition, targetPosition, Time.deltaTime);
 		}
 	}
 	

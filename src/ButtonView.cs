@@ -76,8 +76,8 @@ public class ButtonView : MonoBehaviour {
 		// An intro or outro takes priority over press handling until its curve finishes.
 		if (introOutroFlag) {
 			animationTime += Time.deltaTime;
-			float num = currentCurve.Evaluate(animationTime / animationDuration);
-			trans.localPosition = originalPosition + (targetPosition - originalPosition) * (num);
+			float curveBlend = currentCurve.Evaluate(animationTime / animationDuration);
+			trans.localPosition = originalPosition + (targetPosition - originalPosition) * (curveBlend);
 			
 			if (animationTime >= animationDuration) {
 				introOutroFlag = false;
@@ -126,14 +126,14 @@ public class ButtonView : MonoBehaviour {
 		
 		// The duration is floored at 0.01 to avoid dividing by zero, and time is clamped so the
 		// overshoot curve ends exactly at the target.
-		float value = Ease.BackEaseOut(Mathf.Min(animationTime, animationDuration), 0f, 1f, Mathf.Max(0.01f, animationDuration));
+		float easedBlend = Ease.BackEaseOut(Mathf.Min(animationTime, animationDuration), 0f, 1f, Mathf.Max(0.01f, animationDuration));
 		
 		// The press pose is held until its short animation completes, and only then is the release
 		// animation allowed to start.
 		if (pressed && released && animationTime >= animationDuration)
 			pressed = false;
 
-		trans.localPosition = originalPosition + (targetPosition - originalPosition) * (value);
+		trans.localPosition = originalPosition + (targetPosition - originalPosition) * (easedBlend);
 
 		// At a rate of 20 per second, the scale blend takes about 0.05 seconds to go from 0 to 1.
 		pressedLerp = Mathf.MoveTowards(pressedLerp, button.Pressed ? 1.0f : 0.0f, Time.deltaTime * 20f);

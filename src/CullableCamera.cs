@@ -20,8 +20,8 @@ public class CullableCamera : MonoBehaviour
 
 	private void Start()
 	{
-		cam = base.camera;
-		trans = base.transform;
+		cam = camera;
+		trans = transform;
 	}
 
 	/// <summary>
@@ -61,8 +61,8 @@ public class CullableCamera : MonoBehaviour
 	private void OnDrawGizmos()
 	{
 		Gizmos.color = Color.yellow;
-		Gizmos.matrix = base.transform.localToWorldMatrix;
-		Gizmos.DrawFrustum(Vector3.zero, base.camera.fieldOfView, base.camera.farClipPlane, base.camera.nearClipPlane, base.camera.aspect);
+		Gizmos.matrix = transform.localToWorldMatrix;
+		Gizmos.DrawFrustum(Vector3.zero, camera.fieldOfView, camera.farClipPlane, camera.nearClipPlane, camera.aspect);
 	}
 
 	/// <summary>
@@ -71,11 +71,10 @@ public class CullableCamera : MonoBehaviour
 	/// </summary>
 	public bool CullCircle(Vector2 Position, float Radius)
 	{
-		Vector3 vector = new Vector3(Position.x, trans.position.y, Position.y);
-		Plane[] array = frustumPlanes;
-		foreach (Plane plane in array)
+		Vector3 center = new Vector3(Position.x, trans.position.y, Position.y);
+		foreach (Plane plane in frustumPlanes)
 		{
-			if (plane.GetDistanceToPoint(vector) < -Radius && !plane.GetSide(vector))
+			if (plane.GetDistanceToPoint(center) < -Radius && !plane.GetSide(center))
 			{
 				return false;
 			}

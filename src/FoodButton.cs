@@ -68,14 +68,14 @@ public class FoodButton : Button {
 	
 	private void Update() {
 		
-		int value = foodController.Count(FoodCategory);
+		int count = foodController.Count(FoodCategory);
 
 		// Indicators are refreshed only when the count changes.
-		if (! value.Equals(prevValue)) {
-			UpdateFoodIndicators(value);
+		if (! count.Equals(prevValue)) {
+			UpdateFoodIndicators(count);
 		}
 		
-		prevValue = value;
+		prevValue = count;
 		
 		if (OnPressOut) {
 			currentFood = null;
@@ -97,7 +97,7 @@ public class FoodButton : Button {
 		this.FoodBox.localScale = Vector3.MoveTowards(this.FoodBox.localScale, target, Time.deltaTime);
 		
 		if (OnPress) {
-			this.UpdateFoodIndicators(value);
+			this.UpdateFoodIndicators(count);
 			
 			// Pressing an empty box, before any food has been released, rumbles the box and emits
 			// dust.
@@ -113,11 +113,11 @@ public class FoodButton : Button {
 			// Shaking only runs in alternating 0.25 second windows: it runs while the timer scaled
 			// by ten, modulo 5, is below 2.5.
 			if ((shakeTimer * 10f) % 5f < 2.5f) {
-				float value2 = 0.1f * (shakeTimer / shakeMaxTime);
+				float shakeAmount = 0.1f * (shakeTimer / shakeMaxTime);
 				
 				this.MovableBox.localPosition = boxOriginalPosition + new Vector3(
-					UnityEngine.Random.Range(-value2, value2), 0f,
-					UnityEngine.Random.Range(-value2, value2)
+					UnityEngine.Random.Range(-shakeAmount, shakeAmount), 0f,
+					UnityEngine.Random.Range(-shakeAmount, shakeAmount)
 				);
 			}
 		}
