@@ -84,7 +84,7 @@ public class GuiAlignment : MonoBehaviour {
 		if (!SkipZ) {
 			// The current z is treated as a layer index, so z = 0 gives a depth of near plus a
 			// tenth of (far + near).
-			originalPosition.z = cam.ScreenToWorldPoint(Vector3.forward * (cam.nearClipPlane + (cam.farClipPlane + cam.nearClipPlane) * (z + 1f) / 10f)).z;
+			originalPosition.z = cam.ScreenToWorldPoint(Vector3.forward * (cam.nearClipPlane + (cam.farClipPlane + cam.nearClipPlane) * (z + 1f) / NUM_GUI_LAYERS)).z;
 		} else {
 			originalPosition.z = z;
 		}

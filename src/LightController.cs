@@ -84,7 +84,7 @@ public class LightController : SingleBehaviour<LightController> {
 		foreach (LightSet lightSet in LightCycle) {
 			// dayDuration is the length of one full cycle, the sum of all set durations.
 			dayDuration += lightSet.Duration;
-			if (lightSet.DayTime == global::DayTime.Night) {
+			if (lightSet.DayTime == DayTime.Night) {
 				// MidNightTime is the start time of the last Night set in the cycle.
 				MidNightTime = dayDuration - lightSet.Duration;
 			}

@@ -148,7 +148,7 @@ public class Movement : MonoBehaviour {
 	}
 
 	void Awake() {
-		trans = base.transform;
+		trans = transform;
 		forward = trans.forward;
 		position = trans.position;
 	}

@@ -185,7 +185,7 @@ public class STColliderButton : MonoBehaviour {
 			{
 				// Without rollover only fresh, unclaimed presses qualify; with rollover any press
 				// or hold may be picked up.
-				if (!AllowRollover ? (newTouch.State == STTouchState.Press && !newTouch.Used) : (newTouch.State != STTouchState.Release))
+				if (AllowRollover ? (newTouch.State != STTouchState.Release) : (newTouch.State == STTouchState.Press && !newTouch.Used))
 				{
 					Rollover = (newTouch.State != STTouchState.Press);
 					// Determine if a touch is occurring in our collider area				
