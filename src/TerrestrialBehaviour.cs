@@ -170,7 +170,7 @@ public class TerrestrialBehaviour : AnimalBehaviour
 	{
 		get
 		{
-			return (foodTarget == null || terrestrialBehaviour != eatingBehaviour || (!eatingBehaviour.IsEating() && !foodTarget.IsDroped()) || !(foodTarget.Eater == this)) && (animalBehaviour == sleepingBehaviour || animalBehaviour == eatingBehaviour || !stuck);
+			return (foodTarget == null || terrestrialBehaviour != eatingBehaviour || (!eatingBehaviour.IsEating() && !foodTarget.IsDroped()) || foodTarget.Eater != this) && (animalBehaviour == sleepingBehaviour || animalBehaviour == eatingBehaviour || !stuck);
 		}
 	}
 
@@ -195,7 +195,7 @@ public class TerrestrialBehaviour : AnimalBehaviour
 		LODAnimationComponent[runAnimation.name].speed = RunAnimationSpeed;
 		AnimationComponent[runAnimation.name].speed = RunAnimationSpeed;
 		swimAnimationName = SwimAnimation.name;
-		if ((bool)IdleSwimingAnimation)
+		if (IdleSwimingAnimation != null)
 		{
 			idleSwimingAnimationName = IdleSwimingAnimation.name;
 		}
@@ -258,11 +258,11 @@ public class TerrestrialBehaviour : AnimalBehaviour
 		if (animalGameObject.AnimateFx)
 		{
 			// Water drips fall only between one and five seconds after leaving the water.
-			float num = Time.time - LastSwimTime;
-			if (num > 1f && num < 5f)
+			float timeSinceSwim = Time.time - LastSwimTime;
+			if (timeSinceSwim > 1f && timeSinceSwim < 5f)
 			{
 				Transform randomDrippleTransform = animalGameObject.ActiveBones.GetRandomDrippleTransform();
-				if ((bool)randomDrippleTransform)
+				if (randomDrippleTransform != null)
 				{
 					SingleBehaviour<WaterDripleBubbles>.Instance.Fire(randomDrippleTransform.position);
 				}
@@ -432,11 +432,11 @@ public class TerrestrialBehaviour : AnimalBehaviour
 			{
 				// In front of a wall the animal runs two units straight back away from its current
 				// target.
-				Vector3 vector = trans.position - movement.target;
-				vector.y = 0f;
-				vector = vector.normalized * 2f;
+				Vector3 backOff = trans.position - movement.target;
+				backOff.y = 0f;
+				backOff = backOff.normalized * 2f;
 				terrestrialState = TerrestrialState.RUN;
-				movement.RunTo(trans.position + vector);
+				movement.RunTo(trans.position + backOff);
 			}
 			else if (UnityEngine.Random.Range(0f, 1f) < 0.3f)
 			{
@@ -455,50 +455,50 @@ public class TerrestrialBehaviour : AnimalBehaviour
 	private void CheckForFood()
 	{
 		// A hungry young animal showing a thought bubble only considers dropped food.
-		bool flag = Hungry && lastPopup != null;
+		bool showingHunger = Hungry && lastPopup != null;
 		if (!lookingForFood)
 		{
 			return;
 		}
 		List<FoodGameObject> foodInRadius = SingleBehaviour<SubFoilageController>.Instance.GetFoodInRadius(Vec3.XZ(trans.position), 10f);
-		float num = 9999f;
-		foreach (FoodGameObject item in foodInRadius)
+		float bestCost = 9999f;
+		foreach (FoodGameObject food in foodInRadius)
 		{
-			if (flag && !item.IsDroped())
+			if (showingHunger && !food.IsDroped())
 			{
 				continue;
 			}
-			Vector3 position = item.transform.position;
-			float val = Vec3.Distance(position, trans.position);
-			if (item.Feedable && item != lastEatenFood)
+			Vector3 position = food.transform.position;
+			float cost = Vec3.Distance(position, trans.position);
+			if (food.Feedable && food != lastEatenFood)
 			{
-				if (state == AnimationState.SLEEP && !item.IsDroped())
+				if (state == AnimationState.SLEEP && !food.IsDroped())
 				{
 					continue;
 				}
 				// Food already claimed is taken over only when this animal is closer to it than
 				// the current eater.
-				if (item.Eater == null || val < Vec3.Distance(position, item.Eater.trans.position))
+				if (food.Eater == null || cost < Vec3.Distance(position, food.Eater.trans.position))
 				{
-					if (EnumMaskAttribute.EnumInMaskedAttribute((int)item.FoodCategory, LovedFood))
+					if (EnumMaskAttribute.EnumInMaskedAttribute((int)food.FoodCategory, LovedFood))
 					{
 						// A 100 bonus or penalty outweighs any distance within the 10 unit search
 						// radius, so loved food always beats neutral food and disliked food always
 						// loses.
-						val -= 100f;
+						cost -= 100f;
 					}
-					if (EnumMaskAttribute.EnumInMaskedAttribute((int)item.FoodCategory, DislikedFood))
+					if (EnumMaskAttribute.EnumInMaskedAttribute((int)food.FoodCategory, DislikedFood))
 					{
-						val += 100f;
+						cost += 100f;
 					}
 					// While a target is already held, only dropped food can replace it.
-					if (!(val < num) || (!(foodTarget == null) && !item.IsDroped()))
+					if (!(cost < bestCost) || (foodTarget != null && !food.IsDroped()))
 					{
 						continue;
 					}
-					num = val;
-					candidateFood = item;
-					WasHungry = flag;
+					bestCost = cost;
+					candidateFood = food;
+					WasHungry = showingHunger;
 				}
 			}
 		}
@@ -547,9 +547,9 @@ public class TerrestrialBehaviour : AnimalBehaviour
 	{
 		// Forces a restart when moving from look, idle or sleep, even if the terrestrial state has
 		// not changed.
-		bool flag = (state == AnimationState.LOOK || state == AnimationState.IDLE) && (newState == TerrestrialState.WALK || newState == TerrestrialState.RUN);
-		flag = flag || (state == AnimationState.SLEEP && newState != TerrestrialState.NONE);
-		if (_terrestrialState == newState && !flag)
+		bool forceRestart = (state == AnimationState.LOOK || state == AnimationState.IDLE) && (newState == TerrestrialState.WALK || newState == TerrestrialState.RUN);
+		forceRestart = forceRestart || (state == AnimationState.SLEEP && newState != TerrestrialState.NONE);
+		if (_terrestrialState == newState && !forceRestart)
 		{
 			return;
 		}
@@ -636,14 +636,14 @@ public class TerrestrialBehaviour : AnimalBehaviour
 		// Walk blends fully below 1.2 times walk speed, and the blend moves to running across 30
 		// percent of the gap up to run speed; for walk 2 and run 6, walking ends at 2.4 and
 		// running is full at 3.48.
-		float num = movement.walkSpeed * 1.2f;
-		float num2 = (movement.runSpeed - num) * 0.3f;
-		float val = 0.5f;
+		float walkEndSpeed = movement.walkSpeed * 1.2f;
+		float walkToRunSpan = (movement.runSpeed - walkEndSpeed) * 0.3f;
+		float idleEndSpeed = 0.5f;
 		if (movement.RealVelocityMagnitude == 0f)
 		{
 			// When standing still but turning fast, a small speed up to 0.5 is faked so the feet
 			// move during rotation.
-			speed = ((!(Mathf.Abs(movement.RotationVelocity) > 1f)) ? Mathf.MoveTowards(speed, 0f, Time.deltaTime * 10f) : Mathf.MoveTowards(speed, Mathf.Lerp(0f, val, Mathf.Abs(movement.RotationVelocity) / 5f), Time.deltaTime * 10f));
+			speed = (Mathf.Abs(movement.RotationVelocity) > 1f ? Mathf.MoveTowards(speed, Mathf.Lerp(0f, idleEndSpeed, Mathf.Abs(movement.RotationVelocity) / 5f), Time.deltaTime * 10f) : Mathf.MoveTowards(speed, 0f, Time.deltaTime * 10f));
 		}
 		else
 		{
@@ -651,16 +651,16 @@ public class TerrestrialBehaviour : AnimalBehaviour
 		}
 		// Idle, walk, run and swim share whatever weight the one-shot and swim blends leave, so
 		// all weights sum to one.
-		float val2 = 1f - currentAnimationBlend - swimingBlend;
-		idleBlend = Mathf.Lerp(0f, val2, 1f - speed / val);
-		float num3 = val2 - idleBlend;
-		walkBlend = Mathf.Lerp(0f, num3, 1f - (speed - num) / num2);
-		runBlend = num3 - walkBlend;
+		float groundWeight = 1f - currentAnimationBlend - swimingBlend;
+		idleBlend = Mathf.Lerp(0f, groundWeight, 1f - speed / idleEndSpeed);
+		float walkRunWeight = groundWeight - idleBlend;
+		walkBlend = Mathf.Lerp(0f, walkRunWeight, 1f - (speed - walkEndSpeed) / walkToRunSpan);
+		runBlend = walkRunWeight - walkBlend;
 		if (swimingBlend > 0f && idleSwimingAnimationName != null)
 		{
-			float num4 = Mathf.Lerp(0f, swimingBlend, 1f - speed / val);
-			swimingBlend -= num4;
-			activeAnimation.Blend(idleSwimingAnimationName, num4);
+			float idleSwimBlend = Mathf.Lerp(0f, swimingBlend, 1f - speed / idleEndSpeed);
+			swimingBlend -= idleSwimBlend;
+			activeAnimation.Blend(idleSwimingAnimationName, idleSwimBlend);
 		}
 		activeAnimation.Blend(swimAnimationName, swimingBlend);
 		activeAnimation.Blend(idleAnimationName, idleBlend);
@@ -670,7 +670,7 @@ public class TerrestrialBehaviour : AnimalBehaviour
 		{
 			activeAnimation.Blend(originalIdleAnimationName, 0f);
 		}
-		activeAnimation[walkAnimationName].speed = Mathf.Lerp(0.7f, 1f, speed / num);
+		activeAnimation[walkAnimationName].speed = Mathf.Lerp(0.7f, 1f, speed / walkEndSpeed);
 		activeAnimation[runAnimationName].speed = Mathf.Lerp(0.7f, RunAnimationSpeed, speed / movement.runSpeed);
 		if (activeAnimationName != null && !activeAnimation.IsPlaying(activeAnimationName))
 		{
@@ -694,7 +694,7 @@ public class TerrestrialBehaviour : AnimalBehaviour
 	{
 		if (animalGameObject != null)
 		{
-			Gizmos.DrawWireSphere(base.transform.position, animalGameObject.Radius);
+			Gizmos.DrawWireSphere(transform.position, animalGameObject.Radius);
 		}
 	}
 
@@ -705,11 +705,11 @@ public class TerrestrialBehaviour : AnimalBehaviour
 			lastPopup.Hide();
 			lastPopup = null;
 		}
-		PopupPool instance = SingleBehaviour<PopupPool>.Instance;
-		if (instance != null)
+		PopupPool popupPool = SingleBehaviour<PopupPool>.Instance;
+		if (popupPool != null)
 		{
 			// Removes every popup on the think bubble bone, not only the one this animal tracked.
-			instance.RemoveAll(animalGameObject.ActiveBones.ThinkBubbleBone);
+			popupPool.RemoveAll(animalGameObject.ActiveBones.ThinkBubbleBone);
 		}
 		if (foodTarget != null)
 		{
@@ -742,45 +742,45 @@ public class TerrestrialBehaviour : AnimalBehaviour
 			// five seconds after swimming.
 			if (Hungry && terrestrialBehaviour.CanThink && !swiming && Time.time - lastThinkTime > 10f && Time.time - LastSwimTime > 5f)
 			{
-				Vector3 vector = SingleBehaviour<CameraController>.Instance.MainCamera.transform.position - trans.position;
-				float magnitude = vector.magnitude;
+				Vector3 toCamera = SingleBehaviour<CameraController>.Instance.MainCamera.transform.position - trans.position;
+				float cameraDistance = toCamera.magnitude;
 				// The camera must be within 15 units and on the side the animal faces toward the
 				// view, so the bubble is seen.
-				if (magnitude < 15f && Vector3.Dot(SingleBehaviour<CameraController>.Instance.MainCamera.transform.forward, vector / magnitude) < 0f)
+				if (cameraDistance < 15f && Vector3.Dot(SingleBehaviour<CameraController>.Instance.MainCamera.transform.forward, toCamera / cameraDistance) < 0f)
 				{
 					if (lastPopup == null)
 					{
-						Texture2D texture2D = null;
+						Texture2D foodTexture = null;
 						// Only the first loved food in this order is shown, and nothing is shown
 						// when another popup already shows that texture.
 						if (EnumMaskAttribute.EnumInMaskedAttribute((int)FoodCategory.Mushroom, LovedFood))
 						{
-							texture2D = animalController.MushroomTexture;
+							foodTexture = animalController.MushroomTexture;
 						}
 						else if (EnumMaskAttribute.EnumInMaskedAttribute((int)FoodCategory.Acorn, LovedFood))
 						{
-							texture2D = animalController.AcornTexture;
+							foodTexture = animalController.AcornTexture;
 						}
 						else if (EnumMaskAttribute.EnumInMaskedAttribute((int)FoodCategory.BlueBerry, LovedFood))
 						{
-							texture2D = animalController.BlueBerryTexture;
+							foodTexture = animalController.BlueBerryTexture;
 						}
 						else if (EnumMaskAttribute.EnumInMaskedAttribute((int)FoodCategory.RedBerry, LovedFood))
 						{
-							texture2D = animalController.RedBerryTexture;
+							foodTexture = animalController.RedBerryTexture;
 						}
 						else if (EnumMaskAttribute.EnumInMaskedAttribute((int)FoodCategory.Fish, LovedFood))
 						{
-							texture2D = animalController.FishTexture;
+							foodTexture = animalController.FishTexture;
 						}
-						if (texture2D == null || SingleBehaviour<PopupPool>.Instance.AnyShowsTexture(texture2D))
+						if (foodTexture == null || SingleBehaviour<PopupPool>.Instance.AnyShowsTexture(foodTexture))
 						{
 							return;
 						}
 						// A short delay is used when an old bubble on this bone had to be removed
 						// first.
-						bool num = SingleBehaviour<PopupPool>.Instance.RemoveAll(animalGameObject.ActiveBones.ThinkBubbleBone);
-						lastPopup = SingleBehaviour<PopupPool>.Instance.Show(animalGameObject.ActiveBones.ThinkBubbleBone, Vector3.up * 0.25f, texture2D, num ? 0.2f : 0f, 1f, 1f, SingleBehaviour<AnimalController>.Instance.ThoughtModel);
+						bool removedOldBubble = SingleBehaviour<PopupPool>.Instance.RemoveAll(animalGameObject.ActiveBones.ThinkBubbleBone);
+						lastPopup = SingleBehaviour<PopupPool>.Instance.Show(animalGameObject.ActiveBones.ThinkBubbleBone, Vector3.up * 0.25f, foodTexture, removedOldBubble ? 0.2f : 0f, 1f, 1f, SingleBehaviour<AnimalController>.Instance.ThoughtModel);
 					}
 				}
 				else if (lastPopup != null)
