@@ -61,13 +61,13 @@ public class ToolController : SingleBehaviour<ToolController>
 	/// </summary>
 	private void Update()
 	{
-		if (!(currentTool == null))
+		if (currentTool != null)
 		{
 			if (touch != null)
 			{
 				if (!currentToolActive)
 				{
-					touch.HolderLayer = base.gameObject.layer;
+					touch.HolderLayer = gameObject.layer;
 					currentTool.Begin(touch);
 					currentToolActive = true;
 				}
@@ -94,13 +94,13 @@ public class ToolController : SingleBehaviour<ToolController>
 			this.touch = touch;
 			currentToolActive = true;
 			currentTool.BeginDrag(touch);
-			touch.HolderLayer = base.gameObject.layer;
+			touch.HolderLayer = gameObject.layer;
 		}
 	}
 
 	private void onTouch(System.Collections.Generic.List<STTouch> touches)
 	{
-		if (!base.enabled || currentTool == null)
+		if (!enabled || currentTool == null)
 		{
 			return;
 		}

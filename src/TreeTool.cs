@@ -103,48 +103,47 @@ public class TreeTool : NatureTool
 	/// </summary>
 	private void PlaceTree(STTouch touch)
 	{
-		Vector3 vector = toolController.ScreenToMapPosSafe(touch.Position);
-		if (vector == Vector3.zero)
+		Vector3 mapPos = toolController.ScreenToMapPosSafe(touch.Position);
+		if (mapPos == Vector3.zero)
 		{
 			// Vector3.zero is taken as "no usable map position", so nothing grows or plants this
 			// frame.
 			return;
 		}
-		Vector3 b = vector - lastMapPos;
+		Vector3 move = mapPos - lastMapPos;
 		// Strength drops as the per-frame move grows. With MaxMoveDist 2 and MaxStrength 4, a move
 		// of 1.5 gives Clamp01(0.5)*4 = 2, and a move of 2 or more gives 0.
-		float a = Mathf.Clamp01(MaxMoveDist - b.magnitude) * MaxStrength;
-		lastMapPos = vector;
-		if (!AllowStillGrowth && b.magnitude < 0.001f)
+		float targetStrength = Mathf.Clamp01(MaxMoveDist - move.magnitude) * MaxStrength;
+		lastMapPos = mapPos;
+		if (!AllowStillGrowth && move.magnitude < 0.001f)
 		{
-			a = 0f;
+			targetStrength = 0f;
 		}
 		// On devices passing the small-screen filter the grow radius is scaled up, e.g. 4 * 3.5 =
 		// 14.
-		float num = ((!SmallScreenFilter.Passed) ? 1f : SmallScreenGrowRadiusMultiplyer);
-		int num2 = NatureLib.TestAllCollisionsMasked(new Vector2(vector.x, vector.z), currentTreeBrush.BrushRadius * num, CollisionMask.Tree);
-		if (num2 != 0)
+		float radiusMultiplier = (SmallScreenFilter.Passed ? SmallScreenGrowRadiusMultiplyer : 1f);
+		int hitCount = NatureLib.TestAllCollisionsMasked(new Vector2(mapPos.x, mapPos.z), currentTreeBrush.BrushRadius * radiusMultiplier, CollisionMask.Tree);
+		if (hitCount != 0)
 		{
 			NatureLib.GetCollisionRegister();
-			for (int i = 0; i < num2; i++)
+			for (int i = 0; i < hitCount; i++)
 			{
-				TreeObjectInstance treeObjectInstance = CollisionRefObject.GetByPtr(NatureLib.CollisionRegister[i]) as TreeObjectInstance;
+				TreeObjectInstance tree = CollisionRefObject.GetByPtr(NatureLib.CollisionRegister[i]) as TreeObjectInstance;
 				// Skips hits that are not tree instances or whose master object's category is not
-				// 0.
-				if (!(treeObjectInstance != null) || treeObjectInstance.MasterObject.Category != 0)
+				// Tree.
+				if (tree == null || tree.MasterObject.Category != NatureObjectCategory.Tree)
 				{
 					continue;
 				}
-				TreeObjectInstance treeObjectInstance2 = treeObjectInstance;
 				// Animals spawn once for each tree whose Grow call returns true, so one frame can
 				// spawn several populations.
-				if (treeObjectInstance2.OriginTreeBrush == currentTreeBrush && treeObjectInstance2.Grow())
+				if (tree.OriginTreeBrush == currentTreeBrush && tree.Grow())
 				{
-					SingleBehaviour<BioGrid>.Instance.SpawnAnimals(vector, currentTreeBrush.animalPopulation);
+					SingleBehaviour<BioGrid>.Instance.SpawnAnimals(mapPos, currentTreeBrush.animalPopulation);
 				}
 			}
 		}
-		toolStrength = Mathf.Lerp(toolStrength, a, StrengthLerp * Time.deltaTime);
+		toolStrength = Mathf.Lerp(toolStrength, targetStrength, StrengthLerp * Time.deltaTime);
 		// This countdown gates only planting. Growing above still runs every frame.
 		if (placeTimer > 0f)
 		{
@@ -152,40 +151,40 @@ public class TreeTool : NatureTool
 			return;
 		}
 		NatureObject randomTree = currentTreeBrush.GetRandomTree();
-		float num3 = UnityEngine.Random.Range(0f, Mathf.PI * 2f);
+		float angle = UnityEngine.Random.Range(0f, Mathf.PI * 2f);
 		// The tree centre sits BrushRadius minus the tree radius from the touch point, so the
 		// whole tree stays inside the brush circle.
-		float num4 = currentTreeBrush.BrushRadius - randomTree.Radius;
-		Vector2 pos = toolController.PosSafe2D(new Vector2(vector.x + Mathf.Sin(num3) * num4, vector.z + Mathf.Cos(num3) * num4), randomTree.Radius);
+		float plantDistance = currentTreeBrush.BrushRadius - randomTree.Radius;
+		Vector2 pos = toolController.PosSafe2D(new Vector2(mapPos.x + Mathf.Sin(angle) * plantDistance, mapPos.z + Mathf.Cos(angle) * plantDistance), randomTree.Radius);
 		// Nothing is planted below water level. Instead a splash appears every 10th frame, with
 		// sound only every 20th.
 		if (toolController.DepthOnMap(pos) < SingleBehaviour<NatureController>.Instance.WaterLevel)
 		{
 			if (Time.frameCount % 10 == 0)
 			{
-				Vector3 vector2 = toolController.ScreenToMapWaterPos(touch.Position);
-				Vector2 vector3 = Vec2.RandomRangeDonut(5f, 0f);
-				vector2.x += vector3.x;
-				vector2.z += vector3.y;
-				SingleBehaviour<WaterSurcfaceEffect>.Instance.MarkAtPos(vector2);
+				Vector3 splashPos = toolController.ScreenToMapWaterPos(touch.Position);
+				Vector2 scatter = Vec2.RandomRangeDonut(5f, 0f);
+				splashPos.x += scatter.x;
+				splashPos.z += scatter.y;
+				SingleBehaviour<WaterSurcfaceEffect>.Instance.MarkAtPos(splashPos);
 				if (Time.frameCount % 20 == 0)
 				{
-					SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.PlantTreeInWater, vector2);
+					SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.PlantTreeInWater, splashPos);
 				}
 			}
 			return;
 		}
-		SingleBehaviour<GrowMarker>.Instance.MarkAtPos(vector);
+		SingleBehaviour<GrowMarker>.Instance.MarkAtPos(mapPos);
 		DayTime dayTime = SingleBehaviour<LightController>.Instance.DayTime;
-		SALoop sa = ((dayTime != 0) ? SingleBehaviour<AudioHub>.Instance.TreeGrowLoop : SingleBehaviour<AudioHub>.Instance.TreeGrowLoopDay);
-		growLoop = SingleBehaviour<SimplyAudio>.Instance.PlayLoop(sa, vector, growLoop);
-		TreeObjectInstance treeObjectInstance3 = treeController.PlaceTree(pos, currentTreeBrush, randomTree, false);
-		if (treeObjectInstance3 != null)
+		SALoop sa = ((dayTime != DayTime.Day) ? SingleBehaviour<AudioHub>.Instance.TreeGrowLoop : SingleBehaviour<AudioHub>.Instance.TreeGrowLoopDay);
+		growLoop = SingleBehaviour<SimplyAudio>.Instance.PlayLoop(sa, mapPos, growLoop);
+		TreeObjectInstance plantedTree = treeController.PlaceTree(pos, currentTreeBrush, randomTree, false);
+		if (plantedTree != null)
 		{
 			// Small screens plant faster, e.g. 0.1 * 0.8 = 0.08 s between trees.
-			float num5 = ((!SmallScreenFilter.Passed) ? 1f : SmallScreenDelayMultiplyer);
-			placeTimer = currentTreeBrush.BrushDelay * num5;
-			SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.TreePlanted, treeObjectInstance3.Positions);
+			float delayMultiplier = (SmallScreenFilter.Passed ? SmallScreenDelayMultiplyer : 1f);
+			placeTimer = currentTreeBrush.BrushDelay * delayMultiplier;
+			SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.TreePlanted, plantedTree.Positions);
 		}
 	}
 }

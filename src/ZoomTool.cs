@@ -61,7 +61,7 @@ public class ZoomTool : NatureTool
 	public override void End()
 	{
 		// The centre is read before the time check, while the magnifier is still enabled.
-		Vector3 vector = toolController.ScreenToMapPosSafe(mag.ScreenCoordCenterMagnifier(), 0f);
+		Vector3 mapPos = toolController.ScreenToMapPosSafe(mag.ScreenCoordCenterMagnifier(), 0f);
 		// For touches of 0.25 s or less, End returns here. The magnifier stays enabled, no zoom
 		// happens and no sound plays.
 		if (!(Time.time - touchTime > 0.25f))
@@ -71,7 +71,7 @@ public class ZoomTool : NatureTool
 		// Zoom happens only if the magnifier was moved out. It is put back either way.
 		if (mag.MagnifierOut)
 		{
-			SingleBehaviour<CameraController>.Instance.SwitchToZoomView(vector);
+			SingleBehaviour<CameraController>.Instance.SwitchToZoomView(mapPos);
 			SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.ZoomIn);
 			SingleBehaviour<Ambience>.Instance.ViewChanged(false);
 		}
