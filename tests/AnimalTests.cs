@@ -170,12 +170,12 @@ public class AnimalTests {
 
 	static AnimalPopulationInstance Needing(System.Action<AnimalPopulation> needs) {
 		var p = ScriptableObject.CreateInstance<AnimalPopulation>();
-		p.Animals = new[] { BioGridPrefab() };
+		p.Animals = new[] { HarePrefab() };
 		needs(p);
 		return new AnimalPopulationInstance(p);
 	}
 
-	static AnimalGameObject BioGridPrefab() {
+	static AnimalGameObject HarePrefab() {
 		return BioGrid.Instance.AnimalPopulations.First(p => p.Name == "Hares").Animals[0];
 	}
 
