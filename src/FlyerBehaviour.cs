@@ -100,7 +100,7 @@ public class FlyerBehaviour : AnimalBehaviour
     {
         if (targetTree != null)
         {
-            Debug.DrawLine(trans.position, targetTree.InverseTransformPoint(birdPlacement.localPosition), Color.green);
+            Debug.DrawLine(trans.position, targetTree.TransformPoint(birdPlacement.localPosition), Color.green);
             Debug.DrawLine(trans.position, targetTree.Positions, Color.blue);
         }
     }
@@ -115,7 +115,7 @@ public class FlyerBehaviour : AnimalBehaviour
             if (t != null)
             {
                 targetTree = t;
-                return targetTree.InverseTransformPoint(birdPlacement.localPosition);
+                return targetTree.TransformPoint(birdPlacement.localPosition);
             }
         }
         return base.GetPositionInRange(range, minDist, fromBiosphere);
@@ -125,8 +125,8 @@ public class FlyerBehaviour : AnimalBehaviour
     {
         targetTree = tree;
         treePosition = tree.CollisionPosition.XYZ();
-        Vector3 target = targetTree.InverseTransformPoint(birdPlacement.localPosition);
-        Vector3 forward = targetTree.InverseTransformRotation(birdPlacement.localRotation) * Vector3.forward;
+        Vector3 target = targetTree.TransformPoint(birdPlacement.localPosition);
+        Vector3 forward = targetTree.TransformRotation(birdPlacement.localRotation) * Vector3.forward;
         forward.Normalize();
         // The approach starts 5 units behind the perch along its facing, so the bird glides in
         // forward.

@@ -13,7 +13,7 @@ public class FlyerIdleBehaviour : AnimalIdleBehaviour{
 	public override void Start (){
 		// Flies off unless a tree is set and the bird is within 3 units of its placement point.
 		if(context.targetTree == null || 
-		   Vector3.Distance(movement.position, context.targetTree.InverseTransformPoint(context.birdPlacement.localPosition)) > 3){
+		   Vector3.Distance(movement.position, context.targetTree.TransformPoint(context.birdPlacement.localPosition)) > 3){
 			context.FlyToNearestTree();
 		}
 		// One frame's time, so the first peck comes on the next Update.
@@ -22,7 +22,7 @@ public class FlyerIdleBehaviour : AnimalIdleBehaviour{
 
 	public override void LateUpdate (){
 		if(context.targetTree != null){
-			Vector3 target = context.targetTree.InverseTransformPoint(context.birdPlacement.localPosition);
+			Vector3 target = context.targetTree.TransformPoint(context.birdPlacement.localPosition);
 			movement.MoveTowards(target, Time.deltaTime*2);
 		}
 	}
@@ -30,7 +30,7 @@ public class FlyerIdleBehaviour : AnimalIdleBehaviour{
 	public override void Update (){
 	switch(context.flyingState){
 		case FlyingState.PECKING:
-			Quaternion target = context.targetTree.InverseTransformRotation(context.birdPlacement.localRotation);
+			Quaternion target = context.targetTree.TransformRotation(context.birdPlacement.localRotation);
 			movement.RotateTowards(target, Time.deltaTime*200);
 
 			// Counts down to a random peck; once it is spent and the peck clip ends, the bird

@@ -20,7 +20,7 @@ public class FlyerMoveBehaviour : AnimalMoveBehaviour{
 		// Waits for end of frame so this rotation applies after the frame's other movement
 		// updates.
 		yield return new WaitForEndOfFrame();
- 		Quaternion target = context.targetTree.InverseTransformRotation(context.birdPlacement.localRotation);
+ 		Quaternion target = context.targetTree.TransformRotation(context.birdPlacement.localRotation);
 		movement.RotateTowards(target, Time.deltaTime*200);
 	}
 
@@ -35,7 +35,7 @@ public class FlyerMoveBehaviour : AnimalMoveBehaviour{
 		switch(context.flyingState){
 
 		case FlyingState.FLYING_IN:
-			Vector3 targetPos = targetTree.InverseTransformPoint(context.birdPlacement.localPosition);
+			Vector3 targetPos = targetTree.TransformPoint(context.birdPlacement.localPosition);
 			float distanceToTarget = Vector3.Distance(movement.position, movement.target);
 
 			// Until the bird is committed to the tree, while more than 3 above and 3 away from

@@ -33,9 +33,9 @@ public class Moon : SingleBehaviour<Moon>
         // One full day maps to 2π, with zero at midnight, where the moon sits highest.
         float time = (lc.NormalizedDayTime - lc.MidNightTimeNormalized) * Mathf.PI * 2;
 
-        float sinTime = Mathf.Cos(time);
+        float cosTime = Mathf.Cos(time);
         // offsetY runs from -65 at midnight down to -125 half a day later.
-        float offsetY = mid + 20 + sinTime * 30;
+        float offsetY = mid + 20 + cosTime * 30;
         trans.localPosition = new Vector3(Mathf.Sin(time) * 225, offsetY, Mathf.Cos(time) * 225);
         // Hidden while cos(time) is below -2/3, so offsetY drops under mid.
         if (offsetY < mid)

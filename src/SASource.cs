@@ -25,10 +25,10 @@ public class SASource : MonoBehaviour {
 
 			// Volume is base times fade-out times fade-in. For example, with 0.2 s fades, 0.1 s
 			// after the last refresh and 0.05 s after the first play, it is 0.5 × 0.25.
-			float dist = 1 - (time - LastLoopTime) / CurrentLoop.LoopFallOff;
+			float outFade = 1 - (time - LastLoopTime) / CurrentLoop.LoopFallOff;
 			float inFade = Mathf.Clamp01((time - FirstLoopTime)/CurrentLoop.LoopFallIn);
 
-			Source.volume = LoopBaseVolume * dist * inFade;
+			Source.volume = LoopBaseVolume * outFade * inFade;
 			// The loop stays alive only while PlayLoop keeps refreshing LastLoopTime. Once the
 			// fall-off passes, the source goes back to the pool.
 			if(time - LastLoopTime > CurrentLoop.LoopFallOff) {

@@ -163,7 +163,7 @@ public class SleepingBehaviour : BehaviourBase{
 	}
 	
 	Vector3 FindSleepSpot(){
-		float addedHeight = afc.animalGameObject.Radius;
+		float spotDistance = afc.animalGameObject.Radius;
 		// Spot lies on a circle around the nearest tree at the tree's collision radius plus the
 		// animal's radius, at a random angle.
 		float randomAngle = UnityEngine.Random.Range(0,2*Mathf.PI);
@@ -171,8 +171,8 @@ public class SleepingBehaviour : BehaviourBase{
 		Vector3 sleepPoint = Vector3.zero;
 
 		if(targetTree != null){
-			addedHeight+=targetTree.CollisionRadius;
-			sleepPoint = targetTree.Positions + new Vector3(Mathf.Sin(randomAngle)*addedHeight,0,Mathf.Cos(randomAngle)*addedHeight);
+			spotDistance+=targetTree.CollisionRadius;
+			sleepPoint = targetTree.Positions + new Vector3(Mathf.Sin(randomAngle)*spotDistance,0,Mathf.Cos(randomAngle)*spotDistance);
 		}
 		return sleepPoint;
 	}

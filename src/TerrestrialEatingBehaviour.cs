@@ -171,9 +171,9 @@ public class TerrestrialEatingBehaviour : TerrestrialBaseBehaviour {
 					}
 					// Only disliked food, with a zero-width chew window, is stored as
 					// lastEatenFood.
-					bool markLastFood = currentChewingPeriod.x != currentChewingPeriod.y;
+					bool chewed = currentChewingPeriod.x != currentChewingPeriod.y;
 
-					if(!markLastFood){
+					if(!chewed){
 						context.lastEatenFood = foodTarget;
 					}
 					foodTarget = null;

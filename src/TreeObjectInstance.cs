@@ -71,14 +71,14 @@ public class TreeObjectInstance : NatureObjectInstance
         return UnityEngine.Random.Range(p1, p2);
     }
     /// <summary>
-    /// Despite the name, this maps a local point to world space as scale after rotation plus
+    /// Maps a local point to world space as scale after rotation plus
     /// position; Offset is not included, so perches ignore the sink offset.
     /// </summary>
-    public Vector3 InverseTransformPoint(Vector3 pos)
+    public Vector3 TransformPoint(Vector3 pos)
     {
         return Vec3.UnitaryMul(Scale, Rotation * (pos)) + Positions;
     }
-    public Quaternion InverseTransformRotation(Quaternion rotation)
+    public Quaternion TransformRotation(Quaternion rotation)
     {
         return Rotation * rotation;
     }
@@ -224,7 +224,7 @@ public class TreeObjectInstance : NatureObjectInstance
 
         foreach (var i in MasterObject.BirdPlacements)
         {
-            Debug.DrawRay(InverseTransformPoint(i.localPosition), Vector3.up, Color.green);
+            Debug.DrawRay(TransformPoint(i.localPosition), Vector3.up, Color.green);
         }
 
         return true;
