@@ -17,7 +17,7 @@ public class Ambience : SingleBehaviour<Ambience> {
 	}
 
 	private void Update() {
-		Vector3 pos = SingleBehaviour<CameraController>.Instance.MainCamera.transform.position;
-		source = SingleBehaviour<SimplyAudio>.Instance.PlayLoop(overView ? OverViewLoop : ZoomViewLoop, pos, source);
+		Vector3 pos = CameraController.Instance.MainCamera.transform.position;
+		source = SimplyAudio.Instance.PlayLoop(overView ? OverViewLoop : ZoomViewLoop, pos, source);
 	}
 }

@@ -182,10 +182,10 @@ public class AnimalBehaviour : MonoBehaviour {
 		maxTimeInState = Random.Range (10f, 20f);
 
 		animalGameObject = GetComponent<AnimalGameObject>();
-		natureController = SingleBehaviour<NatureController>.Instance;
+		natureController = NatureController.Instance;
 		animalInstance = animalGameObject.AnimalInstance;
-		animalController = SingleBehaviour<AnimalController>.Instance;
-		lightController = SingleBehaviour<LightController>.Instance;
+		animalController = AnimalController.Instance;
+		lightController = LightController.Instance;
 
 		animalRadius = animalGameObject.Radius;
 		animalCollisionRadius = animalGameObject.CollisionRadius;

@@ -52,7 +52,7 @@ public class AnimalController : SingleBehaviour<AnimalController>
 	void Start()
 	{
 		trans = transform;
-		nc = SingleBehaviour<NatureController>.Instance;
+		nc = NatureController.Instance;
 		animalConfig = new NatureLib.CollisionConfig();
 		animalConfig.mask = CollisionMask.Animal;
 	}
@@ -111,10 +111,10 @@ public class AnimalController : SingleBehaviour<AnimalController>
 		if (!population.HasBeenActivated)
 		{
 			population.HasBeenActivated = true;
-			SingleBehaviour<HabitatBoom>.Instance.Fire(position);
+			HabitatBoom.Instance.Fire(position);
 		}
 		AnimalTrail.MakeTrails(mapPos, position, TRAIL_DURATION);
-		SingleBehaviour<BoomEffect>.Instance.Fire(position, TRAIL_DURATION);
+		BoomEffect.Instance.Fire(position, TRAIL_DURATION);
 
 		if (OnAnimalSpawned != null)
 		{

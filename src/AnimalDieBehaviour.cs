@@ -9,7 +9,7 @@ public class AnimalDieBehaviour : BehaviourBase{
 
 	public override void Start(){
 		base.Start();
-		diePoint = SingleBehaviour<NatureController>.Instance.GetClosesEdge(afc.trans.position);
+		diePoint = NatureController.Instance.GetClosesEdge(afc.trans.position);
 	}
 
 	/// <summary>

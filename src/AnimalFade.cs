@@ -17,7 +17,7 @@ public class AnimalFade : MonoBehaviour {
 	}
 
 	void Start() {
-		animalController = SingleBehaviour<AnimalController>.Instance;
+		animalController = AnimalController.Instance;
 		fadeShader = animalController.FadeAnimalShader;
 		normalShader = animalController.AnimalShader;
 		_Fade = Shader.PropertyToID ("_Fade");

@@ -235,11 +235,11 @@ public class AnimalGameObject : MonoBehaviour {
 		started = true;
 		
 		animalBehaviour = GetComponent< AnimalBehaviour >();
-		natureController = SingleBehaviour<NatureController>.Instance;
+		natureController = NatureController.Instance;
 		Movement = GetComponent< Movement >();
-		audioHub = SingleBehaviour<AudioHub>.Instance;
-		simplyAudio = SingleBehaviour<SimplyAudio>.Instance;
-		cameraController = SingleBehaviour<CameraController>.Instance;
+		audioHub = AudioHub.Instance;
+		simplyAudio = SimplyAudio.Instance;
+		cameraController = CameraController.Instance;
 		
 		// Multiplies the current scale, so running this twice would compound; the started flag
 		// keeps it to once.
@@ -297,7 +297,7 @@ public class AnimalGameObject : MonoBehaviour {
 				simplyAudio.PlayEffect(AnimalAudioHub.AmbientSounds, transform.position);
 				ambienceSoundTimer = Random.Range(minAmbinenceSoundTime, maxAmbinenceSoundTime);
 			} else {
-				simplyAudio.PlayEffect(SingleBehaviour<AudioHub>.Instance.AnimalSleeping, transform.position);
+				simplyAudio.PlayEffect(AudioHub.Instance.AnimalSleeping, transform.position);
 				ambienceSoundTimer = 5;
 			}
 			
@@ -385,13 +385,13 @@ public class AnimalGameObject : MonoBehaviour {
 			{
 				Growth = GrowthState.Teenager;
 			}			
-			simplyAudio.PlayEffect(SingleBehaviour<AudioHub>.Instance.AnimalGrow);
+			simplyAudio.PlayEffect(AudioHub.Instance.AnimalGrow);
 			ApplyBoneTarget();			
 			StartCoroutine(GrowTween());
 		}
 		else
 		{	
-			simplyAudio.PlayEffect(SingleBehaviour<AudioHub>.Instance.AnimalFullGrow);
+			simplyAudio.PlayEffect(AudioHub.Instance.AnimalFullGrow);
 			StartCoroutine(FullGrowTween());
 		}
 		
@@ -401,7 +401,7 @@ public class AnimalGameObject : MonoBehaviour {
 	IEnumerator FullGrowTween()
 	{
 		var t = 0f;
-		float d = SingleBehaviour<AnimalController>.Instance.FullGrowDuration;
+		float d = AnimalController.Instance.FullGrowDuration;
 		for (int i = 0; i < boneTargetScaling.Length; i++)
 		{
 			beginScaling[i] = boneScaling[i];
@@ -409,7 +409,7 @@ public class AnimalGameObject : MonoBehaviour {
 		while (t <= d)
 		{
 			t += Time.deltaTime;
-			var p = SingleBehaviour<AnimalController>.Instance.FullGrowCurve.Evaluate(t/d);
+			var p = AnimalController.Instance.FullGrowCurve.Evaluate(t/d);
 			for (int i = 0; i < boneTargetScaling.Length; i++)
 			{
 				// Every bone is pushed 0.1 times the curve value above its start, then snapped
@@ -441,7 +441,7 @@ public class AnimalGameObject : MonoBehaviour {
 	IEnumerator GrowTween()
 	{
 		var t = 0f;
-		float d = SingleBehaviour<AnimalController>.Instance.GrowDuration;
+		float d = AnimalController.Instance.GrowDuration;
 		for (int i = 0; i < boneTargetScaling.Length; i++)
 		{
 			beginScaling[i] = boneScaling[i];
@@ -450,10 +450,10 @@ public class AnimalGameObject : MonoBehaviour {
 		{			
 			Vector2 pos = Vec2.RandomRangeDonut(Radius * 0.75f, 0);
 			Vector3 animalPos = animalBehaviour.trans.position;
-			SingleBehaviour<AnimalGlow>.Instance.Fire(new Vector3(animalPos.x + pos.x,animalPos.y, animalPos.z + pos.y));				
+			AnimalGlow.Instance.Fire(new Vector3(animalPos.x + pos.x,animalPos.y, animalPos.z + pos.y));				
 			
 			t += Time.deltaTime;
-			var p = SingleBehaviour<AnimalController>.Instance.GrowCurve.Evaluate(t/d);
+			var p = AnimalController.Instance.GrowCurve.Evaluate(t/d);
 			for (int i = 0; i < boneTargetScaling.Length; i++)
 			{
 				boneScaling[i] = beginScaling[i] + (boneTargetScaling[i] - beginScaling[i]) * p;

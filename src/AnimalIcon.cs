@@ -6,7 +6,7 @@ public class AnimalIcon : MonoBehaviour {
 	private Transform trans;
 	private Vector3 originalPos;
 	void Start () {
-		SingleBehaviour<AnimalController>.Instance.OnAnimalSpawned += HandleOnAnimalSpawned;
+		AnimalController.Instance.OnAnimalSpawned += HandleOnAnimalSpawned;
 		trans = transform;
 		originalPos = trans.localPosition;
 	}

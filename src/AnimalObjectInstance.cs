@@ -30,7 +30,7 @@ public class AnimalObjectInstance : CollisionRefObject {
 				
 		// Native collision is moved only when the position actually changes, to avoid a call every
 		// frame.
-		Vector2 pos = SingleBehaviour<NatureController>.Instance.PosSafe2D(trans.position.XZ(),0);
+		Vector2 pos = NatureController.Instance.PosSafe2D(trans.position.XZ(),0);
 		if (lastPos != pos) {			
 			NatureLib.MoveCollision(pos, animalGameObject.CollisionRadius, CollsionRefPtr);
 			CollisionPosition = pos;
@@ -102,7 +102,7 @@ public class AnimalObjectInstance : CollisionRefObject {
 	
 	public void RemoveMe()
 	{		
-		SingleBehaviour<AnimalController>.Instance.RemoveAnimal(this);
+		AnimalController.Instance.RemoveAnimal(this);
 	}
 	public void MakePolar ()
 	{

@@ -21,12 +21,12 @@ public class AnimalTrail : MonoBehaviour
     {
         for (int i = 0; i < 3; i++)
         {
-            GameObject obj = Instantiate(SingleBehaviour<AnimalController>.Instance.TrailPrefab) as GameObject;
+            GameObject obj = Instantiate(AnimalController.Instance.TrailPrefab) as GameObject;
             AnimalTrail trail = obj.GetComponent<AnimalTrail>();
             trail.Init(from, to, duration, i);
         }
 
-        SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.NewAnimalAppeardSwish, from);
+        SimplyAudio.Instance.PlayEffect(AudioHub.Instance.NewAnimalAppeardSwish, from);
     }
 
     void Start()

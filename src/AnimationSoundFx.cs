@@ -8,7 +8,7 @@ public class AnimationSoundFx : MonoBehaviour {
 	private int currentPaw = 0;	
 	void Start()
 	{
-		natureController = SingleBehaviour<NatureController>.Instance;
+		natureController = NatureController.Instance;
 
 		animalGameObject = behaviour.animalGameObject;
 		if (SwimPawOrder == null)
@@ -20,21 +20,21 @@ public class AnimationSoundFx : MonoBehaviour {
 	void HeavyFootStep()
 	{		
 		// Above MountainLevel every footstep plays the snow sound instead.
-		var sa = natureController.MountainLevel < behaviour.movement.position.y ? SingleBehaviour<AudioHub>.Instance.FootStepSnow : SingleBehaviour<AudioHub>.Instance.FootStepHeavy;
+		var sa = natureController.MountainLevel < behaviour.movement.position.y ? AudioHub.Instance.FootStepSnow : AudioHub.Instance.FootStepHeavy;
 		// Heavy steps sound only while running dominates and light steps only while walking
 		// dominates, so blended gaits do not play both.
 		if (behaviour.runBlend > 0 && behaviour.walkBlend < 0.8f)
 		{	
-			SingleBehaviour<SimplyAudio>.Instance.PlayEffect(sa, transform.position);
+			SimplyAudio.Instance.PlayEffect(sa, transform.position);
 		}		
 	}
 	
 	void LightFootStep()
 	{
-		var sa = natureController.MountainLevel < behaviour.movement.position.y ? SingleBehaviour<AudioHub>.Instance.FootStepSnow : SingleBehaviour<AudioHub>.Instance.FootStepLight;
+		var sa = natureController.MountainLevel < behaviour.movement.position.y ? AudioHub.Instance.FootStepSnow : AudioHub.Instance.FootStepLight;
 		if (behaviour.walkBlend > 0 && behaviour.runBlend < 0.8f)
 		{			
-			SingleBehaviour<SimplyAudio>.Instance.PlayEffect(sa, transform.position);
+			SimplyAudio.Instance.PlayEffect(sa, transform.position);
 		}				
 	}
 	
@@ -46,7 +46,7 @@ public class AnimationSoundFx : MonoBehaviour {
 		{	
 			if (beaver == null || !beaver.IsDiving)
 			{
-				SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.AnimalSwim, transform.position);
+				SimplyAudio.Instance.PlayEffect(AudioHub.Instance.AnimalSwim, transform.position);
 				
 				if (animalGameObject.AnimateFx)
 				{				
@@ -57,8 +57,8 @@ public class AnimationSoundFx : MonoBehaviour {
 						var p = behaviour.movement.position;
 						p.y = natureController.WaterLevel;
 						
-						SingleBehaviour<AnimalSwimRipple>.Instance.Fire(p - animalGameObject.Movement.forward * animalGameObject.Radius * 0.25f, animalGameObject.Radius * 0.75f, animalGameObject.Movement.eulerAngles.y);
-						SingleBehaviour<AnimalSwimFoam>.Instance.Fire(p + animalGameObject.Movement.forward * animalGameObject.Radius, animalGameObject.Radius * 0.75f, animalGameObject.Movement.eulerAngles.y);
+						AnimalSwimRipple.Instance.Fire(p - animalGameObject.Movement.forward * animalGameObject.Radius * 0.25f, animalGameObject.Radius * 0.75f, animalGameObject.Movement.eulerAngles.y);
+						AnimalSwimFoam.Instance.Fire(p + animalGameObject.Movement.forward * animalGameObject.Radius, animalGameObject.Radius * 0.75f, animalGameObject.Movement.eulerAngles.y);
 					}
 					
 					
@@ -72,7 +72,7 @@ public class AnimationSoundFx : MonoBehaviour {
 						
 						if (paw != null)
 						{
-							SingleBehaviour<WaterPaddlingEffect>.Instance.Fire(paw.position);
+							WaterPaddlingEffect.Instance.Fire(paw.position);
 						}
 					}
 				}

@@ -4,7 +4,7 @@ public class BackButton : Button {
 
 	public GuiElement guiElem;
 	public void Start (){
-		TouchButton.MainCamera		= SingleBehaviour<GuiController>.Instance.GuiCamera;
+		TouchButton.MainCamera		= GuiController.Instance.GuiCamera;
 		TouchButton.OnSTColliderButtonRelease	+= OnReleaseDelegate;
 		TouchButton.OnSTColliderButtonCancel	+= OnCancelDelegate;
 		TouchButton.OnSTColliderButtonPress	+= OnPressDelegate;
@@ -38,12 +38,12 @@ public class BackButton : Button {
 	/// view return to overview with ambience and sound.
 	/// </summary>
 	void OnBack () {
-		if (SingleBehaviour<GuiController>.Instance.PreviewPhotoIsShowing) {
-			SingleBehaviour<GuiController>.Instance.HidePhotoPreview();
+		if (GuiController.Instance.PreviewPhotoIsShowing) {
+			GuiController.Instance.HidePhotoPreview();
 			return;
 		}
-		SingleBehaviour<CameraController>.Instance.SwtichToOverView();
-		SingleBehaviour<Ambience>.Instance.ViewChanged(true);
-		SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.ZoomBack);
+		CameraController.Instance.SwtichToOverView();
+		Ambience.Instance.ViewChanged(true);
+		SimplyAudio.Instance.PlayEffect(AudioHub.Instance.ZoomBack);
 	}
 }

@@ -86,7 +86,7 @@ public class BeaverBehaviour : TerrestrialBehaviour {
 		targetSwimDepth = Random.Range(0.7f,1f);		
 		currentSwimDuration = DiveAnimationSpeed * Mathf.Abs(NatureLib.GetDepth(movement.position.XZ()) - natureController.WaterLevel);	
 		
-		SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.AnimalSplash, movement.position);
+		SimplyAudio.Instance.PlayEffect(AudioHub.Instance.AnimalSplash, movement.position);
 		
 	}
 	
@@ -142,7 +142,7 @@ public class BeaverBehaviour : TerrestrialBehaviour {
 					
 					if (mouth != null)
 					{
-						SingleBehaviour<BubblesEffect>.Instance.Fire(mouth.position);
+						BubblesEffect.Instance.Fire(mouth.position);
 					}
 				}
 				// Dive depth follows the water depth beneath it, scaled by a random 0.7 to 1, and
@@ -187,7 +187,7 @@ public class BeaverBehaviour : TerrestrialBehaviour {
 			{
 				if (animalGameObject.AnimateFx)
 				{
-					SingleBehaviour<WaterBackTrail>.Instance.Fire (movement.position - movement.forward * animalGameObject.Radius);
+					WaterBackTrail.Instance.Fire (movement.position - movement.forward * animalGameObject.Radius);
 				}
 			}
 		}
@@ -201,7 +201,7 @@ public class BeaverBehaviour : TerrestrialBehaviour {
 		
 		pos.y = natureController.WaterLevel;
 		
-		SingleBehaviour<WaterDiveSplash>.Instance.Fire(pos, animalGameObject.Radius);
+		WaterDiveSplash.Instance.Fire(pos, animalGameObject.Radius);
 	}
 	
 	/// <summary>

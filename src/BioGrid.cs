@@ -22,7 +22,7 @@ public class BioGrid : SingleBehaviour<BioGrid>
 
     void Start () {
         // SphereCount must be at least 2, or this divides by zero.
-        float dist = SingleBehaviour<NatureController>.Instance.Size/(SphereCount-1);
+        float dist = NatureController.Instance.Size/(SphereCount-1);
         float offset = dist*0.5f;
 
         int max = SphereCount - 1;

@@ -39,7 +39,7 @@ public class BioSphere
 
 	public void Start()
 	{
-		nc = SingleBehaviour<NatureController>.Instance;
+		nc = NatureController.Instance;
 		plants = new Dictionary<SubFoilageHabitat, List<SubFoilageInstance>>();
 		food = new List<FoodGameObject>();
 	}
@@ -58,7 +58,7 @@ public class BioSphere
 		{
 			return;
 		}
-		if (SingleBehaviour<AnimalController>.Instance.SpawnAnimal(population, this, mapPos) != null)
+		if (AnimalController.Instance.SpawnAnimal(population, this, mapPos) != null)
 		{
 			population.OnSpawn();
 		}
@@ -99,7 +99,7 @@ public class BioSphere
 			{
 				foreach (var plant in grown)
 				{
-					SingleBehaviour<SubFoilageController>.Instance.Remove(plant);
+					SubFoilageController.Instance.Remove(plant);
 				}
 				grown.Clear();
 			}
@@ -112,7 +112,7 @@ public class BioSphere
 	/// </summary>
 	void Grow(SubFoilageHabitat habitat, List<SubFoilageInstance> grown)
 	{
-		var controller = SingleBehaviour<SubFoilageController>.Instance;
+		var controller = SubFoilageController.Instance;
 		if (habitat.Plants.Length > 0)
 		{
 			for (int i = 0; i < PLACE_TRIES && grown.Count < habitat.PlantsPerSphere; i++)

@@ -95,8 +95,8 @@ public class Bones : MonoBehaviour
 		}
 
 		// cameracontroller para saber si visualizar la mesh o no
-		cameraController = SingleBehaviour<CameraController>.Instance;
-		natureController = SingleBehaviour<NatureController>.Instance;
+		cameraController = CameraController.Instance;
+		natureController = NatureController.Instance;
 		
 		trans = transform;
 	}

@@ -23,7 +23,7 @@ public class BoomEffect : SingleBehaviour<BoomEffect>
         // delay is in seconds; all child systems then play together at p.
         yield return new WaitForSeconds(delay);
 
-        SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.NewAnimalAppeardBoom, p);
+        SimplyAudio.Instance.PlayEffect(AudioHub.Instance.NewAnimalAppeardBoom, p);
 
         trans.position = p;
 

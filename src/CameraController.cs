@@ -50,7 +50,7 @@ public class CameraController : SingleBehaviour<CameraController>
 		other.DisableCamera();
 		controller.EnableCamera();
 		mainCamera = controller;
-		SingleBehaviour<SimplyAudio>.Instance.SetListener(controller.GetTrans());
+		SimplyAudio.Instance.SetListener(controller.GetTrans());
 	}
 
 	/// <summary>

@@ -13,14 +13,14 @@ public class CameraTool : NatureTool
     CameraFade cameraFade;
     void Init()
     {
-        guiController = SingleBehaviour<GuiController>.Instance;
+        guiController = GuiController.Instance;
 
         // The indicator and the fade are created only once and are reused on later selections.
         if (cameraIndicator == null)
         {
             cameraIndicator = ((GameObject)Instantiate(CameraIndicatorPrefab)).GetComponent<Button>();
 
-            Camera guiCam = SingleBehaviour<CameraController>.Instance.guiCamera;
+            Camera guiCam = CameraController.Instance.guiCamera;
 
             cameraFade = guiCam.GetComponent<CameraFade>();
 
@@ -36,7 +36,7 @@ public class CameraTool : NatureTool
 
         lockFlag = false;
         if(selectedByUser)
-            SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.SelectCamera);
+            SimplyAudio.Instance.PlayEffect(AudioHub.Instance.SelectCamera);
     }
 
     public override void Unselected()
@@ -58,7 +58,7 @@ public class CameraTool : NatureTool
     void TakePhoto()
     {
         StartCoroutine(WaitToCapture());
-        SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.TakePhoto);
+        SimplyAudio.Instance.PlayEffect(AudioHub.Instance.TakePhoto);
     }
 
     public void EnablePhotoCapture()
@@ -73,11 +73,11 @@ public class CameraTool : NatureTool
         yield return new WaitForEndOfFrame();
         yield return new WaitForEndOfFrame();
 
-        Transform target = SingleBehaviour<CameraController>.Instance.zoomviewCamera.GetTarget();
+        Transform target = CameraController.Instance.zoomviewCamera.GetTarget();
         if(target == null)
         {
-            var camPos = SingleBehaviour<CameraController>.Instance.zoomviewCamera.transform.position;
-            var camForward = SingleBehaviour<CameraController>.Instance.zoomviewCamera.transform.forward;
+            var camPos = CameraController.Instance.zoomviewCamera.transform.position;
+            var camForward = CameraController.Instance.zoomviewCamera.transform.forward;
             var r = new Ray(camPos, camForward);
             Debug.DrawRay(r.origin, r.direction, Color.red, 1);
             //select closest one
@@ -118,7 +118,7 @@ public class CameraTool : NatureTool
 
         guiController.EnablePhotoPreview();
 
-        SingleBehaviour<ScreenShotCameraController>.Instance.TakeScreenShot(target);
+        ScreenShotCameraController.Instance.TakeScreenShot(target);
 
         // Several frames pass before fading out, giving the screenshot time to render.
         yield return new WaitForEndOfFrame();

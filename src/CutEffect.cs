@@ -12,7 +12,7 @@ public class CutEffect : SingleBehaviour<CutEffect>
 
     internal void Fire(Vector3 p, Vector3 normal)
     {
-        SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.CutTree, p);
+        SimplyAudio.Instance.PlayEffect(AudioHub.Instance.CutTree, p);
         Holder.position = p;
         // Turns the holder's up axis to the surface normal, so the burst points out of the cut.
         Holder.rotation = Quaternion.FromToRotation(Vector3.up, normal);

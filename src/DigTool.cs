@@ -9,6 +9,6 @@ public class DigTool : RaiseTool
     public override void Selected(bool selectedByUser)
     {
         if (selectedByUser)
-            SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.SelectDig);
+            SimplyAudio.Instance.PlayEffect(AudioHub.Instance.SelectDig);
     }
 }

@@ -55,7 +55,7 @@ public class FlyerBehaviour : AnimalBehaviour
     {
         base.Start();
 
-        treeController = SingleBehaviour<TreeController>.Instance;
+        treeController = TreeController.Instance;
 
         state = AnimationState.MOVE;
         maxTimeInState = float.PositiveInfinity;
@@ -149,7 +149,7 @@ public class FlyerBehaviour : AnimalBehaviour
 		flyingState = FlyingState.FLYING;
         state = AnimationState.MOVE;
 
-        SingleBehaviour<SimplyAudio>.Instance.PlayEffect(animalGameObject.AnimalAudioHub.FlyOff);
+        SimplyAudio.Instance.PlayEffect(animalGameObject.AnimalAudioHub.FlyOff);
     }
 
     public void TreeDestroyed()

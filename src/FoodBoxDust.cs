@@ -15,7 +15,7 @@ public class FoodBoxDust : SingleBehaviour<FoodBoxDust> {
         // Position is set now but the ten particles appear two frame-ends later; the sound plays
         // immediately.
         StartCoroutine(FireCO());
-        SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.NoFoodLeft);
+        SimplyAudio.Instance.PlayEffect(AudioHub.Instance.NoFoodLeft);
     }
 
     IEnumerator FireCO() {

@@ -81,7 +81,7 @@ public class FoodButton : Button {
 			currentFood = null;
 		}
 		
-		FoodTool ftool = SingleBehaviour<ToolController>.Instance.currentTool as FoodTool;
+		FoodTool ftool = ToolController.Instance.currentTool as FoodTool;
 		
 		if (currentFood != null) {
 			Vector3 targetPosition = Pressed && ToolBarActive && ftool != null && 
@@ -103,7 +103,7 @@ public class FoodButton : Button {
 			// dust.
 			if (prevValue == 0 && rotateTimer == 0 && (ftool == null || ! ftool.HasReleasedFood)) {
 				rotateTimer = rotateMaxTime;
-				SingleBehaviour<FoodBoxDust>.Instance.Fire(trans.position + Vector3.up * 0.25f);
+				FoodBoxDust.Instance.Fire(trans.position + Vector3.up * 0.25f);
 			}
 		} 
 		

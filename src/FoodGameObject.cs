@@ -74,7 +74,7 @@ public class FoodGameObject : MonoBehaviour
 	{
 		trans = transform;
 		fullScale = trans.localScale;
-		nc = SingleBehaviour<NatureController>.Instance;
+		nc = NatureController.Instance;
 	}
 
 	public bool IsDroped()
@@ -122,7 +122,7 @@ public class FoodGameObject : MonoBehaviour
 			return;
 		}
 		TouchPos = touch.Position;
-		Vector3 mapPos = SingleBehaviour<ToolController>.Instance.ScreenToMapPosSafe(TouchPos, Radius);
+		Vector3 mapPos = ToolController.Instance.ScreenToMapPosSafe(TouchPos, Radius);
 		if (mapPos != Vector3.zero)
 		{
 			mapPos.y = Mathf.Max(mapPos.y, nc.WaterLevel) + DRAG_HEIGHT;
@@ -153,11 +153,11 @@ public class FoodGameObject : MonoBehaviour
 		}
 		if (WaterFood)
 		{
-			SingleBehaviour<PickWaterFoodEffect>.Instance.Fire(trans.position);
+			PickWaterFoodEffect.Instance.Fire(trans.position);
 		}
 		else
 		{
-			SingleBehaviour<PickFoodEffect>.Instance.Fire(trans.position);
+			PickFoodEffect.Instance.Fire(trans.position);
 		}
 		RemoveCollision();
 		trans.position += Vector3.up * DRAG_HEIGHT;
@@ -177,11 +177,11 @@ public class FoodGameObject : MonoBehaviour
 		{
 			if (loving)
 			{
-				SingleBehaviour<EatIntenceEffect>.Instance.Fire(trans.position, EatColor);
+				EatIntenceEffect.Instance.Fire(trans.position, EatColor);
 			}
 			else
 			{
-				SingleBehaviour<EatEffect>.Instance.Fire(trans.position, EatColor);
+				EatEffect.Instance.Fire(trans.position, EatColor);
 			}
 		}
 		chewed = Mathf.Max(chewed, Mathf.Max(t, 0.001f));
@@ -231,7 +231,7 @@ public class FoodGameObject : MonoBehaviour
 				trans.localScale = fullScale * growth;
 				if (growth >= 1)
 				{
-					SingleBehaviour<FoodGlow>.Instance.Fire(trans.position);
+					FoodGlow.Instance.Fire(trans.position);
 				}
 			}
 			break;
@@ -264,7 +264,7 @@ public class FoodGameObject : MonoBehaviour
 			{
 				if (backToBox)
 				{
-					SingleBehaviour<FoodInventoryController>.Instance.Add(FoodCategory);
+					FoodInventoryController.Instance.Add(FoodCategory);
 				}
 				RemoveMe();
 			}
@@ -277,14 +277,14 @@ public class FoodGameObject : MonoBehaviour
 		state = FoodState.Droped;
 		if (NatureLib.GetDepth(Vec2.XZ(p)) < nc.WaterLevel)
 		{
-			SingleBehaviour<WaterRingEffect>.Instance.MarkAtPos(p);
+			WaterRingEffect.Instance.MarkAtPos(p);
 		}
 		else
 		{
-			SingleBehaviour<DropFoodEffect>.Instance.Fire(p);
+			DropFoodEffect.Instance.Fire(p);
 		}
 		PlaceCollision();
-		SingleBehaviour<SubFoilageController>.Instance.CheckFoodAmount();
+		SubFoilageController.Instance.CheckFoodAmount();
 	}
 
 	void PlaceCollision()
@@ -309,7 +309,7 @@ public class FoodGameObject : MonoBehaviour
 	{
 		RemoveCollision();
 		state = FoodState.Absorbing;
-		SingleBehaviour<SubFoilageController>.Instance.RemoveFood(this);
+		SubFoilageController.Instance.RemoveFood(this);
 		Destroy(gameObject);
 	}
 }

@@ -18,8 +18,8 @@ public class FoodTool : NatureTool
     {
         HasFinished = true;
 
-        foodController = SingleBehaviour<FoodInventoryController>.Instance;
-        subfoilageController = SingleBehaviour<SubFoilageController>.Instance;
+        foodController = FoodInventoryController.Instance;
+        subfoilageController = SubFoilageController.Instance;
     }
 
     public override void Selected(bool selectedByUser = true)
@@ -42,7 +42,7 @@ public class FoodTool : NatureTool
         if(foodController != null)
             foodController.SelectedFood = food;
 
-        activeFeedFoodPrefab = SingleBehaviour<SubFoilageController>.Instance.GetFoodPrefab(food);
+        activeFeedFoodPrefab = SubFoilageController.Instance.GetFoodPrefab(food);
         if (activeFeedFoodPrefab == null)
             Debug.LogWarning("Missing FeedFood for category: " + food);
     }

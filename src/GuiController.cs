@@ -40,8 +40,8 @@ public class GuiController : SingleBehaviour<GuiController> {
 	}
 
 	private void Start() {
-		natureController = SingleBehaviour<NatureController>.Instance;
-		toolController = SingleBehaviour<ToolController>.Instance;
+		natureController = NatureController.Instance;
+		toolController = ToolController.Instance;
 		CloseTreeBar();
 		ShowView(natureController.ViewMode);
 	}
@@ -131,7 +131,7 @@ public class GuiController : SingleBehaviour<GuiController> {
 
 	public void ShowPhotoPreview() {
 		photoPreview.gameObject.SetActive(true);
-		photoPreview.material.mainTexture = SingleBehaviour<ScreenShotCameraController>.Instance.Photo;
+		photoPreview.material.mainTexture = ScreenShotCameraController.Instance.Photo;
 		photoPreview.enabled = true;
 		previewShowing = true;
 	}

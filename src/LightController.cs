@@ -104,7 +104,7 @@ public class LightController : SingleBehaviour<LightController> {
 
 		totalTime += currentTime;
 
-		texC = SingleBehaviour<TextureController>.Instance;
+		texC = TextureController.Instance;
 	}
 
 	// Update is called once per frame

@@ -15,7 +15,7 @@ public class Moon : SingleBehaviour<Moon>
     void Start()
     {
         trans = transform;
-        lc = SingleBehaviour<LightController>.Instance;
+        lc = LightController.Instance;
         rend = renderer;
         mid = -115;
         _YLimit = Shader.PropertyToID("_YLimit");
@@ -24,7 +24,7 @@ public class Moon : SingleBehaviour<Moon>
     void Update()
     {
         // The moon's holder follows the camera that shows the world.
-        UpdateHolder(SingleBehaviour<CameraController>.Instance.MainCamera.transform.position);
+        UpdateHolder(CameraController.Instance.MainCamera.transform.position);
     }
 
     public void UpdateHolder(Vector3 p)

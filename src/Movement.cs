@@ -156,8 +156,8 @@ public class Movement : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		lefti = UnityEngine.Random.value < 0.5f;
-		animalController = SingleBehaviour<AnimalController>.Instance;
-		natureController = SingleBehaviour<NatureController>.Instance;
+		animalController = AnimalController.Instance;
+		natureController = NatureController.Instance;
 		animalGameObject = GetComponent<AnimalGameObject>();
 		animalInstance = animalGameObject.AnimalInstance;
 		radius = animalInstance.CollisionRadius;

@@ -89,7 +89,7 @@ public class NatureSegment : MonoBehaviour
 
         meshCollider = gameObject.AddComponent<MeshCollider>();
 
-        texc = SingleBehaviour<TextureController>.Instance;
+        texc = TextureController.Instance;
 
         gameObject.isStatic = true;
 
@@ -158,8 +158,8 @@ public class NatureSegment : MonoBehaviour
         waterObject.transform.parent = transform;
         waterObject.Init(segmentId, nc.Size / nc.Segments, push_x, push_z);
         
-        tc = SingleBehaviour<TreeController>.Instance;
-        ovcc = SingleBehaviour<OverViewCameraController>.Instance;
+        tc = TreeController.Instance;
+        ovcc = OverViewCameraController.Instance;
 
         CheckWater();
     }

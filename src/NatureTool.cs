@@ -12,8 +12,8 @@ public class NatureTool : MonoBehaviour
 
     public void Start()
     {
-        toolController = SingleBehaviour<ToolController>.Instance;
-        animalController = SingleBehaviour<AnimalController>.Instance;
+        toolController = ToolController.Instance;
+        animalController = AnimalController.Instance;
     }
 
     public virtual void Selected(bool selectedByUser = true)

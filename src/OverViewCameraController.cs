@@ -42,8 +42,8 @@ public class OverViewCameraController : SingleBehaviour<OverViewCameraController
 		trans = transform;
 		cam = camera;
 		cc = GetComponent<CullableCamera>();
-		nc = SingleBehaviour<NatureController>.Instance;
-		camRot = SingleBehaviour<CameraRotation>.Instance;
+		nc = NatureController.Instance;
+		camRot = CameraRotation.Instance;
 		fov = cam.fieldOfView;
 		started = true;
 

@@ -34,14 +34,14 @@ public class Popup : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		trans = transform;
-		cc = SingleBehaviour<CameraController>.Instance;
+		cc = CameraController.Instance;
 		rend = GetComponent<Renderer>();
 		mat = rend.material;
 		renderer.enabled = false;
 		mf = GetComponent<MeshFilter>();
 		orgMesh = mf.sharedMesh;
 		state = State.Idle;
-		natureController = SingleBehaviour<NatureController>.Instance;
+		natureController = NatureController.Instance;
 	}
 	
 	// Update is called once per frame
@@ -62,7 +62,7 @@ public class Popup : MonoBehaviour {
 		if (!poping && cancelFlag && state != State.Hiding) {
 			state = State.Hiding;
 			fromScale = trans.localScale.x;
-			SingleBehaviour<SimplyTween>.Instance.StartTween(PopOutUpdate, speed, PopOutCurve);
+			SimplyTween.Instance.StartTween(PopOutUpdate, speed, PopOutCurve);
 		}
 		// In overview only the renderer is hidden. Showing, Follow and any running tween are left
 		// as they are.
@@ -91,7 +91,7 @@ public class Popup : MonoBehaviour {
 		state = State.Showing;
 		// Scale was just set to 0, so the pop-in always starts from zero.
 		fromScale = trans.localScale.x;
-		SingleBehaviour<SimplyTween>.Instance.StartTween(PopInUpdate, speed, PopInCurve, delay);
+		SimplyTween.Instance.StartTween(PopInUpdate, speed, PopInCurve, delay);
 		// A reused popup drops the timer of its earlier Pop.
 		StopAllCoroutines();
 		StartCoroutine(DelayCO(duration + delay));
@@ -113,7 +113,7 @@ public class Popup : MonoBehaviour {
 		poping = false;
 		state = State.Showing;
 		fromScale = trans.localScale.x;
-		SingleBehaviour<SimplyTween>.Instance.StartTween(PopInUpdate, speed, PopInCurve, delay);
+		SimplyTween.Instance.StartTween(PopInUpdate, speed, PopInCurve, delay);
 	}
 	
 	IEnumerator DelayCO (float duration) {
@@ -124,7 +124,7 @@ public class Popup : MonoBehaviour {
 			if (cancelFlag) {
 				fromScale = trans.localScale.x;
 				state = State.Hiding;
-				SingleBehaviour<SimplyTween>.Instance.StartTween(PopOutUpdate, speed, PopOutCurve);
+				SimplyTween.Instance.StartTween(PopOutUpdate, speed, PopOutCurve);
 				yield break;
 			}
 		}
@@ -134,7 +134,7 @@ public class Popup : MonoBehaviour {
 			cancelFlag = true;
 			fromScale = trans.localScale.x;
 			state = State.Hiding;
-			SingleBehaviour<SimplyTween>.Instance.StartTween(PopOutUpdate, speed, PopOutCurve);
+			SimplyTween.Instance.StartTween(PopOutUpdate, speed, PopOutCurve);
 		}
 	}
 

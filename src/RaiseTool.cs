@@ -51,15 +51,15 @@ public class RaiseTool : NatureTool
             // --- Water ---
             bool isWater = false;
             Vector3 waterPos = Vector3.zero;
-            if (worldPos.y > SingleBehaviour<NatureController>.Instance.WaterLevel)
+            if (worldPos.y > NatureController.Instance.WaterLevel)
             {
-                SingleBehaviour<DirtMarker>.Instance.MarkAtPos(worldPos);
+                DirtMarker.Instance.MarkAtPos(worldPos);
             }
             else
             {
                 isWater = true;
                 waterPos = toolController.ScreenToMapWaterPos(touch.Position);
-                SingleBehaviour<WaterMarker>.Instance.MarkAtPos(waterPos);
+                WaterMarker.Instance.MarkAtPos(waterPos);
             }
             // --- Water End ---
             float distanceStregth = Mathf.Clamp01(distance/2);
@@ -74,21 +74,21 @@ public class RaiseTool : NatureTool
                 if (Strength < 0)
                 {
                     // A negative Strength means digging, which picks the dig sound.
-                    loopSrc = SingleBehaviour<SimplyAudio>.Instance.PlayLoop(SingleBehaviour<AudioHub>.Instance.DigLoop, worldPos, loopSrc);
+                    loopSrc = SimplyAudio.Instance.PlayLoop(AudioHub.Instance.DigLoop, worldPos, loopSrc);
                 }
                 else
                 {
-                    loopSrc = SingleBehaviour<SimplyAudio>.Instance.PlayLoop(SingleBehaviour<AudioHub>.Instance.RaiseLoop, worldPos, loopSrc);
+                    loopSrc = SimplyAudio.Instance.PlayLoop(AudioHub.Instance.RaiseLoop, worldPos, loopSrc);
                 }
                 
             }
             else
             {
-                loopWaterSrc = SingleBehaviour<SimplyAudio>.Instance.PlayLoop(SingleBehaviour<AudioHub>.Instance.WaterLoop,waterPos, loopWaterSrc);
+                loopWaterSrc = SimplyAudio.Instance.PlayLoop(AudioHub.Instance.WaterLoop,waterPos, loopWaterSrc);
             }
 
             // --- Sound End---
-            SingleBehaviour<BioGrid>.Instance.SpawnAnimals(worldPos, AnimalPopulation);
+            BioGrid.Instance.SpawnAnimals(worldPos, AnimalPopulation);
         }
 
         touchLastTouch = worldPos;
@@ -97,6 +97,6 @@ public class RaiseTool : NatureTool
     public override void Selected(bool selectedByUser)
     {
         if(selectedByUser)
-            SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.SelectMountain);
+            SimplyAudio.Instance.PlayEffect(AudioHub.Instance.SelectMountain);
     }
 }

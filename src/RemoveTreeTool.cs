@@ -13,7 +13,7 @@ public class RemoveTreeTool : NatureTool
     public override void Selected(bool selectedByUser)
     {
         if(selectedByUser)
-            SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.SelectAxe);
+            SimplyAudio.Instance.PlayEffect(AudioHub.Instance.SelectAxe);
     }
 
     public override void Unselected()
@@ -38,9 +38,9 @@ public class RemoveTreeTool : NatureTool
         
         Vector2 p = new Vector2(worldPos.x, worldPos.z);
         
-        SingleBehaviour<CutTrail>.Instance.GoTo(worldPos);
+        CutTrail.Instance.GoTo(worldPos);
 
-        cutLoop = SingleBehaviour<SimplyAudio>.Instance.PlayLoop(SingleBehaviour<AudioHub>.Instance.CutSwish, worldPos, cutLoop);
+        cutLoop = SimplyAudio.Instance.PlayLoop(AudioHub.Instance.CutSwish, worldPos, cutLoop);
 
         // The collision results are read from NatureLib.CollisionRegister after
         // GetCollisionRegister, and only the first size entries are valid.
@@ -64,7 +64,7 @@ public class RemoveTreeTool : NatureTool
                     {
                         Vector3 firep = tree.Positions;
                         firep.y += 1;
-                        SingleBehaviour<CutEffect>.Instance.Fire(firep, dir);
+                        CutEffect.Instance.Fire(firep, dir);
                     }
                 }
             }

@@ -14,7 +14,7 @@ public class ScreenShotCameraController : SingleBehaviour<ScreenShotCameraContro
 	public void TakeScreenShot(Transform target)
 	{
 		Camera cam = camera;
-		Camera zoomCam = SingleBehaviour<CameraController>.Instance.zoomviewCamera.GetCamera();
+		Camera zoomCam = CameraController.Instance.zoomviewCamera.GetCamera();
 		Transform trans = transform;
 
 		trans.position = zoomCam.transform.position;

@@ -13,7 +13,7 @@ public class SegmentWater : MonoBehaviour
     {
         this.segmentId = segmentId;
 
-        nc = SingleBehaviour<NatureController>.Instance;
+        nc = NatureController.Instance;
 
         GetComponent<MeshFilter>().mesh = NatureLib.InitSegmentWaterMesh(this.segmentId, edge_x, edge_z);
 

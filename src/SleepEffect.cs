@@ -13,8 +13,8 @@ public class SleepEffect : SingleBehaviour<SleepEffect> {
 	void Start () {
 		trans = transform;
 		part = particleSystem;
-		zoomCam = SingleBehaviour<CameraController>.Instance.zoomviewCamera.camera.transform;
-		natureController = SingleBehaviour<NatureController>.Instance;
+		zoomCam = CameraController.Instance.zoomviewCamera.camera.transform;
+		natureController = NatureController.Instance;
 	}
 
 	internal void Fire (Vector3 p) {

@@ -26,7 +26,7 @@ public class SleepingBehaviour : BehaviourBase{
 	float lastSnoreTime;
 
 	public SleepingBehaviour(AnimalBehaviour context):base(context){
-		treeController = SingleBehaviour<TreeController>.Instance;
+		treeController = TreeController.Instance;
 	}
 
 	/// <summary>
@@ -181,7 +181,7 @@ public class SleepingBehaviour : BehaviourBase{
 		var boneTf = animalGameObject.ActiveBones.NoseBone;
 		if(boneTf != null){
 			lastSnoreTime = Time.time;
-			SingleBehaviour<SnoreEffect>.Instance.Fire(boneTf.position, boneTf.right);			
+			SnoreEffect.Instance.Fire(boneTf.position, boneTf.right);			
 		}
 	}
 
@@ -202,7 +202,7 @@ public class SleepingBehaviour : BehaviourBase{
 			var randomSize = Mathf.Lerp(0.2f, 0.5f, diff*2);
 
 			if(boneTf != null ){
-				SingleBehaviour<SnoreEndEffect>.Instance.WaitAndFire(0, boneTf.position + boneTf.up * 0.1f, randomSize);			
+				SnoreEndEffect.Instance.WaitAndFire(0, boneTf.position + boneTf.up * 0.1f, randomSize);			
 			}
 		}
 	}
@@ -210,7 +210,7 @@ public class SleepingBehaviour : BehaviourBase{
 	void ZEffect(){
 		var boneTf = animalGameObject.ActiveBones.NoseBone;
 		if(boneTf != null){
-			SingleBehaviour<SleepEffect>.Instance.Fire(boneTf.position);	
+			SleepEffect.Instance.Fire(boneTf.position);	
 		}
 	}
 

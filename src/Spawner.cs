@@ -12,7 +12,7 @@ public class Spawner : MonoBehaviour {
 	}
 	
 	void Spawn() {
-		NatureController nc = SingleBehaviour<NatureController>.Instance;
+		NatureController nc = NatureController.Instance;
 		for(int i = 0; i < Copies; i++) {
 			// Offsets range over plus or minus Size on x and z, so the area spans twice Size on
 			// each axis. Size.y is not used.

@@ -24,7 +24,7 @@ public class SurpriseEffect : SingleBehaviour<SurpriseEffect> {
 		yield return new WaitForEndOfFrame();
 		yield return new WaitForEndOfFrame();
 		trans.position = p;
-		SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.AnimalSuprised, p);
+		SimplyAudio.Instance.PlayEffect(AudioHub.Instance.AnimalSuprised, p);
 		part.Emit(1);
 	}
 }

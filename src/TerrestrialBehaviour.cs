@@ -264,7 +264,7 @@ public class TerrestrialBehaviour : AnimalBehaviour
 				Transform randomDrippleTransform = animalGameObject.ActiveBones.GetRandomDrippleTransform();
 				if (randomDrippleTransform != null)
 				{
-					SingleBehaviour<WaterDripleBubbles>.Instance.Fire(randomDrippleTransform.position);
+					WaterDripleBubbles.Instance.Fire(randomDrippleTransform.position);
 				}
 			}
 		}
@@ -287,7 +287,7 @@ public class TerrestrialBehaviour : AnimalBehaviour
 	protected virtual void OnStartSwiming()
 	{
 		TimeSwiming = 0f;
-		SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.AnimalSplash, movement.position);
+		SimplyAudio.Instance.PlayEffect(AudioHub.Instance.AnimalSplash, movement.position);
 		// The walking speed is saved only when it differs from the swim speed, so starting to swim
 		// twice cannot overwrite the saved speed with the swim speed.
 		if (movement.MaxSpeed != movement.SwimSpeed)
@@ -306,7 +306,7 @@ public class TerrestrialBehaviour : AnimalBehaviour
 		}
 		if (animalGameObject.AnimateFx)
 		{
-			SingleBehaviour<WaterBackTrail>.Instance.Fire(movement.position - movement.forward * animalGameObject.Radius);
+			WaterBackTrail.Instance.Fire(movement.position - movement.forward * animalGameObject.Radius);
 		}
 	}
 
@@ -460,7 +460,7 @@ public class TerrestrialBehaviour : AnimalBehaviour
 		{
 			return;
 		}
-		List<FoodGameObject> foodInRadius = SingleBehaviour<SubFoilageController>.Instance.GetFoodInRadius(Vec3.XZ(trans.position), 10f);
+		List<FoodGameObject> foodInRadius = SubFoilageController.Instance.GetFoodInRadius(Vec3.XZ(trans.position), 10f);
 		float bestCost = 9999f;
 		foreach (FoodGameObject food in foodInRadius)
 		{
@@ -705,7 +705,7 @@ public class TerrestrialBehaviour : AnimalBehaviour
 			lastPopup.Hide();
 			lastPopup = null;
 		}
-		PopupPool popupPool = SingleBehaviour<PopupPool>.Instance;
+		PopupPool popupPool = PopupPool.Instance;
 		if (popupPool != null)
 		{
 			// Removes every popup on the think bubble bone, not only the one this animal tracked.
@@ -726,7 +726,7 @@ public class TerrestrialBehaviour : AnimalBehaviour
 		{
 			return;
 		}
-		Hungry = Time.time - animalInstance.PopulationInstance.LastFavTime > SingleBehaviour<AnimalController>.Instance.HungerTime;
+		Hungry = Time.time - animalInstance.PopulationInstance.LastFavTime > AnimalController.Instance.HungerTime;
 		if (natureController.ViewMode == NatureViewMode.ZoomView)
 		{
 			if (lastPopup != null && lastPopup.Follow != animalGameObject.ActiveBones.ThinkBubbleBone)
@@ -742,11 +742,11 @@ public class TerrestrialBehaviour : AnimalBehaviour
 			// five seconds after swimming.
 			if (Hungry && terrestrialBehaviour.CanThink && !swiming && Time.time - lastThinkTime > 10f && Time.time - LastSwimTime > 5f)
 			{
-				Vector3 toCamera = SingleBehaviour<CameraController>.Instance.MainCamera.transform.position - trans.position;
+				Vector3 toCamera = CameraController.Instance.MainCamera.transform.position - trans.position;
 				float cameraDistance = toCamera.magnitude;
 				// The camera must be within 15 units and on the side the animal faces toward the
 				// view, so the bubble is seen.
-				if (cameraDistance < 15f && Vector3.Dot(SingleBehaviour<CameraController>.Instance.MainCamera.transform.forward, toCamera / cameraDistance) < 0f)
+				if (cameraDistance < 15f && Vector3.Dot(CameraController.Instance.MainCamera.transform.forward, toCamera / cameraDistance) < 0f)
 				{
 					if (lastPopup == null)
 					{
@@ -773,14 +773,14 @@ public class TerrestrialBehaviour : AnimalBehaviour
 						{
 							foodTexture = animalController.FishTexture;
 						}
-						if (foodTexture == null || SingleBehaviour<PopupPool>.Instance.AnyShowsTexture(foodTexture))
+						if (foodTexture == null || PopupPool.Instance.AnyShowsTexture(foodTexture))
 						{
 							return;
 						}
 						// A short delay is used when an old bubble on this bone had to be removed
 						// first.
-						bool removedOldBubble = SingleBehaviour<PopupPool>.Instance.RemoveAll(animalGameObject.ActiveBones.ThinkBubbleBone);
-						lastPopup = SingleBehaviour<PopupPool>.Instance.Show(animalGameObject.ActiveBones.ThinkBubbleBone, Vector3.up * 0.25f, foodTexture, removedOldBubble ? 0.2f : 0f, 1f, 1f, SingleBehaviour<AnimalController>.Instance.ThoughtModel);
+						bool removedOldBubble = PopupPool.Instance.RemoveAll(animalGameObject.ActiveBones.ThinkBubbleBone);
+						lastPopup = PopupPool.Instance.Show(animalGameObject.ActiveBones.ThinkBubbleBone, Vector3.up * 0.25f, foodTexture, removedOldBubble ? 0.2f : 0f, 1f, 1f, AnimalController.Instance.ThoughtModel);
 					}
 				}
 				else if (lastPopup != null)

@@ -30,12 +30,12 @@ public class TerrestrialEatingBehaviour : TerrestrialBaseBehaviour {
 		// Zoom view focuses the camera and blocks input only for a hungry animal going to dropped
 		// food while it is visible.
 		if(context.WasHungry &&
-		   SingleBehaviour<NatureController>.Instance.ViewMode == NatureViewMode.ZoomView &&
+		   NatureController.Instance.ViewMode == NatureViewMode.ZoomView &&
 			context.foodTarget.IsDroped() &&
-		   SingleBehaviour<NatureController>.Instance.CullingCamera.CullTestBounds(animalGameObject.ActiveMeshRenderer.bounds))
+		   NatureController.Instance.CullingCamera.CullTestBounds(animalGameObject.ActiveMeshRenderer.bounds))
 		{
-			SingleBehaviour<CameraController>.Instance.zoomviewCamera.TargetAnimal(animalGameObject.transform);
-			SingleBehaviour<CameraController>.Instance.BlockInput();
+			CameraController.Instance.zoomviewCamera.TargetAnimal(animalGameObject.transform);
+			CameraController.Instance.BlockInput();
 		}
 		if(context.WasHungry && 
 		   EnumMaskAttribute.EnumInMaskedAttribute((int)context.foodTarget.FoodCategory, context.LovedFood) &&
@@ -77,10 +77,10 @@ public class TerrestrialEatingBehaviour : TerrestrialBaseBehaviour {
 				lookFoodSurpriseTime -= Time.deltaTime;
 				// Sound and surprise bubble fire once, when the 0.1 s delay crosses zero.
 				if(lookFoodSurpriseTime < 0){
-					SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.AnimalSuprised,trans.position);
-					bool popped = SingleBehaviour<PopupPool>.Instance.RemoveAll(context.animalGameObject.ActiveBones.ThinkBubbleBone);                 
+					SimplyAudio.Instance.PlayEffect(AudioHub.Instance.AnimalSuprised,trans.position);
+					bool popped = PopupPool.Instance.RemoveAll(context.animalGameObject.ActiveBones.ThinkBubbleBone);                 
                     if(context.natureController.ViewMode == NatureViewMode.ZoomView){
-                        SingleBehaviour<PopupPool>.Instance.Pop(context.animalGameObject.ActiveBones.ThinkBubbleBone, Vector3.zero, SingleBehaviour<AnimalController>.Instance.SurpriseTexture,popped?1:0,1f,0.2f,0.8f);
+                        PopupPool.Instance.Pop(context.animalGameObject.ActiveBones.ThinkBubbleBone, Vector3.zero, AnimalController.Instance.SurpriseTexture,popped?1:0,1f,0.2f,0.8f);
                     }
 					
 				}

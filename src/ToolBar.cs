@@ -22,7 +22,7 @@ public class ToolBar : MonoBehaviour {
 	protected bool draggedOut;
 
 	protected void Start() {
-		toolController = SingleBehaviour<ToolController>.Instance;
+		toolController = ToolController.Instance;
 	}
 
 	public virtual void Show() {

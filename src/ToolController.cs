@@ -21,9 +21,9 @@ public class ToolController : SingleBehaviour<ToolController>
 
 	private void Start()
 	{
-		natureController = SingleBehaviour<NatureController>.Instance;
-		cameraController = SingleBehaviour<CameraController>.Instance;
-		SingleBehaviour<SimplyTouch>.Instance.AddTouchDelegate(onTouch, 0);
+		natureController = NatureController.Instance;
+		cameraController = CameraController.Instance;
+		SimplyTouch.Instance.AddTouchDelegate(onTouch, 0);
 		currentTool = null;
 	}
 

@@ -58,7 +58,7 @@ public class TreeObjectInstance : NatureObjectInstance
         // overrides the 0.15 field default.
         targetGrowth = MaxGrowth * 0.25f;
         Growth = targetGrowth;
-        waterLevel = SingleBehaviour<NatureController>.Instance.WaterLevel;
+        waterLevel = NatureController.Instance.WaterLevel;
         float maxDegree = 0.85f;
         Rotation = Quaternion.Euler(OrgRot.x + rnd(-maxDegree,maxDegree),OrgRot.y + 360, OrgRot.z + rnd(-maxDegree, maxDegree));
 
@@ -110,7 +110,7 @@ public class TreeObjectInstance : NatureObjectInstance
         if(growPower > 0.12F){
             Growth = MaxGrowth;
         Segment.ObjectUpdated(this);
-        SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.TreeMaxGrows, Positions);
+        SimplyAudio.Instance.PlayEffect(AudioHub.Instance.TreeMaxGrows, Positions);
             return true;
         }
 
@@ -206,13 +206,13 @@ public class TreeObjectInstance : NatureObjectInstance
 
             UpdateTransform();
 
-            var zoomCam = SingleBehaviour<ZoomViewCameraController>.Instance;
+            var zoomCam = ZoomViewCameraController.Instance;
             if (zoomCam != null)
             {
                 // The sound plays only on the first frame that Fade drops from 1.
                 if (prevFade == 1 && Fade != prevFade)
                 {
-                    SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.Ruzzle, Positions);
+                    SimplyAudio.Instance.PlayEffect(AudioHub.Instance.Ruzzle, Positions);
                 }
             }
 

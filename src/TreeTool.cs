@@ -42,7 +42,7 @@ public class TreeTool : NatureTool
 	private void Start()
 	{
 		base.Start();
-		treeController = SingleBehaviour<TreeController>.Instance;
+		treeController = TreeController.Instance;
 		TreeBrushes = treeController.treeBrushes;
 	}
 
@@ -54,7 +54,7 @@ public class TreeTool : NatureTool
 		}
 		if (selectedByUser)
 		{
-			SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.SelectTreeTool);
+			SimplyAudio.Instance.PlayEffect(AudioHub.Instance.SelectTreeTool);
 		}
 	}
 
@@ -64,7 +64,7 @@ public class TreeTool : NatureTool
 		{
 			currentTreeBrush = TreeBrushes[(int)tree];
 		}
-		SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.SelectTreeType);
+		SimplyAudio.Instance.PlayEffect(AudioHub.Instance.SelectTreeType);
 	}
 
 	public TreeCategory SelectedBrush
@@ -77,7 +77,7 @@ public class TreeTool : NatureTool
 
 	public override void Unselected()
 	{
-		SingleBehaviour<GuiController>.Instance.HideTreeBar();
+		GuiController.Instance.HideTreeBar();
 	}
 
 	public override void Begin(STTouch touch)
@@ -85,7 +85,7 @@ public class TreeTool : NatureTool
 		toolStrength = PushStrength;
 		placeTimer = 0f;
 		PlaceTree(touch);
-		SingleBehaviour<GuiController>.Instance.HideTreeBar();
+		GuiController.Instance.HideTreeBar();
 	}
 
 	public override void Continue(STTouch touch)
@@ -139,7 +139,7 @@ public class TreeTool : NatureTool
 				// spawn several populations.
 				if (tree.OriginTreeBrush == currentTreeBrush && tree.Grow())
 				{
-					SingleBehaviour<BioGrid>.Instance.SpawnAnimals(mapPos, currentTreeBrush.animalPopulation);
+					BioGrid.Instance.SpawnAnimals(mapPos, currentTreeBrush.animalPopulation);
 				}
 			}
 		}
@@ -158,7 +158,7 @@ public class TreeTool : NatureTool
 		Vector2 pos = toolController.PosSafe2D(new Vector2(mapPos.x + Mathf.Sin(angle) * plantDistance, mapPos.z + Mathf.Cos(angle) * plantDistance), randomTree.Radius);
 		// Nothing is planted below water level. Instead a splash appears every 10th frame, with
 		// sound only every 20th.
-		if (toolController.DepthOnMap(pos) < SingleBehaviour<NatureController>.Instance.WaterLevel)
+		if (toolController.DepthOnMap(pos) < NatureController.Instance.WaterLevel)
 		{
 			if (Time.frameCount % 10 == 0)
 			{
@@ -166,25 +166,25 @@ public class TreeTool : NatureTool
 				Vector2 scatter = Vec2.RandomRangeDonut(5f, 0f);
 				splashPos.x += scatter.x;
 				splashPos.z += scatter.y;
-				SingleBehaviour<WaterSurcfaceEffect>.Instance.MarkAtPos(splashPos);
+				WaterSurcfaceEffect.Instance.MarkAtPos(splashPos);
 				if (Time.frameCount % 20 == 0)
 				{
-					SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.PlantTreeInWater, splashPos);
+					SimplyAudio.Instance.PlayEffect(AudioHub.Instance.PlantTreeInWater, splashPos);
 				}
 			}
 			return;
 		}
-		SingleBehaviour<GrowMarker>.Instance.MarkAtPos(mapPos);
-		DayTime dayTime = SingleBehaviour<LightController>.Instance.DayTime;
-		SALoop sa = ((dayTime != DayTime.Day) ? SingleBehaviour<AudioHub>.Instance.TreeGrowLoop : SingleBehaviour<AudioHub>.Instance.TreeGrowLoopDay);
-		growLoop = SingleBehaviour<SimplyAudio>.Instance.PlayLoop(sa, mapPos, growLoop);
+		GrowMarker.Instance.MarkAtPos(mapPos);
+		DayTime dayTime = LightController.Instance.DayTime;
+		SALoop sa = ((dayTime != DayTime.Day) ? AudioHub.Instance.TreeGrowLoop : AudioHub.Instance.TreeGrowLoopDay);
+		growLoop = SimplyAudio.Instance.PlayLoop(sa, mapPos, growLoop);
 		TreeObjectInstance plantedTree = treeController.PlaceTree(pos, currentTreeBrush, randomTree, false);
 		if (plantedTree != null)
 		{
 			// Small screens plant faster, e.g. 0.1 * 0.8 = 0.08 s between trees.
 			float delayMultiplier = (SmallScreenFilter.Passed ? SmallScreenDelayMultiplyer : 1f);
 			placeTimer = currentTreeBrush.BrushDelay * delayMultiplier;
-			SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.TreePlanted, plantedTree.Positions);
+			SimplyAudio.Instance.PlayEffect(AudioHub.Instance.TreePlanted, plantedTree.Positions);
 		}
 	}
 }

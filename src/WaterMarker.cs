@@ -33,7 +33,7 @@ public class WaterMarker : SingleBehaviour<WaterMarker> {
 
 	public void MarkAtPos(Vector3 worldPos) {
 		// Height is always snapped to the water level, whatever y was passed.
-		worldPos.y = SingleBehaviour<NatureController>.Instance.WaterLevel;
+		worldPos.y = NatureController.Instance.WaterLevel;
 		trans.position = worldPos;
 		turnOnFalg = true;
 	}

@@ -28,7 +28,7 @@ public class WaterSurcfaceEffect : SingleBehaviour<WaterSurcfaceEffect> {
 	}
 
 	public void MarkAtPos(Vector3 worldPos) {
-		worldPos.y = SingleBehaviour<NatureController>.Instance.WaterLevel;
+		worldPos.y = NatureController.Instance.WaterLevel;
 		trans.position = worldPos;
 		turnOnFalg = true;
 	}

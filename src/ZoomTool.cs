@@ -10,8 +10,8 @@ public class ZoomTool : NatureTool
 
 	private void Start()
 	{
-		mag = SingleBehaviour<GuiController>.Instance.magnifyingGlass;
-		guiCam = SingleBehaviour<GuiController>.Instance.GuiCamera;
+		mag = GuiController.Instance.magnifyingGlass;
+		guiCam = GuiController.Instance.GuiCamera;
 		base.Start();
 	}
 
@@ -26,7 +26,7 @@ public class ZoomTool : NatureTool
 	{
 		if (selectedByUser)
 		{
-			SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.SelectMagnifier);
+			SimplyAudio.Instance.PlayEffect(AudioHub.Instance.SelectMagnifier);
 			mag.Enable();
 		}
 	}
@@ -71,12 +71,12 @@ public class ZoomTool : NatureTool
 		// Zoom happens only if the magnifier was moved out. It is put back either way.
 		if (mag.MagnifierOut)
 		{
-			SingleBehaviour<CameraController>.Instance.SwitchToZoomView(mapPos);
-			SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.ZoomIn);
-			SingleBehaviour<Ambience>.Instance.ViewChanged(false);
+			CameraController.Instance.SwitchToZoomView(mapPos);
+			SimplyAudio.Instance.PlayEffect(AudioHub.Instance.ZoomIn);
+			Ambience.Instance.ViewChanged(false);
 		}
 		mag.Disable();
-		SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<AudioHub>.Instance.PutBackMagnifier);
+		SimplyAudio.Instance.PlayEffect(AudioHub.Instance.PutBackMagnifier);
 	}
 
 	private void UpdateMag(STTouch touch)

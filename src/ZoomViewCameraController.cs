@@ -65,11 +65,11 @@ public class ZoomViewCameraController : SingleBehaviour<ZoomViewCameraController
 
         trans = transform;
         cam = camera;
-        nc = SingleBehaviour<NatureController>.Instance;
+        nc = NatureController.Instance;
         orgFov = cam.fieldOfView;
         cc = GetComponent<CullableCamera>();
 
-        camRot = SingleBehaviour<CameraRotation>.Instance;
+        camRot = CameraRotation.Instance;
 
         targetAim = aim = new Vector3(nc.Size * 0.5f, 0, nc.Size * 0.5f);
         targetCamPos = camPos = aim + new Vector3(Mathf.Sin(camRot.Rotation) * Dist, Dist * Angle, Mathf.Cos(camRot.Rotation) * Dist);
@@ -98,13 +98,13 @@ public class ZoomViewCameraController : SingleBehaviour<ZoomViewCameraController
     {
         Start();
         gameObject.SetActive(true);
-        SingleBehaviour<SimplyTouch>.Instance.AddTouchDelegate(OnTouch, 1);
+        SimplyTouch.Instance.AddTouchDelegate(OnTouch, 1);
     }
 
     public void DisableCamera()
     {
         gameObject.SetActive(false);
-        SingleBehaviour<SimplyTouch>.Instance.RemoveTouchDelegate(OnTouch);
+        SimplyTouch.Instance.RemoveTouchDelegate(OnTouch);
     }
 
     private Vector2 firstTouchPos;
@@ -182,7 +182,7 @@ public class ZoomViewCameraController : SingleBehaviour<ZoomViewCameraController
         }
         else if (isRelease)
         {
-            SingleBehaviour<ToolController>.Instance.OnLeftOverRelease(touch);
+            ToolController.Instance.OnLeftOverRelease(touch);
         }
     }
 
